@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AdminPanelButton : MonoBehaviour {
+
+	public System.Action callback;
+
+	public void OnPressed () {
+		callback();
+	}
+
+}

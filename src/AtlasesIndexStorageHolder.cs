@@ -1,0 +1,8 @@
+/*
+ * Prefab component exposing the serialized atlas index to AtlasResolver.
+ */
+using UnityEngine;
+
+public class AtlasesIndexStorageHolder : MonoBehaviour {
+    public AtlasesIndexStorage storage;
+}

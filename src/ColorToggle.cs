@@ -1,0 +1,10 @@
+using UnityEngine.UI;
+
+public class ColorToggle
+{
+	public Image img;
+
+	public Toggle tgl;
+
+	public int id;
+}

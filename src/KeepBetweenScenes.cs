@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class KeepBetweenScenes : MonoBehaviour
+{
+	void Start ()
+	{
+		DontDestroyOnLoad(this.gameObject);
+	}
+	
+	void Update () 
+	{
+	
+	}
+}

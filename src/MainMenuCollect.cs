@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MainMenuCollect : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

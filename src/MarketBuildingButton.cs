@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class MarketBuildingButton : BuildingButton
+{
+    public GameObject flag;
+
+    public override void Init()
+    {
+        base.Init();
+    }
+
+    public void OnButtonPressed()
+    {
+        if (this.na.currentLevel == 0)
+        {
+            PopupManager.Instance.ShowPopupBuildingClosed(this.na.buildingType);
+        }
+        else
+        {
+            MainMenuController.Instance.OpenMarket();
+        }
+    }
+}

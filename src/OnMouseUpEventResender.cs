@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OnMouseUpEventResender : MonoBehaviour {
+	void OnMouseUp()
+	{
+		transform.root.SendMessage("OnMouseUp");
+	}
+}

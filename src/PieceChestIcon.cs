@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PieceChestIcon : MonoBehaviour {
+
+	/// <summary>
+	/// The card.
+	/// </summary>
+	public CardPiece card;
+
+}

@@ -1,0 +1,7 @@
+public class PlayerGoalProgress {
+	public int amount;
+
+	public PlayerGoalProgress (int aAmount) {
+		this.amount = aAmount;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class ShaderHelper
+{
+	public static void RenewShaders(GameObject o)
+	{
+	}
+}

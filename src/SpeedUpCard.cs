@@ -1,0 +1,61 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class SpeedUpCard : MonoBehaviour {
+	
+	public GameObject back;
+	public GameObject front;
+
+	float delay = 0f;
+	public bool clicked;
+	bool hidden = true;
+	float tRotate = 0.3f;
+	
+	public void Init(bool hidden = false, float animSpeed = 0.3f, float delay = 0f) {
+		this.delay = delay;
+		tRotate = animSpeed;
+		this.hidden = hidden;
+		if (hidden) {
+			if (back != null) {
+				clicked = false;
+				back.gameObject.SetActive(true);
+				front.gameObject.SetActive(false);
+			}
+		} else {
+			if (back != null) {
+				clicked = true;
+				front.gameObject.SetActive(true);
+				transform.localRotation = Quaternion.Euler(Vector3.up * 180f);
+				back.gameObject.SetActive(false);
+			}
+		}
+		
+	}
+	
+	void Update() {
+		if (clicked && hidden) {
+			back.gameObject.SetActive(transform.localRotation.y > -0.5f);
+			front.gameObject.SetActive(transform.localRotation.y < -0.5f);
+		}
+	}
+	
+	IEnumerator WaitForEffectRotate() {
+		yield return StartCoroutine(Tools.WaitForRealSeconds(delay));
+		LeanTween.rotateLocal(gameObject, Vector3.up * 180f, tRotate).setUseEstimatedTime(true);
+	}
+	
+	public void Pressed() {
+		if (clicked) {
+			return;
+		}
+		
+		SoundManager.instance.PlayClick(ButtonClicks.NORMAL);
+		clicked = true;
+		if (delay == 0f) {
+			LeanTween.rotateLocal(gameObject, Vector3.up * 180f, tRotate).setUseEstimatedTime(true);
+		} else {
+			StartCoroutine("WaitForEffectRotate");
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Testers
+{	
+	public static bool Test = false;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TitanIcon : MonoBehaviour {
+	void Start () {
+	}
+
+	void Update () {
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using SimpleJSON;
+
+public class TitanModData : MonoBehaviour {
+	public TitanPartModification titanMod;	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ToggleShopData : MonoBehaviour {
+	public MarketShopType shopType;
+	
+	
+}

@@ -1,0 +1,12 @@
+using SimpleJSON;
+
+public class TutorialStepData
+{
+	public string name;
+	public JSONClass values;
+	public int commandStep;
+
+	public TutorialStepData()
+	{
+	}
+}
