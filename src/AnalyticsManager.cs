@@ -61,7 +61,7 @@ public class AnalyticsManager
         KongregateAPI kongregate = KongregateAPI.GetAPI();
         kongregate.Analytics.AddEvent("player_levelup", evento);
     }
-    public void Assemble(Titan t, bool reassembled)
+    public void Assemble(Titan t, bool reassembled = false)
     {
         Dictionary<string, object> evento;
 
@@ -888,7 +888,7 @@ public class AnalyticsManager
     {
 	}
 		
-	public void Intro(int step, bool finished)
+	public void Intro(int step, bool finished = false)
     {
         Dictionary<string, object>      evento;
         evento = new Dictionary<string, object>()

@@ -19,7 +19,7 @@ public class AssembleHangarPanel : MonoBehaviour {
 	public void Pressed() {
 		HangarBuilding building = (HangarBuilding)PlayerManager.Instance.GetBuildingByBuldingType(BuildingType.HANGAR);
 		SoundManager.instance.PlayClick(ButtonClicks.NORMAL);
-		controller.GoToAssembler();
+		controller.GoToAssembler(null, false);
 	}
 
 	private void Update () {

@@ -287,7 +287,7 @@ public class AutoBattleControl : MonoBehaviour
             return;
         }
         SoundManager.instance.PlayClick(ButtonClicks.NORMAL);
-        PlayerManager.Instance.player.RemoveResources(0, 0, GameDataManager.Instance.autoBattleData.refillCost, "points_autobattle");
+        PlayerManager.Instance.player.RemoveResources(0, 0, GameDataManager.Instance.autoBattleData.refillCost, "points_autobattle", "autobattle");
         PlayerManager.Instance.player.RefillAutoBattle();
         MegaManager.Instance.topBar.UpdateTopBar();
         PlayerManager.Instance.player.SaveData();

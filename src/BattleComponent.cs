@@ -490,7 +490,7 @@ public class BattleComponent : MonoBehaviour {
 							int xtarget = Mathf.RoundToInt(theTarget.transform.position.x);
 							int ztarget = Mathf.RoundToInt(theTarget.transform.position.z);
 							primeryMeeleTransformIfInMeeleRange = theTarget;
-							return _myMoveComponent.initMove(new int[]{xbase, zbase}, new int[]{xtarget, ztarget});
+							return _myMoveComponent.initMove(new int[]{xbase, zbase}, new int[]{xtarget, ztarget}, true);
 						}
 					}
 				}

@@ -179,7 +179,7 @@ public class CachingLoader : GenericSingleton<CachingLoader>, ICleanupable, IIni
             : null;
 	}
 
-	public void Destroy(GameObjectHolder holder, bool resourcesCealnUp, bool resourcesCealnUpImmediate = false)
+	public void Destroy(GameObjectHolder holder, bool resourcesCealnUp = false, bool resourcesCealnUpImmediate = false)
 	{
 		if (holder == null)
 			return;

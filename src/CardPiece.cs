@@ -275,7 +275,7 @@ public class CardPiece : MonoBehaviour
 
 		yield return new WaitForSeconds(0.63f);
 
-        if (celebration != null && celebration.celebrationType != PieceCelebrationData.PieceCelebrationType.NONE)
+        if (celebration != null && celebration.celebrationType != PieceCelebrationType.NONE)
         {
             ShowCelebration();
         }
@@ -287,7 +287,7 @@ public class CardPiece : MonoBehaviour
 
     public void ShowCelebration()
     {
-        if(celebration.celebrationType != PieceCelebrationData.PieceCelebrationType.NONE)
+        if(celebration.celebrationType != PieceCelebrationType.NONE)
         {
             PopupManager.Instance.ShowCelebrationPopup(celebration, transform.parent.gameObject, PieceTurned);
         }

@@ -886,7 +886,7 @@ public class CommandManager : MonoBehaviour, IRemoteDataSubscriber
 	public void SendTitanSpeedupRepairCommand(Titan t)
 	{
 		try {
-			TitanSpeedupRepairCommand command = new TitanSpeedupRepairCommand(t);
+			TitanRegenerateSpeedupCommand command = new TitanRegenerateSpeedupCommand(t);
 			this.AddCommand(command);
 		} catch (Exception e) {
 			ConnectionManager.Instance.SendError("Command: ", e + ":" + Environment.StackTrace);

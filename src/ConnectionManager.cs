@@ -770,7 +770,7 @@ public class ConnectionManager : MonoBehaviour, IForegroundController {
 	
 	public void ShowExistingAccountPopup(string sTitle, string sDesc, Action<bool> callback)
 	{
-		yesNoPanel.GetComponent<PopupYesNo>().Init(sTitle, sDesc, callback);
+		yesNoPanel.GetComponent<PopupYesNo>().Init(sTitle, sDesc, callback, 0f);
 		yesNoPanel.SetActive(true);
 	}
 	

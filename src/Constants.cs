@@ -75,4 +75,25 @@ public static class Constants
                new Color(0.00f, 0.38f, 0.64f, 1f),
                new Color(0.34f, 0.14f, 0.62f, 1f),
                new Color(0.82f, 0.66f, 0.00f, 1f)};
+
+     // Grid ids of battle objects (see AllianceDefenseEditorManager.getDefenseNameBasedOnID);
+     // no object of this game is a player or a rebel, so those two ids match none.
+     public const int TITAN_TANK_ID = 5;
+     public const int TITAN_RANGED_ID = 11;
+     public const int TITAN_SUPPORT = 12;
+     public const int PASSIVE_DEFENSE_ID = 1;
+     public const int DEFENSE_AREA_CANNON_ID = 2;
+     public const int DEFENSE_CANNON_ID = 4;
+     public const int ATTACK_AREA_MINE_ID = 10;
+     public const int DEFENSE_LASER_ID = 15;
+     public const int DEFENSE_AREA_MODULAR_CORE_ID = 16;
+     public const int PLAYER_ID = -1;
+     public const int REBELS_ID = -2;
+     // Percent added to the tank's speed while it charges.
+     public const float CHARGE_TANK_INCREASE_SPEED_VALUE = 100f;
+     // Tank animations of the charge, numbered beside TitanTankAnimationControl's ids.
+     public const int TRANSFORM_ANIMATION = 8;
+     public const int CHARGE_ANIMATION = 13;
+     // Unity's plane is 10 units wide: 0.2 per unit of range gives a circle of that radius.
+     public const float SELECTION_PLANE_SIZE = 0.2f;
 }

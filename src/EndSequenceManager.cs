@@ -1822,7 +1822,7 @@ public class EndSequenceManager : MonoBehaviour
             card.transform.Find("FullXpCard").GetComponent<FullXpCard>().Init(toAddXp, true, 0.5f, 0.5f,
                 delegate()
                 {
-                    CreateResourceTrailFx(fxMngr.xpTrailFx, card.transform, topBar.newXPBar.transform, () => { topBar.AnimateXP(); });
+                    CreateResourceTrailFx(fxMngr.xpTrailFx, card.transform, topBar.newXPBar.transform, () => { topBar.AnimateXP(toAddXp); });
                 });
         }
         if (t > 0)
@@ -2385,7 +2385,7 @@ public class EndSequenceManager : MonoBehaviour
             card.transform.Find("FullXpCard").GetComponent<FullXpCard>().Init(toAddXp, true, 0.5f, 0.5f,
                 delegate()
                 {
-                    CreateResourceTrailFx(fxMngr.xpTrailFx, card.transform, topBar.newXPBar.transform, () => { topBar.AnimateXP(); });
+                    CreateResourceTrailFx(fxMngr.xpTrailFx, card.transform, topBar.newXPBar.transform, () => { topBar.AnimateXP(toAddXp); });
                 });
         }
 

@@ -28,7 +28,7 @@ public class FusePieceCommand : Command
 
         objData["material"] = array;
 
-        if(TutorialManager.instance.activeMiniTutorial != TutorialManager.MiniTutorial.NONE)
+        if(TutorialManager.instance.activeMiniTutorial != TutorialManager.MiniTutorialName.NONE)
         {
             objData["cmd"]    = id + "_minitut";
             objData["minitut"] = new JSONData(TutorialManager.instance.GetCurrentStep());

@@ -470,7 +470,7 @@ public class FusionController : MonoBehaviour, ISliderReceiver
 				list.Remove(pieceButtonController2.ptp);
 			}
 		}
-		inventory.Init(list, this, aMaxTiers, true);
+		inventory.Init(list, this, aMaxTiers, true, null);
 		statsTable.Init(baseTitan, this);
 		artifactsPanel.Init(baseTitan, this);
 		UpdatePiecesPanel();

@@ -592,31 +592,31 @@ public class GameDataManager {
 		Goal itemToReturn = null;
 		switch(type) {
 			case "map":
-				itemToReturn = new GoalMap(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalMap(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "map_daily":
 				itemToReturn = new GoalMap(id, cat, data, type, rewardType, rewardValue, time, true);
 				break;
 			case "battle":
-				itemToReturn = new GoalBattle(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalBattle(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "destroy_turrets_daily":
 				itemToReturn = new GoalBattle(id, cat, data, type, rewardType, rewardValue, time, true);
 				break;
 			case "building":
-				itemToReturn = new GoalBuilding(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalBuilding(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "building_daily":
 				itemToReturn = new GoalBuilding(id, cat, data, type, rewardType, rewardValue, time, true);
 				break;
 			case "titan":
-				itemToReturn = new GoalTitan(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalTitan(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "titan_daily":
 				itemToReturn = new GoalTitan(id, cat, data, type, rewardType, rewardValue, time, true);
 				break;
 			case "pilot":
-				itemToReturn = new GoalPilot(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalPilot(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "pilot_daily":
 				itemToReturn = new GoalPilot(id, cat, data, type, rewardType, rewardValue, time, true);
@@ -625,7 +625,7 @@ public class GameDataManager {
 				itemToReturn = new GoalSkill(id, cat, data, type, rewardType, rewardValue, time);
 				break;
 			case "piece":
-				itemToReturn = new GoalPiece(id, cat, data, type, rewardType, rewardValue, time);
+				itemToReturn = new GoalPiece(id, cat, data, type, rewardType, rewardValue, time, false);
 				break;
 			case "piece_daily":
 				itemToReturn = new GoalPiece(id, cat, data, type, rewardType, rewardValue, time, true);
@@ -1751,7 +1751,7 @@ public class GameDataManager {
 
 	}
 
-	public List<string> GetSkillsForPilot(string pilot, int level) {
+	public List<string> GetSkillsForPilot(string pilot, int level = 99) {
 		return pilots[pilot].GetSkillsForPilot(pilot, level);
 	}
 
@@ -1815,7 +1815,7 @@ public class GameDataManager {
 		rankingWinMax=globalsNode["ranking_win_max"].AsInt;
 		rankingWinMin=globalsNode["ranking_win_min"].AsInt;
 		rankingLoseMax=globalsNode["ranking_lose_max"].AsInt;
-		rankingLoseMin=globalsNode["ranking_win_min"].AsInt;
+		rankingLoseMin=globalsNode["ranking_lose_min"].AsInt;
 		pvpRewards = new ObmelorDictionary<string, ObmelorDictionary<string, JSONClass>>();
 		foreach(KeyValuePair<string, JSONNode> pair in rootNode) {
 			if(pair.Key.StartsWith("rewards")) {

@@ -9,6 +9,9 @@ public static class GlobalVariables
 	public const int BATTLE_MODE_03 = 3;			//available, retreatd, won so far
 	public const int BATTLE_MODE_04 = 4;			//locked
 	public const int BATTLE_MODE_05 = 5;			//unlocked, but not played
+	// The battle modes that DragControl hands to the TaskManager (modes 4 and 5).
+	public const int MULTIPLAYER_FRIENDLY_BATTLE_ID = 4;
+	public const int MULTIPLAYER_COMUNITY_BATTLE_ID = 5;
 
 	public static bool PAUSE = false;
 	public static bool TACTICAL_PAUSE_USED = false;

@@ -120,7 +120,7 @@ public class GoalsManager : MonoBehaviour {
     }
 
 
-    public int GetNumberOfReadyToClaimGoals(GoalCategory[] cats)
+    public int GetNumberOfReadyToClaimGoals(params GoalCategory[] cats)
     {
         int num = 0;
         foreach (GoalCategory cat in cats)

@@ -920,7 +920,7 @@ public class GridControl : MonoBehaviour
 									}
 									else
 									{
-										ObjectCreationManager.instance.createObject(this.GetDefensePrefab(this.gridIDs[0, x, z]), this.gridIDs[0, x, z], x, z);
+										ObjectCreationManager.instance.createObject(this.GetDefensePrefab(this.gridIDs[0, x, z]), this.gridIDs[0, x, z], x, z, true, true);
 									}
 									
 

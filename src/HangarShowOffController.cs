@@ -348,6 +348,10 @@ public class HangarShowOffController : MenuPanelController, IHangarController {
         clicked = null;
     }
 
+    // The show-off hangar only shows another player's titans: no assembler opens from it.
+    public void TitanPanelPressed(GameObject go, bool b) {}
+    public bool GoToAssembler(HangarTitanVisualizer t, bool showPilots) { return false; }
+
     public void RefreshTitans() {		
         clicked.GetComponent<HangarShowOffTitanVisualizer>().rootNode.gameObject.SetActive(true);
         clicked.GetComponent<CanvasGroup>().alpha = 1;

@@ -393,4 +393,7 @@ public class HangarShowOffTitanVisualizer : MonoBehaviour, ITitanVisualizable {
     }
 
     public void SetOnSwitchCallback(System.Action<ITitanVisualizable, int> onSwitch) {}
+    public void SetLoadTag(string loadTag) {}
+    public void Reset() {}
+    public void ReInit() {}
 }

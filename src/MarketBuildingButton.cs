@@ -11,9 +11,9 @@ public class MarketBuildingButton : BuildingButton
 
     public void OnButtonPressed()
     {
-        if (this.na.currentLevel == 0)
+        if (this.building.currentLevel == 0)
         {
-            PopupManager.Instance.ShowPopupBuildingClosed(this.na.buildingType);
+            PopupManager.Instance.ShowPopupBuildingClosed(this.building.buildingType);
         }
         else
         {

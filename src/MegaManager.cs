@@ -188,7 +188,7 @@ public class MegaManager : MonoBehaviour
 
 	private string sceneToLoad;
 	
-	public void LoadScene(string scene, bool doNotHideOnLoad)
+	public void LoadScene(string scene, bool doNotHideOnLoad = false)
 	{
 		sceneToLoad = scene;
 		

@@ -306,7 +306,7 @@ public class MegaManagerBattle : MonoBehaviour
             GlobalVariables.PvP.T = PlayerManager.Instance.player.GetTitanium();
             GlobalVariables.PvP.U = PlayerManager.Instance.player.GetUranium();
             GlobalVariables.PvP.TROFIEZ = PlayerManager.Instance.player.trophies;
-            GlobalVariables.PvP.TROFIEZ_BET = new TrophiesData();
+            GlobalVariables.PvP.TROFIEZ_BET = new TrophiesData(0, 0);
             GlobalVariables.PvP.ARTIFACTS = 0;
             GlobalVariables.PvP.PIECES = 0;
 

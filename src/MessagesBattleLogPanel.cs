@@ -231,7 +231,7 @@ public class MessagesBattleLogPanel : MonoBehaviour
         string battleReportKey = string.Format("{0}_{1}_{2}", data["attacker"].AsObject["id"].Value, data["defender"].AsObject["id"].Value, data["data"].AsObject["s"].AsInt);
         if(PlayerManager.Instance.player.battleResults.ContainsKey(battleReportKey))
         {
-            PopupManager.Instance.ShowItemsShow(PlayerManager.Instance.player.battleResults[battleReportKey], RewardType.COUNT);
+            PopupManager.Instance.ShowItemsShow(PlayerManager.Instance.player.battleResults[battleReportKey], RewardType.COUNT, null, null, null, null, null, false);
         } else 
         {
             PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_battle_report_no_data_title"), LocalizationManager.Instance.GetText("tid_battle_report_no_data_desc"));

@@ -45,7 +45,7 @@ public class MessagesSearchPlayer : MonoBehaviour {
 	public void NameUnique(SimpleJSON.JSONClass json)
 	{
 		Debug.Log(json.ToString());
-		if (json ["data"].AsObject ["id"].Value != null && json ["data"].AsObject ["id"].Value != ConnectionManager.userID) {
+		if (!string.IsNullOrEmpty(json ["data"].AsObject ["id"].Value) && json ["data"].AsObject ["id"].Value != ConnectionManager.userID) {
 			GetInfo(json ["data"].AsObject ["id"].AsInt);
 		}
 		else {

@@ -551,7 +551,7 @@ public class MoveAndSelectComponent : MonoBehaviour
 		int z = Mathf.RoundToInt (transform.position.z);
 
 		if (_objectID.currentAction != null && 
-		    (int)_objectID.currentAction.type == ActionQueue.ATTACK_ACTION_ID && 
+		    _objectID.currentAction.type == TaskManager.TitanActionType.MOVE_TO_TILE && 
 		    _objectID.currentAction.targetTile [0] == x && 
 		    _objectID.currentAction.targetTile [1] == z) {
 			_objectID.finishAction ();

@@ -324,7 +324,7 @@ public class NewForgeController : MonoBehaviour {
 
                     FullCardPiece fcp = go.GetComponent<FullCardPiece>();
 
-                    if (ptp.rarity >= TitanPartRarity.Epic && !PlayerPrefs.HasKey("ShowedRatePopup") && TutorialManager.instance.activeBattleTutorial == 0 && TutorialManager.instance.activeContextTutorial == ContextTutorials.COUNT) {
+                    if (ptp.rarity >= TitanSubCategory.EPIC && !PlayerPrefs.HasKey("ShowedRatePopup") && TutorialManager.instance.activeBattleTutorial == 0 && TutorialManager.instance.activeContextTutorial == ContextTutorials.COUNT) {
                         PlayerPrefs.SetString("ShowedRatePopupTrigger", "1");
                     }
 

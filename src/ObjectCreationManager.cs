@@ -36,6 +36,9 @@ public class TitanUriSubKey {
 
 public class ObjectCreationManager : MonoBehaviour {
 
+	// The grid ids of the map's objects: the titans' (ObjectID), the wall's and doors' ids, and ids of their own for the rest; none is 4 or 777-779.
+	public enum ObjectIds { WALL = 1, TANK = 5, DOOR = 7, ARCHER = 11, MECHANIC = 12, BRIDGE = 30, ROCK_1, ROCK_2, ROCK_3, FLAMETURRET, TREE_1, TREE_2, GOLD_TOWER, SPIKES, SLOT_SMALL, SLOT_MEDIUM, SLOT_BIG, SLOT_BIG2, SLOT_BIG3, SLOT_HQ }
+
 	public List<TitanUriSubKey> listTitans = new List<TitanUriSubKey>();
 
 	private void OnDestroy()
@@ -197,7 +200,7 @@ public class ObjectCreationManager : MonoBehaviour {
         return cont;
     }
 
-    public GameObject CreateTitan(Titan t, int ID, int x, int z, bool putIntoAllObjectsArray, bool registerOnGridGameObject, string aiTitanId = "-1", int armorDoor  = 1) {
+    public GameObject CreateTitan(Titan t, int ID, int x, int z, bool putIntoAllObjectsArray = false, bool registerOnGridGameObject = false, string aiTitanId = "-1", int armorDoor  = 1) {
         string key = "createTitancreateTitan" + x + "_" + z;
         string uri;
         GameObject titanGo;

@@ -121,7 +121,7 @@ public class ObmelorRandomManager
     /// <summary>
     /// Returns min..max-1. Equal bounds return min without advancing the seed.
     /// </summary>
-    public uint GetRandom (uint min, uint max)
+    public uint GetRandom (uint min = 0, uint max = 10000)
     {
       if (Constants.DebugRandom)
         Debug.LogFormat ("<color=yellow>GetRandom {0} {1}</color>", min, max);

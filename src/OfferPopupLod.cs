@@ -1,7 +1,7 @@
 /// <summary>
 /// Fills the popup's images through PopArray on awake and nulls the field on destroy.
 /// </summary>
-public class OfferPopupLod : BaseLod<OfferPopup>
+public class OfferPopupLod : BaseLod<OfferInStore>
 {
 	protected override void OnAwakeInternal()
 	{

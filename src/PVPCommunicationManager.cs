@@ -120,7 +120,7 @@ public class PVPCommunicationManager : MonoBehaviour
         // between them.
         string url = string.Format(PlayerUrlFormat, ConnectionManager.Instance.GetUrl(ConnectionManager.SERVICE.GAME), playerId, ConnectionManager.Instance.GetCommonParams());
         
-        new HTTPWrapper<PvPPlayerInfoData>(url, StartCoroutine, OnHTTPInit, OnHTTPResultGetPlayerInfo).Send(
+        new HTTPWrapper<PvPPlayerInfoData>(url, StartCoroutine, OnHTTPInit, OnHTTPResultGetPlayerInfo, EHTTPMethod.Get).Send(
         new PvPPlayerInfoData()
         {
             callback = callback,
@@ -222,7 +222,7 @@ public class PVPCommunicationManager : MonoBehaviour
         // the next one can start while it is still in flight.
         while (!_sent)
 		{
-            HTTPWrapper<EmptyHTTPData> http = new HTTPWrapper<EmptyHTTPData>(url, StartCoroutine, OnHTTPInitSendActivate, OnHTTPResultSendActivate);
+            HTTPWrapper<EmptyHTTPData> http = new HTTPWrapper<EmptyHTTPData>(url, StartCoroutine, OnHTTPInitSendActivate, OnHTTPResultSendActivate, EHTTPMethod.Post);
             http.Send(default(EmptyHTTPData));
 
             yield return new WaitForSeconds(SecondsTillNextActivationAttempt);

@@ -29,7 +29,7 @@ public class PayCreditsButton : MonoBehaviour
 			lblCredits.color = c < credits ? notEnoughtColor : availableColor;
 	}
 	
-	public void SetValues(int aCredits, bool aCheckAvailable)
+	public void SetValues(int aCredits, bool aCheckAvailable = true)
 	{
 		credits = aCredits;
 		checkAvailable = aCheckAvailable;

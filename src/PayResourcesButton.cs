@@ -31,7 +31,7 @@ public class PayResourcesButton : MonoBehaviour
         CleanUpUtils.CleanUp(ref button);
 	}
 	
-	public void SetValues(int aTitanium, int aUranium, bool aCheckAvailable)
+	public void SetValues(int aTitanium, int aUranium, bool aCheckAvailable = true)
 	{
 		titanium = aTitanium;
 		uranium = aUranium;

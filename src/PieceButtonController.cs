@@ -31,7 +31,7 @@ public class PieceButtonController : MonoBehaviour
 		CleanUpUtils.CleanUp(ref upgradeButton);
 	}
 	
-	public void Init(PlayerTitanPart aPtp, InventoryPiece aElement, bool aFromAssembler)
+	public void Init(PlayerTitanPart aPtp = null, InventoryPiece aElement = null, bool aFromAssembler = false)
 	{
 		ptp = aPtp;
 		element = aElement;

@@ -51,7 +51,7 @@ public class PieceTable : MonoBehaviour
 		lblArmor.text = Tools.GetFormatedNumberString(part.armor);
 		lblDamage.text = Tools.GetFormatedNumberString(part.damage);
         
-        attackIcon.sprite = SharedImagesManagerEx.Instance.GetStatIcon(part.titanPart.attackType == DamageType.EXPLOSIVE ? TitanStatsType.POWER : TitanStatsType.DAMAGE);
+        attackIcon.sprite = SharedImagesManagerEx.Instance.GetStatIcon(part.titanPart.attackType == AttackType.MELEE ? TitanStatsType.POWER : TitanStatsType.DAMAGE);
 
         attackRoot.SetActive(part.damage != 0);
         if (attackRoot.activeSelf)

@@ -63,7 +63,7 @@ public class PieceTooltip : MonoBehaviour
 
     public void Pressed()
     {       
-        PopupManager.Instance.ShowPieceTooltipPopup(_ptp, "center");
+        PopupManager.Instance.ShowPieceTooltipPopup(_ptp, "center", null, false);
 
         SoundManager.instance.PlayClick(ButtonClicks.NORMAL);
     }

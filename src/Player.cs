@@ -913,7 +913,7 @@ public class Player
         return academy.GetPilotMedals(pilot);
     }
 
-    public PilotCelebrationData AddCards(string pilot, int cards)
+    public PilotCelebrationData AddCards(string pilot, int cards = 1)
     {
         PilotCelebrationData data = academy.AddCards(pilot, cards);
         if(data.celebrationType == PilotCelebrationType.UPGRADE)

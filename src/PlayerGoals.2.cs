@@ -8,7 +8,10 @@ public enum GoalCategory {
 	CIRCUIT_AND_ENERGY_CELLS,
 	DAILY,
 	ALL_TIME,
-	SEASON
+	SEASON,
+	UPGRADE,
+	BATTLE,
+	TITANS
 }
 
 public class Goal

@@ -109,7 +109,7 @@ public class PopupGiftsClaim : MonoBehaviour
 
 		foreach(Artifact art in artifctsClaimed)
 		{
-			PlayerManager.Instance.player.AddArtifact(art, ArtifactCollectFrom.Promotion);
+			PlayerManager.Instance.player.AddArtifact(art);
 		}
 
 		PlayerManager.Instance.player.AddResources(t, u, 0, false, "message", "alliance", false);

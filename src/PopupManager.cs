@@ -146,7 +146,7 @@ public class PopupManager : MonoBehaviour
         canvas.gameObject.SetActive(true);
         popupOffer.gameObject.SetActive(true);   
 
-        popupOffer.GetComponent<OfferPopup>().Init(offerType, key, data, startTs, additinalData);
+        popupOffer.GetComponent<OfferInStore>().Init(offerType, key, data, startTs, additinalData);
         currentPopup.Add(popupOffer);
     }
 
@@ -370,7 +370,7 @@ public class PopupManager : MonoBehaviour
         currentPopup.Add(popupYesNo);
     }
 
-    public void ShowAlertPopup(string title, string description, Action callback, bool closable = true, bool inBattle = false)
+    public void ShowAlertPopup(string title, string description, Action callback = null, bool closable = true, bool inBattle = false)
     {
         CheckCurrentPopup();
         back.SetActive(false);
@@ -429,7 +429,7 @@ public class PopupManager : MonoBehaviour
         canvas.gameObject.SetActive(true);
         popupChoice.gameObject.SetActive(true);
 
-        popupChoice.GetComponent<PopupChoice>().Init(title, description, c1, c2, callback);
+        popupChoice.GetComponent<PopupChoice>().Init(title, description, c1, c2, callback, true);
         currentPopup.Add(popupChoice);
     }
 

@@ -31,7 +31,7 @@ public class PopupSpeedUpItems : MonoBehaviour
         callUncodintialnalCallback = true;
 
         foreach (KeyValuePair<int, int> pair in PlayerManager.Instance.player.speedUps)
-            currentQuantity.Add(pair);
+            currentQuantity.Add(pair.Key, pair.Value);
 
         Refresh();
 

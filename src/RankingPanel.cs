@@ -188,7 +188,7 @@ public class RankingPanel : MonoBehaviour
 		{
 			JSONClass asObject = objResponse["data"].AsObject["trophies"].AsObject;
 			PlayerManager.Instance.player.trophies = asObject["global"].AsInt;
-			MegaManager.Instance.topBar.UpdateTrophies();
+			MegaManager.Instance.topBar.UpdateTrophies(true);
 		}
 		JSONClass asObject2 = objResponse["data"].AsObject["position"].AsObject;
 		int asInt = asObject2[objResponse["data"].AsObject["ranking"].Value].AsInt;

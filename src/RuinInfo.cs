@@ -435,7 +435,7 @@ public class RuinInfo : MonoBehaviour
         if (SingleMapController.instance.ruinPanel.gameObject.activeSelf)
             return;
 
-        if (TutorialManager.instance.activeBattleTutorial != TutorialTypes.NONE)
+        if (TutorialManager.instance.activeBattleTutorial != BattleTutorialType.NONE)
             return;
 
         Popup();

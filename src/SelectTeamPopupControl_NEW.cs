@@ -310,7 +310,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
         {
             _sellectedRuinInfo = sellectedRuinInfo;
         }
-        if (TutorialManager.instance.activeBattleTutorial != TutorialManager.TutorialBattles.NONE)
+        if (TutorialManager.instance.activeBattleTutorial != BattleTutorialType.NONE)
         {
             attackButton.name = "btnAttackForTutorial";
         }
@@ -420,7 +420,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
             currentRadarIcon = gridTitansFromHangar.transform.Find("Viewport").Find("Grid").GetChild(i);
             currentRadarIcon.gameObject.SetActive(true);
             TitanSelectTeamPopupControl_NEW titanIconScript = currentRadarIcon.GetComponent<TitanSelectTeamPopupControl_NEW>();
-            titanIconScript.Init(titan, sellectedRuinInfo == null? null : sellectedRuinInfo.levelData.allowedClasses);
+            titanIconScript.Init(titan, sellectedRuinInfo == null? null : sellectedRuinInfo.levelData.allowedClasses, true, true);
             titanIconScript.locker.SetActive(false);
             titanIconScript.powerText.gameObject.SetActive(true);
 
@@ -913,7 +913,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
                 SoundManager.instance.PlayClick(ButtonClicks.ERROR);
                 return;
             }
-            PlayerManager.Instance.player.RemoveResources(_sellectedRuinInfo.cost_titanium, _sellectedRuinInfo.cost_uranium, tag: "pve_" + _sellectedRuinInfo.levelId ,location: "pve");
+            PlayerManager.Instance.player.RemoveResources(_sellectedRuinInfo.cost_titanium, _sellectedRuinInfo.cost_uranium, 0, "pve_" + _sellectedRuinInfo.levelId, "pve");
             MegaManager.Instance.topBar.UpdateTopBar();
 
             SoundManager.instance.playSound(Sounds.SID_BUTTON_ATTACK);

@@ -399,7 +399,7 @@ public class SetStatsManager : MonoBehaviour {
                 }
                 if (!isContains)
                 {
-                    pilot.skillsInActive.Add(SkillsManager.getTheSkill(v), GameDataManager.Instance.GetSkillUnlockLevel(pilot.name, v));
+                    pilot.skillsInActive.Add(SkillsManager.getTheSkill(v, 1), GameDataManager.Instance.GetSkillUnlockLevel(pilot.name, v));
                 }
             }
         }
@@ -408,7 +408,7 @@ public class SetStatsManager : MonoBehaviour {
             // for debugging
             foreach (var v in GameDataManager.Instance.GetSkillsForPilot(pilot.name, 99))
             {
-                pilot.skills.Add(SkillsManager.getTheSkill(v));
+                pilot.skills.Add(SkillsManager.getTheSkill(v, 1));
             }
         }
 		tpc.myPilot = pilot;

@@ -7,7 +7,7 @@
 /// after destroy, and one added only to the destroy list would be cleared without ever being
 /// filled.
 /// </summary>
-public class SharedImagesManagerLod : BaseLod<SharedImagesManager>
+public class SharedImagesManagerLod : BaseLod<SharedImagesManagerEx>
 {
 	protected override void OnAwakeInternal()
 	{

@@ -230,7 +230,7 @@ public class ShowOfTooltip : MonoBehaviour
 		EnemyPlayer ep = new EnemyPlayer (json);
 		ep.UID = playerDataHash;
 		
-		GameObject gmobj = GenericSingleton<CachingLoader>.Instance.Load (hangarPrefab, stayAlive: true, instantiateToScene: false);
+		GameObject gmobj = GenericSingleton<CachingLoader>.Instance.Load (hangarPrefab);
 		gmobj.transform.SetParent(transform.parent);
 		gmobj.transform.localScale = transform.localScale;
 		gmobj.transform.localRotation = transform.localRotation;

@@ -3,6 +3,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class TaskManager : MonoBehaviour {
+	public const int CHARGE_SKILL_ID = Skill.TYPE_CHARGE_ID;
+	// the tank's skill that ends when it moves again
+	public const int INSTANT_SKILL_ID = Skill.TYPE_TAUNT_ID;
 
 	private List<TitansMarkes> _currentMarkers;
 

@@ -354,6 +354,11 @@ public static class ThumbsLoaderHelper {
 		return GetPieceAssets (name, onFinished, t);
 	}
 
+	public static bool GetPieceAssets (string name, Action<UnityEngine.Object[]> onFinished, object[] args)
+	{
+		return GetPieceAssets (name, onFinished, (Transform)args[0]);
+	}
+
 	public static bool GetPieceAssets (string name, Action<UnityEngine.Object[]> onFinished, Transform t)
 	{
 		var bundleNames = GetIconNames (name);

@@ -318,13 +318,13 @@ public class TimeBoxController : MonoBehaviour {
     }
 
     public void Scaled() {
-        if(pieceCelebrationData != null && pieceCelebrationData.celebrationType != UIConstants.CelebrationType.None) {
+        if(pieceCelebrationData != null && pieceCelebrationData.celebrationType != PieceCelebrationType.NONE) {
             PopupManager.Instance.ShowCelebrationPopup(pieceCelebrationData, result.gameObject, CleanCelebrations);
             return;
-        } else if(pcd != null && pcd.celebrationType != UIConstants.CelebrationType.None) {
+        } else if(pcd != null && pcd.celebrationType != PilotCelebrationType.NONE) {
             PopupManager.Instance.ShowPilotCelebrationPopup(pcd, result.gameObject, CleanCelebrations);
             return;
-        } else if(acd != null && acd.celebrationType != UIConstants.CelebrationType.None) {
+        } else if(acd != null && acd.celebrationType != ArtifactCelebrationType.NONE) {
             PopupManager.Instance.ShowArtifactCelebrationPopup(acd, result.gameObject, CleanCelebrations);
             return;
         }

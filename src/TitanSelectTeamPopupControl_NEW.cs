@@ -104,7 +104,7 @@ public class TitanSelectTeamPopupControl_NEW : MonoBehaviour
             alreadySelected = false;
         }
 
-        if (TutorialManager.instance.activeBattleTutorial != TutorialManager.TutorialBattlePurpose.NONE)
+        if (TutorialManager.instance.activeBattleTutorial != BattleTutorialType.NONE)
         {
             button.gameObject.name = "btnFirstTitanForTutorial";
         }
@@ -472,7 +472,7 @@ public class TitanSelectTeamPopupControl_NEW : MonoBehaviour
                 if (diferenceAssembling > 0)
                 {
                     assemblingTimeText.text = Utils.SecondsToTimer(diferenceAssembling);
-                    Building hangar = GameDataManager.Instance.GetBuildingByType(BuildingType.HANGAR);
+                    BuildingData hangar = GameDataManager.Instance.GetBuildingByType(BuildingType.HANGAR);
                     int cost = hangar.GetSpeedupCost(diferenceAssembling);
                     assemblingSpeedupButton.SetValues(cost, true);
                     assemblingSpeedupButton.gameObject.SetActive(true);
@@ -524,7 +524,7 @@ public class TitanSelectTeamPopupControl_NEW : MonoBehaviour
             repairTimeBarSlider.value = Utils.GetProgressBarValue(_myTitan.endRepairTs - _myTitan.repairCost[2], _myTitan.repairCost[2]) + 0.12f;
             repairTimeText.text = Tools.GetParsedTimeString(_myTitan.endRepairTs - timestamp);
 
-            Building hangar = GameDataManager.Instance.GetBuildingByType(BuildingType.HANGAR);
+            BuildingData hangar = GameDataManager.Instance.GetBuildingByType(BuildingType.HANGAR);
             _amountOfCreditsToSpeedUpRepair = hangar.GetSpeedupCost(repairDifference);
         }
         #endregion

@@ -20,6 +20,8 @@ public class TutorialManager : MonoBehaviour
 
     public const string _TUTORIAL_KEY_NAME = "tutorialPassed";
 
+    public static class MiniTutorialName { public const int NONE = 0; }
+
     private const int TutorialXPArraySize = 2;
 
     public bool active = false;
@@ -153,7 +155,7 @@ public class TutorialManager : MonoBehaviour
         if (TutorialManager.instance.radarEntered == 0) {
             ruin.levelId = 1;
             foreach (KeyValuePair<string, Titan> tit in PlayerManager.Instance.player.completedTitans) {
-                if (tit.Value.body.titanPart.partModification == PartModificationType.NONE
+                if (tit.Value.body.titanPart.partModification == TitanPartModification.NONE
                     && tit.Value.titanClass == TitanClass.SHOCK) {
                     PlayerManager.Instance.player.pilots["richy"].level = 1;
                     PlayerManager.Instance.player.pilots["richy"].xp = 0;
@@ -169,7 +171,7 @@ public class TutorialManager : MonoBehaviour
             }
         } else if (TutorialManager.instance.radarEntered == 1) {
             foreach (KeyValuePair<string, Titan> tit in PlayerManager.Instance.player.completedTitans) {
-                if (tit.Value.body.titanPart.partModification == PartModificationType.NONE
+                if (tit.Value.body.titanPart.partModification == TitanPartModification.NONE
                     && tit.Value.titanClass == TitanClass.RANGED) {
                     PlayerManager.Instance.player.pilots["sergio"].level = 1;
                     PlayerManager.Instance.player.pilots["sergio"].xp = 0;
@@ -980,7 +982,7 @@ public class TutorialManager : MonoBehaviour
         if (Input.touchCount > 1)
             return;
 
-        if (!_battleSteps[activeMiniTutorial].ContainsKey(_stepId)) {
+        if (!_minitutSteps[activeMiniTutorial].ContainsKey(_stepId)) {
             EndTutorialMini();
         }
 
@@ -1313,8 +1315,8 @@ public class TutorialManager : MonoBehaviour
             case "wait_till_end":
                 break;
             case "wait_till_destroyed_all":
-            case "wait_till_move":
-            case "wait_till_deploy":
+            case "wait_for_move":
+            case "wait_for_deploy":
                 pilotPopupControl.gameObject.SetActive(false);
                 pilotPopupNewsControl.gameObject.SetActive(false);
                 pilotPopupLowControl.gameObject.SetActive(false);

@@ -28,7 +28,7 @@ public class UINewEndScreenPilot : MonoBehaviour
 	public void Init(string aPilot)
     {
         pilot = aPilot;
-        img.sprite = SharedImagesManager.Instance.GetPilotPhoto(aPilot, true);
+        img.sprite = SharedImagesManagerEx.Instance.GetPilotPhoto(aPilot, true);
         Refresh();
 	}
     public void Refresh()

@@ -964,7 +964,7 @@ public static class Utils
                         PlayerManager.Instance.player.titans[uid].armor = 0;
                     }
                 }
-                MegaManager.Instance.topBar.UpdateTrophies();
+                MegaManager.Instance.topBar.UpdateTrophies(true);
                 storedPVP = true;
             }
         }

@@ -1,0 +1,5 @@
+public class AllianceAttacksDefends
+{
+	public int attacks;
+	public int defends;
+}

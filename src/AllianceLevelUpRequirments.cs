@@ -1,0 +1,6 @@
+public class AllianceLevelUpRequirments
+{
+	public int power;
+	public int t;
+	public int u;
+}

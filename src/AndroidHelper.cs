@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class AndroidHelper
+{
+	public static string GetDeviceSerialNumber()
+	{
+		return SystemInfo.deviceUniqueIdentifier;
+	}
+}

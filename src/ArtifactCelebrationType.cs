@@ -1,0 +1,5 @@
+public enum ArtifactCelebrationType
+{
+	NONE,
+	RANK
+}

@@ -1,0 +1,9 @@
+public enum ArtifactRarity
+{
+	POOR,
+	COMMON,
+	UNCOMMON,
+	RARE,
+	EPIC,
+	LEGENDARY
+}

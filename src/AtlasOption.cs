@@ -1,0 +1,5 @@
+[System.Flags]
+public enum AtlasOption
+{
+	DenyUseOnLods = 1
+}

@@ -1,0 +1,7 @@
+public enum AttackType
+{
+	NONE,
+	MELEE,
+	RANGED,
+	COUNT
+}

@@ -1,0 +1,6 @@
+public enum BattleStatus
+{
+	IDLE,
+	BATTLE,
+	NO_TITANS_BATTLE
+}

@@ -1,0 +1,9 @@
+public enum EHTTPMethod
+{
+	Get,
+	Post,
+	Put,
+	Patch,
+	Head,
+	Delete
+}

@@ -1,0 +1,5 @@
+public class ForgeResources
+{
+	public int t;
+	public int u;
+}

@@ -1,0 +1,4 @@
+public interface IDataHoldable<T>
+{
+	T Data { get; }
+}

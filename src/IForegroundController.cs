@@ -1,0 +1,5 @@
+public interface IForegroundController
+{
+	void OnForeground();
+	void OnBackground();
+}

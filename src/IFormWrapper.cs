@@ -1,0 +1,4 @@
+public interface IFormWrapper
+{
+	void AddField(string fieldName, string value);
+}

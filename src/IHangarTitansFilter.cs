@@ -1,0 +1,5 @@
+public interface IHangarTitansFilter
+{
+	string Tag { get; }
+	bool IsValid(TitanCollectionData collectionData);
+}

@@ -1,0 +1,4 @@
+public interface ILeaksChecker
+{
+	void AddObject(object obj, string name = "");
+}

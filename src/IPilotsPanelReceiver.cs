@@ -1,0 +1,4 @@
+public interface IPilotsPanelReceiver
+{
+	void PilotSelected(UINewAcademyPilot pilot);
+}

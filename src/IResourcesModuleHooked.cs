@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public interface IResourcesModuleHooked
+{
+	void CancelResourcesPressed();
+	void SendSelectedResources(int t, int u, List<Artifact> artifacts, List<KeyValuePair<string, PlayerTitanPart>> pieces);
+}

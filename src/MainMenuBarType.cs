@@ -1,0 +1,5 @@
+public enum MainMenuBarType
+{
+	ASSEMBLER,
+	FORGE
+}

@@ -1,0 +1,7 @@
+public enum MarketElementType
+{
+	ARTIFACTS,
+	PIECES,
+	RESOURCES,
+	PILOTS
+}

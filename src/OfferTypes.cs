@@ -1,0 +1,7 @@
+public enum OfferTypes
+{
+	LAST_PART,
+	TITAN_COMPLETED,
+	PLAYER_LEVEL_UP,
+	DOLLARS_SPENT
+}

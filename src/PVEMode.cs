@@ -1,0 +1,5 @@
+public enum PVEMode
+{
+	NORMAL,
+	ELITE
+}

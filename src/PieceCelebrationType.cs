@@ -1,0 +1,7 @@
+public enum PieceCelebrationType
+{
+	NONE,
+	NEW,
+	BETTER,
+	TITAN_COMPLETED
+}

@@ -1,0 +1,7 @@
+public enum PvPExitTarget
+{
+	NULL,
+	ALLIANCE,
+	PVP_PANEL,
+	RANKINGS
+}

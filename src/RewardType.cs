@@ -1,0 +1,8 @@
+public enum RewardType
+{
+	Resource,
+	GameResource,
+	GIFT,
+	REWARD,
+	COUNT
+}

@@ -1,0 +1,5 @@
+public enum SpeedUpType
+{
+	ASSAMBLE,
+	BUILDING_UPGRADE
+}

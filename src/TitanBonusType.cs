@@ -1,0 +1,7 @@
+public enum TitanBonusType
+{
+	MOD,
+	CAT,
+	EVO,
+	SECRET
+}

@@ -1,0 +1,7 @@
+public enum TitanCategory
+{
+	BASIC,
+	PRO,
+	ELITE,
+	COUNT
+}

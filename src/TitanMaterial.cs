@@ -1,0 +1,4 @@
+public enum TitanMaterial
+{
+	COMBO
+}

@@ -1,0 +1,7 @@
+public enum TitanPartType
+{
+	BODY,
+	LEGS,
+	ARM,
+	COUNT
+}

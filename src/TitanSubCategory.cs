@@ -1,0 +1,10 @@
+public enum TitanSubCategory
+{
+	POOR,
+	COMMON,
+	UNCOMMON,
+	RARE,
+	EPIC,
+	LEGENDARY,
+	COUNT
+}

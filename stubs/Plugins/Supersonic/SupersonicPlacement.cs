@@ -1,0 +1,4 @@
+// Stand-in for the Supersonic SDK: a reward placement
+public class SupersonicPlacement
+{
+}

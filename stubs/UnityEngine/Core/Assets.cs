@@ -1,0 +1,63 @@
+// Stand-ins for UnityEngine.Resources, AssetBundle and asset types: no asset is shipped, so every load finds nothing (null), as Unity gives for a missing asset.
+using System;
+namespace UnityEngine
+{
+	public class ScriptableObject : Object { }
+	public class TextAsset : Object
+	{
+		public string text { get; internal set; } = "";
+		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+	}
+	public class ResourceRequest : AsyncOperation
+	{
+		public Object asset { get { return null; } }
+		internal ResourceRequest() { _isDone = true; }
+	}
+	public static class Resources
+	{
+		public static Object Load(string path) { return null; }
+		public static T Load<T>(string path) where T : Object { return null; }
+		public static Object Load(string path, Type systemTypeInstance) { return null; }
+		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(); }
+		public static void UnloadAsset(Object assetToUnload) { }
+		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op._isDone = true; return op; }
+		public static Object[] FindObjectsOfTypeAll(Type type) { return StandIn.Lifecycle.FindAllIncludingInactive(type); }
+	}
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get { return null; } }
+		internal AssetBundleRequest() { _isDone = true; }
+	}
+	public class AssetBundleManifest : Object { }
+	public static class Caching
+	{
+		public static bool CleanCache() { return true; }
+	}
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromFile(string path) { return null; }
+		public static AssetBundle[] GetAllLoadedAssetBundles() { return new AssetBundle[0]; }
+		public T LoadAsset<T>(string name) where T : Object { return null; }
+		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return new T[0]; }
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(); }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+}
+// Namespaces that src names in a using directive only.
+namespace UnityEngine.Networking
+{
+	internal static class NamespaceAnchor { }
+}
+namespace UnityEngine.Serialization
+{
+	internal static class NamespaceAnchor { }
+}
+namespace UnityEngine.Scripting
+{
+	internal static class NamespaceAnchor { }
+}
+namespace UnityEditor
+{
+	internal static class NamespaceAnchor { }
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box.
+namespace UnityEngine
+{
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 size;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+	}
+}

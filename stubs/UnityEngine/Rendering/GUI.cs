@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.GUI and GUILayout (Unity immediate-mode GUI): draws nothing, so no button is ever pressed and fields keep their text.
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public static bool Button(Rect position, string text) { return false; }
+		public static bool Toggle(Rect position, bool value, string text) { return value; }
+		public static void Label(Rect position, string text) { }
+		public static string TextField(Rect position, string text) { return text; }
+		public static void DragWindow() { }
+	}
+	public static class GUILayout
+	{
+		public static void BeginHorizontal() { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical() { }
+		public static void EndVertical() { }
+		public static void Space(float pixels) { }
+		public static bool Button(string text) { return false; }
+	}
+}

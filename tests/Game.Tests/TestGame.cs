@@ -1,0 +1,69 @@
+// The tests' one boot helper: the server stand-in in-process on a free loopback port, and the start's own boot code.
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+	private static WebApplication _server;
+
+	public static string Root
+	{
+		get
+		{
+			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(dir.FullName, "Game.sln"))) dir = dir.Parent;
+			return dir.FullName;
+		}
+	}
+
+	public static GameServer.ServerState Server
+	{
+		get { return GameServer.Server.State; }
+	}
+
+	// A fresh data folder (PlayerPrefs, cmds.txt) for a new player.
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// Runs the first scene through log-in, config, player and the load of the scene that the game picks.
+	public static ConnectionManager Boot(string dataFolder)
+	{
+		if (_server == null)
+		{
+			_server = GameServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0" }, Path.Combine(Root, "data"));
+			_server.StartAsync().Wait();
+			Environment.SetEnvironmentVariable("GAME_SERVER", _server.Urls.First());
+		}
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+		{
+			UnityEngine.Object.Destroy(go);
+		}
+		EngineLoop.RunFrame();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
+		ConnectionManager connection = Host.Boot.FirstScene();
+		Run(() => Scene == "MainMenuScene" || Scene == "BattleEditor");
+		return connection;
+	}
+
+	public static string Scene
+	{
+		get { return SceneManager.GetActiveScene().name; }
+	}
+
+	// Runs frames until the condition holds; fails the test after about ten seconds.
+	public static void Run(Func<bool> done)
+	{
+		Xunit.Assert.True(EngineLoop.RunUntil(done, 2000), "the frames ran out before the condition held");
+	}
+}
