@@ -18,11 +18,22 @@ namespace Host
 			managers.AddComponent<MegaManager>();
 			managers.AddComponent<CalvenoAnalytics>();
 			managers.AddComponent<PVPCommunicationManager>();
-			managers.AddComponent<ChatManager>();
+			managers.AddComponent<SharedImagesManagerEx>();
+			GameObject chatRoot = new GameObject("Chat");
+			chatRoot.SetActive(false);
+			ChatController chat = Panel("ChatController", chatRoot).AddComponent<ChatController>();
+			chat.chatWindow = Panel("ChatWindow", chat.gameObject);
+			chat.globalRoom = Room("GlobalRoom", chat.chatWindow);
+			chat.allianceRoom = Room("AllianceRoom", chat.chatWindow);
+			chat.allianceToggle = Panel("AllianceToggle", chat.chatWindow).AddComponent<Toggle>();
+			chat.unreadObj = Panel("Unread", chat.gameObject);
+			chat.lblUnread = Panel("UnreadLabel", chat.unreadObj).AddComponent<Text>();
+			chatRoot.AddComponent<ChatManager>().chatController = chat;
 			GoalsManager goals = managers.AddComponent<GoalsManager>();
 			goals.blocker = Panel("GoalsBlocker", managers);
 			TutorialManager tutorial = managers.AddComponent<TutorialManager>();
 			tutorial.blocker = Panel("TutBlocker", managers);
+			tutorial.finger = Panel("Finger", managers);
 			Panel("Button", tutorial.blocker).AddComponent<RectTransform>().gameObject.AddComponent<Button>();
 
 			GameObject canvas = new GameObject("LoadingCanvas");
@@ -37,12 +48,19 @@ namespace Host
 			connection.errorPanel = Panel("ErrorPanel", canvas);
 			connection.commandErrorPanel = Panel("CommandErrorPanel", canvas);
 			connection.yesNoPanel = Panel("YesNoPanel", canvas);
-			connection.defaultJSONS = new TextAsset[0];
 
 			Object.DontDestroyOnLoad(canvas);
 			canvas.SetActive(true);
+			chatRoot.SetActive(true);
 			managers.SetActive(true);
 			return connection;
+		}
+
+		private static RoomChatPanel Room(string name, GameObject parent)
+		{
+			RoomChatPanel room = Panel(name, parent).AddComponent<RoomChatPanel>();
+			room.rootLines = Panel("Lines", room.gameObject);
+			return room;
 		}
 
 		private static GameObject Panel(string name, GameObject parent)

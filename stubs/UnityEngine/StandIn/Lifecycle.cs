@@ -29,10 +29,24 @@ namespace StandIn
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
+				FillSerialized(mb);
 				Behaviours.Add(mb);
 				if (g.activeInHierarchy) { Awake(mb); OnEnable(mb); }
 			}
 			return c;
+		}
+		// As Unity's serializer does for a new component: a serialized string, array or list field left null starts empty.
+		static void FillSerialized(object o)
+		{
+			for (Type t = o.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (f.GetValue(o) != null || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(o, "");
+					else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+				}
 		}
 		static void ReplaceTransform(GameObject g)
 		{
