@@ -49,6 +49,7 @@ public static class TestGame
 		{
 			UnityEngine.Object.Destroy(go);
 		}
+		SceneManager.LoadScene(0);
 		EngineLoop.RunFrame();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
 		ConnectionManager connection = Host.Boot.FirstScene();

@@ -7,13 +7,17 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, JsonElement> _values;
+		static string _path;
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 		static Dictionary<string, JsonElement> Values
 		{
 			get
 			{
-				if (_values == null)
-					_values = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)) : new Dictionary<string, JsonElement>();
+				if (_values == null || _path != FilePath)
+				{
+					_path = FilePath;
+					_values = File.Exists(_path) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(_path)) : new Dictionary<string, JsonElement>();
+				}
 				return _values;
 			}
 		}
