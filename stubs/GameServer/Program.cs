@@ -144,7 +144,7 @@ namespace GameServer
 			return fields;
 		}
 
-		private static JsonObject Success(JsonNode data)
+		public static JsonObject Success(JsonNode data)
 		{
 			return new JsonObject { ["status"] = "success", ["data"] = data };
 		}
@@ -190,7 +190,7 @@ namespace GameServer
 				string data;
 				return Success(fields.TryGetValue("data", out data) && data == "settings" ? target.Settings() : target.EnemyState());
 			}
-			return null;
+			return Routes.Call(state, caller, method, endpoint, fields);
 		}
 
 		private static async Task Commands(ServerState state, HttpContext ctx, string user)

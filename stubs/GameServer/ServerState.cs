@@ -148,6 +148,7 @@ namespace GameServer
 					JsonObject command = (JsonObject)cmd.Value.DeepClone();
 					player.AddCommand(command);
 					Apply(player, command);
+					Routes.Apply(this, player, command);
 				}
 				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = message["pack"].DeepClone() } };
 			}

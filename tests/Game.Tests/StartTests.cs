@@ -25,4 +25,13 @@ public class StartTests
 		Assert.Single(TestGame.Server.Players, p => p.Uuid == record.Uuid);
 		Assert.Equal(500, PlayerManager.Instance.player.GetTitanium());
 	}
+
+	[Fact]
+	public void AfterTheFirstTutorialSentInitStateTheNextStartLoadsTheMainMenu()
+	{
+		TestGame.BootPastTutorial();
+
+		Assert.False(TutorialManager.instance.active);
+		Assert.NotEqual(0, ConnectionManager.Instance.objData["state"]["buildings"]["extractor_t"]["start"].AsInt);
+	}
 }

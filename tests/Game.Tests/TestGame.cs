@@ -57,6 +57,24 @@ public static class TestGame
 		return connection;
 	}
 
+	// A player past the first tutorial, in the main menu: the tutorial's end sends init_state, the next start logs in.
+	public static string BootPastTutorial()
+	{
+		string data = NewDataFolder();
+		Boot(data);
+		CommandManager.Instance.SendInitStateCommand();
+		GameServer.PlayerRecord player = Server.Find(ConnectionManager.userID);
+		Run(() => player.Commands.Any(c => (string)c["cmd"] == "init_state"));
+		Boot(data);
+		Xunit.Assert.Equal("MainMenuScene", Scene);
+		return data;
+	}
+
+	public static GameServer.PlayerRecord ServerPlayer
+	{
+		get { return Server.Find(ConnectionManager.userID); }
+	}
+
 	public static string Scene
 	{
 		get { return SceneManager.GetActiveScene().name; }
