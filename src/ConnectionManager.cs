@@ -578,7 +578,7 @@ public class ConnectionManager : MonoBehaviour, IForegroundController {
         paramsData[UUIDKey] = DeviceIdentifier;
         paramsData[OSKey] = OSName;
 
-        data[ParamsKey] = paramsData.Value;
+        data[ParamsKey] = paramsData.ToString();
 
         if (error.Contains("playTitanScream"))
         {

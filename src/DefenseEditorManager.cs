@@ -68,9 +68,8 @@ public class DefenseEditorManager : MonoBehaviour
 
 	public void CreateScenario()
 	{
-		string saved = PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME);
-		if (!string.IsNullOrEmpty(saved))
-			SaveLoadManager.loadScenarioXmlDefense(saved, 0, false);
+		// "NULL" loads the saved map, seeded from the shipped default map on the first visit.
+		SaveLoadManager.loadScenarioXmlDefense("NULL", 0, false);
 		CountFreeTurrets();
 		SCENARIO_INITIATED = true;
 	}

@@ -152,6 +152,10 @@ namespace GameServer
 				}
 				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = message["pack"].DeepClone() } };
 			}
+			if ((string)message["channel"] == "chat")
+			{
+				return AllianceRoutes.Chat(this, player, message);
+			}
 			if ((string)message["channel"] != "settings")
 			{
 				return null;

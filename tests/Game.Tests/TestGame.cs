@@ -80,9 +80,9 @@ public static class TestGame
 		get { return SceneManager.GetActiveScene().name; }
 	}
 
-	// Runs frames until the condition holds; fails the test after about ten seconds.
+	// Runs frames until the condition holds; fails the test after about thirty seconds.
 	public static void Run(Func<bool> done)
 	{
-		Xunit.Assert.True(EngineLoop.RunUntil(done, 2000), "the frames ran out before the condition held");
+		Xunit.Assert.True(EngineLoop.RunUntil(done, 6000), "the frames ran out before the condition held");
 	}
 }

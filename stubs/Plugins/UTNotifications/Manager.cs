@@ -1,4 +1,4 @@
-// Stand-in for the UTNotifications plug-in (notification service): schedules nothing, sends no registration id
+// Stand-in for the UTNotifications plug-in (notification service): keeps the local notifications it is given (id -> text) and registers at once with a made-up id
 namespace UTNotifications
 {
 	public class Manager
@@ -7,9 +7,14 @@ namespace UTNotifications
 		private static readonly Manager _instance = new Manager();
 		public static Manager Instance { get { return _instance; } }
 		public event OnSendRegistrationIdHandler OnSendRegistrationId;
-		public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId) { return false; }
-		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id) { }
-		public void PostLocalNotification(string title, string text, int id) { }
-		public void CancelAllNotifications() { }
+		public readonly System.Collections.Generic.Dictionary<int, string> Scheduled = new System.Collections.Generic.Dictionary<int, string>();
+		public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId)
+		{
+			if (OnSendRegistrationId != null) OnSendRegistrationId("StandIn", System.Guid.NewGuid().ToString("N"));
+			return true;
+		}
+		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id) { Scheduled[id] = text; }
+		public void PostLocalNotification(string title, string text, int id) { Scheduled[id] = text; }
+		public void CancelAllNotifications() { Scheduled.Clear(); }
 	}
 }

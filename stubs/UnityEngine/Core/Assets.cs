@@ -1,4 +1,4 @@
-// Stand-ins for UnityEngine.Resources, AssetBundle and asset types: no asset is shipped, so every load finds nothing (null), as Unity gives for a missing asset.
+// Stand-ins for UnityEngine.Resources, AssetBundle and asset types: only the game's shipped text assets load; every other load finds nothing (null), as Unity gives for a missing asset.
 using System;
 namespace UnityEngine
 {
@@ -15,7 +15,12 @@ namespace UnityEngine
 	}
 	public static class Resources
 	{
-		public static Object Load(string path) { return null; }
+		// Text assets that ship with the game (Resources/<path>.json beside the build) load; nothing else does.
+		public static Object Load(string path)
+		{
+			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+			return System.IO.File.Exists(file) ? new TextAsset { text = System.IO.File.ReadAllText(file), name = System.IO.Path.GetFileName(path) } : null;
+		}
 		public static T Load<T>(string path) where T : Object { return null; }
 		public static Object Load(string path, Type systemTypeInstance) { return null; }
 		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

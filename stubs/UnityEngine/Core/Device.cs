@@ -36,15 +36,16 @@ namespace UnityEngine
 	}
 	public static class SystemInfo
 	{
-		static string _id;
-		// A stable id, made once and kept in the data folder.
+		static string _id, _idFile;
+		// A stable id, made once and kept in the data folder (each data folder is another device).
 		public static string deviceUniqueIdentifier
 		{
 			get
 			{
-				if (_id != null) return _id;
 				string file = Path.Combine(Application.persistentDataPath, "device-id");
+				if (_idFile == file) return _id;
 				if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				_idFile = file;
 				return _id = File.ReadAllText(file).Trim();
 			}
 		}

@@ -1,0 +1,68 @@
+// Stand-in for the game's servers: the battle scenes' command effects on the kept state (auto-battle points, defense evolutions, ended tutorials) and the saved defense maps.
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static class BattleRoutes
+	{
+		// Each player's defense map as the defense editor saved it (the scenario text), by player id.
+		public static readonly ConcurrentDictionary<int, string> Maps = new ConcurrentDictionary<int, string>();
+		[Route("POST player/map")]
+		private static JsonObject SaveMap(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			Maps[caller.Id] = fields["map"];
+			return Server.Success(new JsonObject());
+		}
+
+		// Refilled auto-battle points: the pve config's refill price in credits, and the points' clock starts again (0 = full).
+		[Command("autobattle_buy")]
+		private static void AutoBattleBuy(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			int price = (int)JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "pve.json")))["const"]["autobattle2c"];
+			player.UpdateState(s =>
+			{
+				s["resources"]["c"] = (int)s["resources"]["c"] - price;
+				s["maps"]["pve"]["start"] = 0;
+			});
+		}
+
+		// A context tutorial seen to its end: kept in funnels.tutorials, which the next log-in reads.
+		[Command("tutorial_end")]
+		private static void TutorialEnd(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			player.UpdateState(s =>
+			{
+				JsonArray tutorials = (JsonArray)s["funnels"]["tutorials"];
+				if (!tutorials.Any(t => (string)t == (string)command["tutorial"]))
+					tutorials.Add((string)command["tutorial"]);
+			});
+		}
+
+		// Points added to the defenses' evolutions: points{turret{evo (from 1): points}} add to buildings.defense.defenses[turret][evo - 1].
+		[Command("defense_upgrade")]
+		private static void DefenseUpgrade(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			player.UpdateState(s =>
+			{
+				JsonObject defenses = (JsonObject)s["buildings"]["defense"]["defenses"];
+				foreach (var turret in (JsonObject)command["points"])
+				{
+					if (defenses[turret.Key] == null)
+						defenses[turret.Key] = new JsonArray();
+					JsonArray evos = (JsonArray)defenses[turret.Key];
+					foreach (var evo in (JsonObject)turret.Value)
+					{
+						int index = int.Parse(evo.Key) - 1;
+						while (evos.Count <= index)
+							evos.Add(0);
+						evos[index] = (int)evos[index] + (int)evo.Value;
+					}
+				}
+			});
+		}
+	}
+}

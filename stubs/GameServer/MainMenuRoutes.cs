@@ -1,0 +1,98 @@
+// Stand-in for the game's servers: the main menu's command effects on the kept state (extractors, building upgrades, goals, level-up).
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static class MainMenuRoutes
+	{
+		private static JsonNode Data(ServerState state, string file)
+		{
+			return JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, file + ".json")));
+		}
+
+		// Adds what the extractor gathered since its start (its level's rate an hour, up to its max) and starts it again.
+		[Command("extractor_collect")]
+		private static void ExtractorCollect(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			string resource = (string)command["resource"];
+			int ts = (int)command["ts"];
+			JsonNode levels = Data(state, "extractors")[resource];
+			player.UpdateState(s =>
+			{
+				JsonNode extractor = s["buildings"]["extractor_" + resource];
+				JsonNode level = levels[((int)extractor["level"]).ToString()];
+				double gathered = Math.Min((ts - (int)extractor["start"]) * (int)level["production"] / 3600.0, (int)level["max"]);
+				s["resources"][resource] = (int)s["resources"][resource] + (int)Math.Round(gathered, MidpointRounding.ToEven);
+				extractor["start"] = ts;
+			});
+		}
+
+		// An upgrade starts: the next level's cost (buildings.json) is taken and its timer set.
+		[Command("upgrade_start")]
+		private static void UpgradeStart(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			string building = (string)command["building"];
+			JsonNode levels = Data(state, "buildings")[building];
+			player.UpdateState(s =>
+			{
+				JsonNode next = levels[((int)s["buildings"][building]["level"] + 1).ToString()];
+				foreach (string resource in new[] { "t", "u", "c" })
+				{
+					s["resources"][resource] = (int)s["resources"][resource] - (int)next[resource];
+				}
+				s["buildings"]["up"][building] = (int)command["ts"] + (int)next["time"];
+			});
+		}
+
+		// An upgrade that ran out (upgrade_done) or was sped up (upgrade_finish) raises the building's level and ends its timer.
+		[Command("upgrade_done")]
+		private static void UpgradeDone(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			string building = (string)command["building"];
+			player.UpdateState(s =>
+			{
+				s["buildings"][building]["level"] = (int)s["buildings"][building]["level"] + 1;
+				(s["buildings"]["up"] as JsonObject)?.Remove(building);
+			});
+		}
+
+		[Command("upgrade_finish")]
+		private static void UpgradeFinish(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			UpgradeDone(state, player, command);
+		}
+
+		// A claimed goal gives its reward (reward_t, reward_u or reward_c in goals.json, whose groups "battles" and "upgrades" the client names "battle" and "upgrade").
+		[Command("goal_claim")]
+		private static void GoalClaim(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			JsonNode goals = Data(state, "goals");
+			JsonNode goal = (goals[(string)command["group"]] ?? goals[(string)command["group"] + "s"])[((int)command["goal"]).ToString()];
+			player.UpdateState(s =>
+			{
+				foreach (string resource in new[] { "t", "u", "c" })
+				{
+					s["resources"][resource] = (int)s["resources"][resource] + ((int?)goal["reward_" + resource] ?? 0);
+				}
+			});
+		}
+
+		// The player reaches the next level and gets its resources (player.json level2xp).
+		[Command("player_levelup")]
+		private static void PlayerLevelUp(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			JsonNode levels = Data(state, "player")["level2xp"];
+			player.UpdateState(s =>
+			{
+				int level = (int)s["player"]["level"] + 1;
+				s["player"]["level"] = level;
+				foreach (string resource in new[] { "t", "u", "c" })
+				{
+					s["resources"][resource] = (int)s["resources"][resource] + ((int?)levels[level.ToString()]["resources"][resource] ?? 0);
+				}
+			});
+		}
+	}
+}

@@ -1,0 +1,289 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoreAndToolsTests
+{
+	[Fact]
+	public void TheMarketListsItsShowroomAndABuyTakesTheCostGivesTheResourcesAndSendsMarketClaim()
+	{
+		TestGame.BootPastTutorial();
+		MegaManager.Instance.topBar = Make<TopBarController>(1, t => t.buildingInfo.gameObject.SetActive(false));
+		MarketController market = Make<MarketController>(2);
+		market.marketElementPrefab = Make<UIMarketElement>(2).gameObject;
+		market.Init();
+		UnityEngine.Object.Destroy(market.marketElementPrefab);
+		Assert.Equal(1, market.tableRoot.childCount);
+		Player player = PlayerManager.Instance.player;
+		int titanium = player.GetTitanium();
+
+		market.ShowBuyPopup(market.tableRoot.GetChild(0).GetComponent<UIMarketElement>().data);
+		market.marketBuyPopup.boughtSprite.AddComponent<CanvasGroup>();
+		market.marketBuyPopup.ConfirmPressed();
+
+		Assert.Equal(40, player.GetCredits());
+		Assert.Equal(titanium + 500, player.GetTitanium());
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "market_claim" && (int)c["item"] == 1));
+	}
+
+	[Fact]
+	public void ACreatedProfileSendsNameAndIconAndAnEmptyNameIsRefused()
+	{
+		TestGame.BootPastTutorial();
+		MakeSoundAndPopups();
+		ChatManager.Instance.messagesController = Make<MessagesController>(0);
+		PopupCreateProfile popup = Make<PopupCreateProfile>();
+		popup.pictureToggles = new[] { Make<Toggle>(), Make<Toggle>() };
+		popup.pictureToggles[1].isOn = true;
+
+		popup.nameField.text = "  ";
+		popup.CreatePressed();
+		Assert.True(PopupManager.Instance.popupAlert.gameObject.activeSelf);
+
+		popup.nameField.text = "Nova Prime";
+		popup.CreatePressed();
+		TestGame.Run(() => PlayerPrefs.GetString("ProfileCreated") == "1");
+		Assert.Equal("Nova Prime", PlayerManager.Instance.player.playerAllianceName);
+		Assert.Equal(1, PlayerManager.Instance.player.playerAllianceIcon);
+		Assert.Single(TestGame.ServerPlayer.Requests, r => r.Path == "player/settings");
+		Assert.Equal("Nova Prime", (string)TestGame.ServerPlayer.CopyState()["player"]["name"]);
+	}
+
+	[Fact]
+	public void TheProfileTheShowOffTooltipAndFeedbackAskTheServerAndTheRatePopupOpens()
+	{
+		TestGame.BootPastTutorial();
+		PopupProfile profile = Make<PopupProfile>();
+		profile.Init();
+		TestGame.Run(() => !profile.loading.activeSelf);
+		Assert.Equal("0", profile.lblTrophies.text);
+		Assert.True(profile.noAlliancePanel.activeSelf);
+
+		ShowOfTooltip tooltip = Make<ShowOfTooltip>();
+		tooltip.Init(int.Parse(ConnectionManager.userID), 0);
+		TestGame.Run(() => tooltip.allPanel.activeSelf);
+		Assert.Equal("1", tooltip.lblDefenseLevel.text);
+
+		SendFeedbackController feedback = Make<SendFeedbackController>();
+		feedback.inputField.text = "More titans";
+		feedback.SendPressed();
+		TestGame.Run(() => feedback.inputField.text == string.Empty);
+		Assert.Single(TestGame.ServerPlayer.Requests, r => r.Path == "player/feedback" && r.Fields["message"] == "More+titans");
+
+		RatePopup rate = Make<RatePopup>();
+		rate.Init();
+		Assert.True(rate.Panel01.activeSelf);
+		rate.SendPressed();
+	}
+
+	[Fact]
+	public void TheStoreListsItsPacksAndAnUnpaidPurchaseGrantsNothingWhileAPaidOneGivesTheCredits()
+	{
+		TestGame.BootPastTutorial();
+		PopupStore.m_StoreController = null;
+		PopupStore store = Make<PopupStore>(1, s =>
+		{
+			s.elements = new[] { Make<StoreElement>() };
+			s.topBar.buildingInfo.gameObject.SetActive(false);
+		});
+		bool? paid = null;
+		store.Init(ok => paid = ok, null);
+		TestGame.Run(() => !store.loadingPanel.activeSelf);
+		Assert.Equal("credits_100", store.elements[0].id);
+		Player player = PlayerManager.Instance.player;
+
+		store.elements[0].Pressed();
+		TestGame.Run(() => paid.HasValue);
+		Assert.False(paid.Value);
+		Assert.Equal(50, player.GetCredits());
+
+		paid = null;
+		StandInStore.AnswerPaid = true;
+		try
+		{
+			store.elements[0].Pressed();
+			TestGame.Run(() => paid.HasValue);
+		}
+		finally
+		{
+			StandInStore.AnswerPaid = false;
+		}
+		Assert.True(paid.Value);
+		Assert.Equal(150, player.GetCredits());
+		PopupStore.m_StoreController = null;
+	}
+
+	[Fact]
+	public void ChoosingALanguageKeepsItInTheOptionsAndTheNextLoginAsksForIt()
+	{
+		string data = TestGame.BootPastTutorial();
+		OptionsController options = Make<OptionsController>(1, o => o.languageChooser.flagPrefab = Make<OptionsLanguageFlag>().gameObject);
+		options.Init();
+		Assert.Equal("English", options.lblLanguage.text);
+		Assert.Equal("Needs Hangar level 2", LocalizationManager.Instance.GetText("tid_building_requirement", "Hangar", 2));
+
+		options.languageChooser.rootFlags.GetComponentsInChildren<OptionsLanguageFlag>(true).Single(f => f.lang == "es").Pressed();
+		options.languageChooser.SetPressed();
+		Assert.Equal("es", SimpleJSON.JSON.Parse(PlayerPrefs.GetString("options"))["lang"].Value);
+		TestGame.Run(() => ConnectionManager.reloading);
+		TestGame.Boot(data);
+		Assert.Equal("es", TestGame.ServerPlayer.Requests.Last(r => r.Path == "login").Fields["lang"]);
+	}
+
+	[Fact]
+	public void NotificationsRegisterSendTheTokenAndAreScheduledWhenPausedAndCancelledOnResume()
+	{
+		TestGame.BootPastTutorial();
+		AndroidNotificationManager notifications = Make<AndroidNotificationManager>();
+		StandIn.EngineLoop.RunFrame();
+		notifications.InitializeNotifications();
+		TestGame.Run(() => GameServer.ProfileRoutes.PushTokens.ContainsKey(TestGame.ServerPlayer.Id));
+
+		UTNotifications.Manager service = UTNotifications.Manager.Instance;
+		ApplicationPauseManager.Instance.SendMessage("OnApplicationPause", true);
+		Assert.Equal("tid_notification_reminder_1", service.Scheduled[6]);
+		ApplicationPauseManager.Instance.SendMessage("OnApplicationPause", false);
+		Assert.Empty(service.Scheduled);
+	}
+
+	[Fact]
+	public void AnalyticsEventsAndFunnelsGoThroughTheQueueAndErrorsArePosted()
+	{
+		TestGame.BootPastTutorial();
+		AnalyticsManager.Instance.MarketClaim("t_500_u_0");
+		ConnectionManager.Instance.SendError("TestError", "at nowhere");
+
+		Func<string, string, bool> posted = (path, text) => TestGame.Server.Stats.Any(p => p.Path == path && p.Fields.Values.Any(v => v.Contains(text)));
+		// The queue is dispatched every ten seconds.
+		Assert.True(StandIn.EngineLoop.RunUntil(() => posted("client/event/log", "t_500_u_0") && posted("client/funnel/log", "login_v2") && posted("client/error/log", "TestError"), 6000));
+	}
+
+	[Fact]
+	public void TheLoaderKeeperStartsTheLoaderWhereMissingArtLoadsAsNullAndItsCallersGoOn()
+	{
+		TestGame.BootPastTutorial();
+		LoaderKeeper keeper = Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" } });
+		CachingLoader loader = GenericSingleton<CachingLoader>.Instance;
+		Assert.NotNull(loader);
+		Assert.Null(loader.Load<GameObject>("Prefabs/Hangar", null, null, ECachingLoaderOptions.Instantiate));
+		Assert.Null(new SpriteHolder { uri = "UI/Icons/credits" }.Sprite);
+		Assert.Null(loader.CreateFlagTextureFromSprite(1, true));
+
+		UnityEngine.Object.Destroy(keeper.gameObject);
+		StandIn.EngineLoop.RunFrame();
+		Assert.NotSame(loader, GenericSingleton<CachingLoader>.Instance);
+	}
+
+	[Fact]
+	public void TheMapToolsConvertAnXmlScenarioSaveTheEditorsOneAndKeepTheTimer()
+	{
+		TestGame.BootPastTutorial();
+		string json = XML_ToJSONTools.XML_ToJSON_BattleMap("<map><grid><c x=\"3\" z=\"4\">778</c><c x=\"5\" z=\"6\">777</c><c x=\"12\" z=\"40\">778</c></grid></map>");
+		Assert.Equal("{\"grid\":[{\"x\":3,\"z\":4,\"id\":0},{\"x\":12,\"z\":40,\"id\":0}],\"slots\":[],\"obstacles\":[]}", json.Replace(" ", string.Empty));
+
+		Make<ObjectCreationManager>(0);
+		UIAndCreationControl editor = Make<UIAndCreationControl>(0);
+		GridControl grid = Make<GridControl>(0, g => g.isDefenseEditor = true);
+		grid.InitObjects();
+		// The editor's paint mode leaves an unwalkable object on each painted tile.
+		grid.customUnwalkablesObjects.Add(new GameObject("unwalkable") { transform = { position = new Vector3(3, 0, 4) } });
+		grid.customUnwalkablesObjects.Add(new GameObject("unwalkable") { transform = { position = new Vector3(12, 0, 40) } });
+		Assert.Equal(json, SaveLoadManager.saveScenarioXml("editor", true));
+		Assert.Equal(json, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
+
+		float time = GlobalVariables.TIME_TO_LOOSE;
+		editor.setTheTimerStringToCurrentTimeToLooseValue();
+		GlobalVariables.TIME_TO_LOOSE = time + 10f;
+		editor.resetTimer();
+		Assert.Equal(time, GlobalVariables.TIME_TO_LOOSE);
+	}
+
+	[Fact]
+	public void ALevelUpOfferSentWithTheLoginSettingsReachesThePlayerAndItsBarShowsIt()
+	{
+		TestGame.BootPastTutorial();
+		int ts = Utils.GetTimestamp();
+		Assert.True(GameServer.Server.Push(TestGame.ServerPlayer.Id, "settings", "login", "{\"offers\":{\"offers\":{\"player_levelup\":{\"2\":" + ts + "}}}}"));
+		TestGame.Run(() => PlayerManager.Instance.player.offers[OfferTypes.PLAYER_LEVEL_UP].ContainsKey("2"));
+
+		// As MainMenuController.RefreshBars shows the current offer.
+		object[] offer = PlayerManager.Instance.player.GetCurrentOffer();
+		OfferBar bar = Make<OfferBar>(0, b => b.images = new Sprite[1]);
+		bar.Init((OfferTypes)(int)offer[0], (string)offer[4], (SimpleJSON.JSONClass)offer[1], (int)offer[2], offer[3]);
+		Assert.Equal("1", (string)offer[4]);
+		Assert.Equal(20, ((SimpleJSON.JSONClass)offer[1])["c"].AsInt);
+		Assert.Equal("tid_static_title_starter_pack", bar.lblTitle.text);
+	}
+
+	[Fact]
+	public void TheAdminPanelsCheatsSetResourcesAndResetThePlayerWhoStartsOver()
+	{
+		string data = TestGame.BootPastTutorial();
+		AdminPanel admin = Make<AdminPanel>(0, a => a.toShowOnDebug = new GameObject[0]);
+		admin.UnlockRanged();
+		Assert.Contains(TitanClass.RANGED, PlayerManager.Instance.player.allowedClasses);
+		admin.Set0Resources();
+		TestGame.Run(() => (int)TestGame.ServerPlayer.CopyState()["resources"]["t"] == 0);
+
+		MakeSoundAndPopups();
+		admin.ResetUser();
+		TestGame.Run(() => ConnectionManager.reloading);
+		Assert.Equal(0, (int)TestGame.ServerPlayer.CopyState()["buildings"]["extractor_t"]["start"]);
+		TestGame.Boot(data);
+		Assert.Equal("BattleEditor", TestGame.Scene);
+		Assert.Equal(500, PlayerManager.Instance.player.GetTitanium());
+	}
+
+	// What the main menu scene holds beside the game's screens: the main camera, the sound manager and the popups.
+	private static void MakeSoundAndPopups()
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		int sounds = Enum.GetValues(typeof(Sounds)).Length;
+		int musics = Enum.GetValues(typeof(Music)).Length;
+		Make<SoundManager>(0, s =>
+		{
+			s.musics = new AudioClip[musics];
+			s.musicsVolume = new float[musics];
+			s.sounds = new AudioClip[sounds];
+			s.soundsVolume = new float[sounds];
+			s.soundsRandomPitch = Enumerable.Repeat(Vector2.one, sounds).ToArray();
+		});
+		Make<PopupManager>(0, p => Fill(p.popupAlert.gameObject.AddComponent<PopupAlert>(), 0));
+	}
+
+	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth).
+	private static T Make<T>(int depth = 1, Action<T> set = null) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.AddComponent<RectTransform>();
+		T component = go.AddComponent<T>();
+		Fill(component, depth);
+		if (set != null) set(component);
+		go.SetActive(true);
+		return component;
+	}
+
+	private static void Fill(Component component, int depth)
+	{
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type type = field.FieldType;
+			if (field.GetValue(component) as UnityEngine.Object != null || type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) continue;
+			GameObject child = new GameObject(field.Name);
+			child.transform.SetParent(component.transform);
+			if (type == typeof(GameObject))
+			{
+				field.SetValue(component, child);
+				continue;
+			}
+			Component value = type == typeof(Transform) ? child.transform : child.AddComponent(type);
+			if (depth > 0) Fill(value, depth - 1);
+			field.SetValue(component, value);
+		}
+	}
+}
