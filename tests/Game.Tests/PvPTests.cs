@@ -24,11 +24,11 @@ public class PvPTests : IDisposable
 		TestGame.BootPastTutorial();
 		TestGame.ServerPlayer.UpdateState(s => s["player"]["trophies"] = 1000);
 		TopBar();
-		RankingPanel panel = Make<RankingPanel>(1, p =>
+		RankingPanel panel = TestGame.Make<RankingPanel>(1, p =>
 		{
 			p.slots = Enumerable.Range(0, 10).Select(i => Slot()).ToArray();
 			p.mySlot = Slot();
-			p.PriceTabPrefab = Make<PrizeSlot>(1, s => s.bgs = new Sprite[4]).gameObject;
+			p.PriceTabPrefab = TestGame.Make<PrizeSlot>(1, s => s.bgs = new Sprite[4]).gameObject;
 			p.PriceTabPrefab.SetActive(false);
 			p.scrollRect.viewport = p.scrollRect.GetComponent<RectTransform>();
 			p.toggleHallOfFame.isOn = true;
@@ -46,12 +46,12 @@ public class PvPTests : IDisposable
 		panel.ToggleChanged();
 		TestGame.Run(() => panel.sliderTimer.gameObject.activeSelf && panel.lblTimer.text.Length > 0);
 		Assert.True(panel.checkPricesButton.gameObject.activeSelf);
-		ButtonGoToPvP button = Make<ButtonGoToPvP>(1, b => b.onOffGraphics = new Image[0]);
+		ButtonGoToPvP button = TestGame.Make<ButtonGoToPvP>(1, b => b.onOffGraphics = new Image[0]);
 		button.Init();
 		TestGame.Run(() => button.lblProgress.text == panel.lblTimer.text);
 
 		string finished = (int.Parse(PVPCommunicationManager.currentRanking) - 1).ToString();
-		Make<RewardPanel>().Init(finished, 1);
+		TestGame.Make<RewardPanel>().Init(finished, 1);
 		Assert.Equal(150, PlayerManager.Instance.player.GetCredits());
 		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_claim" && (string)c["ranking"] == finished));
 		Assert.Equal(150, (int)TestGame.ServerPlayer.CopyState()["resources"]["c"]);
@@ -91,8 +91,8 @@ public class PvPTests : IDisposable
 		Player player = PlayerManager.Instance.player;
 		DefenseBuilding defense = (DefenseBuilding)player.GetBuildingByBuildingType(BuildingType.DEFENSE);
 		defense.startTs = Utils.GetTimestamp();
-		SharedImagesManagerEx.Instance.flotingResources = Make<UIFloatingResources>(0).gameObject;
-		ScoutsPanel panel = Make<ScoutsPanel>(1, p =>
+		SharedImagesManagerEx.Instance.flotingResources = TestGame.Make<UIFloatingResources>(0).gameObject;
+		ScoutsPanel panel = TestGame.Make<ScoutsPanel>(1, p =>
 		{
 			p.gameObject.AddComponent<Canvas>();
 			p.buyButton.gameObject.AddComponent<Button>();
@@ -127,9 +127,9 @@ public class PvPTests : IDisposable
 		Assert.Equal(titanium - 50, player.GetTitanium());
 		Assert.Equal(player.GetTitanium(), (int)TestGame.ServerPlayer.CopyState()["resources"]["t"]);
 
-		BattleLogPanel log = Make<BattleLogPanel>(1, p =>
+		BattleLogPanel log = TestGame.Make<BattleLogPanel>(1, p =>
 		{
-			p.BattleLogSlotPrefab = Make<BattleLogSlot>().gameObject;
+			p.BattleLogSlotPrefab = TestGame.Make<BattleLogSlot>().gameObject;
 			p.BattleLogSlotPrefab.SetActive(false);
 			p.toggleDefense.isOn = true;
 		});
@@ -171,7 +171,7 @@ public class PvPTests : IDisposable
 
 	private static PVPOponentColony Find(string opponent)
 	{
-		PVPManager pvp = Make<PVPManager>(1, m => m.oponentColonies = new[] { Make<PVPOponentColony>(), Make<PVPOponentColony>(), Make<PVPOponentColony>() });
+		PVPManager pvp = TestGame.Make<PVPManager>(1, m => m.oponentColonies = new[] { TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>() });
 		pvp.Open();
 		TestGame.Run(() => pvp.connectedPanel.activeSelf);
 		return pvp.oponentColonies.Single(c => c.mapData != null && c.mapData["player"].Value == opponent);
@@ -215,10 +215,10 @@ public class PvPTests : IDisposable
 
 	private static void TopBar()
 	{
-		MegaManager.Instance.topBar = Make<TopBarController>(0, t =>
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(0, t =>
 		{
 			t.buildingInfo.gameObject.SetActive(false);
-			Fill(t.goalButton, 0);
+			TestGame.Fill(t.goalButton, 0);
 			t.goalButton.notificationText.text = "0";
 		});
 	}
@@ -228,7 +228,7 @@ public class PvPTests : IDisposable
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		int sounds = Enum.GetValues(typeof(Sounds)).Length;
 		int musics = Enum.GetValues(typeof(Music)).Length;
-		Make<SoundManager>(0, s =>
+		TestGame.Make<SoundManager>(0, s =>
 		{
 			s.musics = new AudioClip[musics];
 			s.musicsVolume = new float[musics];
@@ -236,45 +236,17 @@ public class PvPTests : IDisposable
 			s.soundsVolume = new float[sounds];
 			s.soundsRandomPitch = Enumerable.Repeat(Vector2.one, sounds).ToArray();
 		});
-		Make<PopupManager>(0, p =>
+		TestGame.Make<PopupManager>(0, p =>
 		{
-			Fill(p.popupAlert.gameObject.AddComponent<PopupAlert>(), 0);
+			TestGame.Fill(p.popupAlert.gameObject.AddComponent<PopupAlert>(), 0);
 			PopupStore store = p.popupStore.gameObject.AddComponent<PopupStore>();
-			Fill(store, 0);
+			TestGame.Fill(store, 0);
 			store.topBar = MegaManager.Instance.topBar;
 		});
 	}
 
 	private static RankingSlot Slot()
 	{
-		return Make<RankingSlot>(1, s => s.badges = new[] { Make<Image>(), Make<Image>(), Make<Image>(), Make<Image>() });
-	}
-
-	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth).
-	private static T Make<T>(int depth = 1, Action<T> set = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.AddComponent<RectTransform>();
-		T component = go.GetComponent<T>() ?? go.AddComponent<T>();
-		Fill(component, depth);
-		if (set != null) set(component);
-		go.SetActive(true);
-		return component;
-	}
-
-	private static void Fill(Component component, int depth)
-	{
-		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			Type type = field.FieldType;
-			if (field.GetValue(component) as UnityEngine.Object != null || type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) continue;
-			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(component.transform);
-			RectTransform rect = child.AddComponent<RectTransform>();
-			Component value = type == typeof(GameObject) ? null : type == typeof(Transform) || type == typeof(RectTransform) ? rect : child.AddComponent(type);
-			if (value != null && depth > 0) Fill(value, depth - 1);
-			field.SetValue(component, value == null ? (object)child : value);
-		}
+		return TestGame.Make<RankingSlot>(1, s => s.badges = new[] { TestGame.Make<Image>(), TestGame.Make<Image>(), TestGame.Make<Image>(), TestGame.Make<Image>() });
 	}
 }

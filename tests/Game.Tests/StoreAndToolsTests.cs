@@ -12,9 +12,9 @@ public class StoreAndToolsTests
 	public void TheMarketListsItsShowroomAndABuyTakesTheCostGivesTheResourcesAndSendsMarketClaim()
 	{
 		TestGame.BootPastTutorial();
-		MegaManager.Instance.topBar = Make<TopBarController>(1, t => t.buildingInfo.gameObject.SetActive(false));
-		MarketController market = Make<MarketController>(2);
-		market.marketElementPrefab = Make<UIMarketElement>(2).gameObject;
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(1, t => t.buildingInfo.gameObject.SetActive(false));
+		MarketController market = TestGame.Make<MarketController>(2);
+		market.marketElementPrefab = TestGame.Make<UIMarketElement>(2).gameObject;
 		market.Init();
 		UnityEngine.Object.Destroy(market.marketElementPrefab);
 		Assert.Equal(1, market.tableRoot.childCount);
@@ -35,9 +35,9 @@ public class StoreAndToolsTests
 	{
 		TestGame.BootPastTutorial();
 		MakeSoundAndPopups();
-		ChatManager.Instance.messagesController = Make<MessagesController>(0);
-		PopupCreateProfile popup = Make<PopupCreateProfile>();
-		popup.pictureToggles = new[] { Make<Toggle>(), Make<Toggle>() };
+		ChatManager.Instance.messagesController = TestGame.Make<MessagesController>(0);
+		PopupCreateProfile popup = TestGame.Make<PopupCreateProfile>();
+		popup.pictureToggles = new[] { TestGame.Make<Toggle>(), TestGame.Make<Toggle>() };
 		popup.pictureToggles[1].isOn = true;
 
 		popup.nameField.text = "  ";
@@ -57,24 +57,24 @@ public class StoreAndToolsTests
 	public void TheProfileTheShowOffTooltipAndFeedbackAskTheServerAndTheRatePopupOpens()
 	{
 		TestGame.BootPastTutorial();
-		PopupProfile profile = Make<PopupProfile>();
+		PopupProfile profile = TestGame.Make<PopupProfile>();
 		profile.Init();
 		TestGame.Run(() => !profile.loading.activeSelf);
 		Assert.Equal("0", profile.lblTrophies.text);
 		Assert.True(profile.noAlliancePanel.activeSelf);
 
-		ShowOfTooltip tooltip = Make<ShowOfTooltip>();
+		ShowOfTooltip tooltip = TestGame.Make<ShowOfTooltip>();
 		tooltip.Init(int.Parse(ConnectionManager.userID), 0);
 		TestGame.Run(() => tooltip.allPanel.activeSelf);
 		Assert.Equal("1", tooltip.lblDefenseLevel.text);
 
-		SendFeedbackController feedback = Make<SendFeedbackController>();
+		SendFeedbackController feedback = TestGame.Make<SendFeedbackController>();
 		feedback.inputField.text = "More titans";
 		feedback.SendPressed();
 		TestGame.Run(() => feedback.inputField.text == string.Empty);
 		Assert.Single(TestGame.ServerPlayer.Requests, r => r.Path == "player/feedback" && r.Fields["message"] == "More+titans");
 
-		RatePopup rate = Make<RatePopup>();
+		RatePopup rate = TestGame.Make<RatePopup>();
 		rate.Init();
 		Assert.True(rate.Panel01.activeSelf);
 		rate.SendPressed();
@@ -85,9 +85,9 @@ public class StoreAndToolsTests
 	{
 		TestGame.BootPastTutorial();
 		PopupStore.m_StoreController = null;
-		PopupStore store = Make<PopupStore>(1, s =>
+		PopupStore store = TestGame.Make<PopupStore>(1, s =>
 		{
-			s.elements = new[] { Make<StoreElement>() };
+			s.elements = new[] { TestGame.Make<StoreElement>() };
 			s.topBar.buildingInfo.gameObject.SetActive(false);
 		});
 		bool? paid = null;
@@ -121,7 +121,7 @@ public class StoreAndToolsTests
 	public void ChoosingALanguageKeepsItInTheOptionsAndTheNextLoginAsksForIt()
 	{
 		string data = TestGame.BootPastTutorial();
-		OptionsController options = Make<OptionsController>(1, o => o.languageChooser.flagPrefab = Make<OptionsLanguageFlag>().gameObject);
+		OptionsController options = TestGame.Make<OptionsController>(1, o => o.languageChooser.flagPrefab = TestGame.Make<OptionsLanguageFlag>().gameObject);
 		options.Init();
 		Assert.Equal("English", options.lblLanguage.text);
 		Assert.Equal("Needs Hangar level 2", LocalizationManager.Instance.GetText("tid_building_requirement", "Hangar", 2));
@@ -138,7 +138,7 @@ public class StoreAndToolsTests
 	public void NotificationsRegisterSendTheTokenAndAreScheduledWhenPausedAndCancelledOnResume()
 	{
 		TestGame.BootPastTutorial();
-		AndroidNotificationManager notifications = Make<AndroidNotificationManager>();
+		AndroidNotificationManager notifications = TestGame.Make<AndroidNotificationManager>();
 		StandIn.EngineLoop.RunFrame();
 		notifications.InitializeNotifications();
 		TestGame.Run(() => GameServer.ProfileRoutes.PushTokens.ContainsKey(TestGame.ServerPlayer.Id));
@@ -166,7 +166,7 @@ public class StoreAndToolsTests
 	public void TheLoaderKeeperStartsTheLoaderWhereMissingArtLoadsAsNullAndItsCallersGoOn()
 	{
 		TestGame.BootPastTutorial();
-		LoaderKeeper keeper = Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" } });
+		LoaderKeeper keeper = TestGame.Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" } });
 		CachingLoader loader = GenericSingleton<CachingLoader>.Instance;
 		Assert.NotNull(loader);
 		Assert.Null(loader.Load<GameObject>("Prefabs/Hangar", null, null, ECachingLoaderOptions.Instantiate));
@@ -185,9 +185,9 @@ public class StoreAndToolsTests
 		string json = XML_ToJSONTools.XML_ToJSON_BattleMap("<map><grid><c x=\"3\" z=\"4\">778</c><c x=\"5\" z=\"6\">777</c><c x=\"12\" z=\"40\">778</c></grid></map>");
 		Assert.Equal("{\"grid\":[{\"x\":3,\"z\":4,\"id\":0},{\"x\":12,\"z\":40,\"id\":0}],\"slots\":[],\"obstacles\":[]}", json.Replace(" ", string.Empty));
 
-		Make<ObjectCreationManager>(0);
-		UIAndCreationControl editor = Make<UIAndCreationControl>(0);
-		GridControl grid = Make<GridControl>(0, g => g.isDefenseEditor = true);
+		TestGame.Make<ObjectCreationManager>(0);
+		UIAndCreationControl editor = TestGame.Make<UIAndCreationControl>(0);
+		GridControl grid = TestGame.Make<GridControl>(0, g => g.isDefenseEditor = true);
 		grid.InitObjects();
 		// The editor's paint mode leaves an unwalkable object on each painted tile.
 		grid.customUnwalkablesObjects.Add(new GameObject("unwalkable") { transform = { position = new Vector3(3, 0, 4) } });
@@ -212,7 +212,7 @@ public class StoreAndToolsTests
 
 		// As MainMenuController.RefreshBars shows the current offer.
 		object[] offer = PlayerManager.Instance.player.GetCurrentOffer();
-		OfferBar bar = Make<OfferBar>(0, b => b.images = new Sprite[1]);
+		OfferBar bar = TestGame.Make<OfferBar>(0, b => b.images = new Sprite[1]);
 		bar.Init((OfferTypes)(int)offer[0], (string)offer[4], (SimpleJSON.JSONClass)offer[1], (int)offer[2], offer[3]);
 		Assert.Equal("1", (string)offer[4]);
 		Assert.Equal(20, ((SimpleJSON.JSONClass)offer[1])["c"].AsInt);
@@ -223,7 +223,7 @@ public class StoreAndToolsTests
 	public void TheAdminPanelsCheatsSetResourcesAndResetThePlayerWhoStartsOver()
 	{
 		string data = TestGame.BootPastTutorial();
-		AdminPanel admin = Make<AdminPanel>(0, a => a.toShowOnDebug = new GameObject[0]);
+		AdminPanel admin = TestGame.Make<AdminPanel>(0, a => a.toShowOnDebug = new GameObject[0]);
 		admin.UnlockRanged();
 		Assert.Contains(TitanClass.RANGED, PlayerManager.Instance.player.allowedClasses);
 		admin.Set0Resources();
@@ -244,7 +244,7 @@ public class StoreAndToolsTests
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		int sounds = Enum.GetValues(typeof(Sounds)).Length;
 		int musics = Enum.GetValues(typeof(Music)).Length;
-		Make<SoundManager>(0, s =>
+		TestGame.Make<SoundManager>(0, s =>
 		{
 			s.musics = new AudioClip[musics];
 			s.musicsVolume = new float[musics];
@@ -252,38 +252,6 @@ public class StoreAndToolsTests
 			s.soundsVolume = new float[sounds];
 			s.soundsRandomPitch = Enumerable.Repeat(Vector2.one, sounds).ToArray();
 		});
-		Make<PopupManager>(0, p => Fill(p.popupAlert.gameObject.AddComponent<PopupAlert>(), 0));
-	}
-
-	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth).
-	private static T Make<T>(int depth = 1, Action<T> set = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.AddComponent<RectTransform>();
-		T component = go.AddComponent<T>();
-		Fill(component, depth);
-		if (set != null) set(component);
-		go.SetActive(true);
-		return component;
-	}
-
-	private static void Fill(Component component, int depth)
-	{
-		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			Type type = field.FieldType;
-			if (field.GetValue(component) as UnityEngine.Object != null || type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) continue;
-			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(component.transform);
-			if (type == typeof(GameObject))
-			{
-				field.SetValue(component, child);
-				continue;
-			}
-			Component value = type == typeof(Transform) ? child.transform : child.AddComponent(type);
-			if (depth > 0) Fill(value, depth - 1);
-			field.SetValue(component, value);
-		}
+		TestGame.Make<PopupManager>(0, p => TestGame.Fill(p.popupAlert.gameObject.AddComponent<PopupAlert>(), 0));
 	}
 }

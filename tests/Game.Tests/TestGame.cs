@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using StandIn;
 using UnityEngine;
@@ -84,5 +85,33 @@ public static class TestGame
 	public static void Run(Func<bool> done)
 	{
 		Xunit.Assert.True(EngineLoop.RunUntil(done, 6000), "the frames ran out before the condition held");
+	}
+
+	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth).
+	public static T Make<T>(int depth = 1, Action<T> set = null) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.AddComponent<RectTransform>();
+		T component = go.GetComponent<T>() ?? go.AddComponent<T>();
+		Fill(component, depth);
+		if (set != null) set(component);
+		go.SetActive(true);
+		return component;
+	}
+
+	public static void Fill(Component component, int depth)
+	{
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type type = field.FieldType;
+			if (field.GetValue(component) as UnityEngine.Object != null || type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) continue;
+			GameObject child = new GameObject(field.Name);
+			child.transform.SetParent(component.transform);
+			RectTransform rect = child.AddComponent<RectTransform>();
+			Component value = type == typeof(GameObject) ? null : type == typeof(Transform) || type == typeof(RectTransform) ? rect : child.AddComponent(type);
+			if (value != null && depth > 0) Fill(value, depth - 1);
+			field.SetValue(component, value == null ? (object)child : value);
+		}
 	}
 }
