@@ -58,7 +58,7 @@ public partial class MegaManagerAlliance : MonoBehaviour
     }
     public void StartCallService(string endpoint, string metodo, ObmelorDictionary<string, string> param, System.Action<JSONClass> callback, System.Action<string> errorCallback)
     {
-        StartCoroutine(CallService(endpoint, metodo, param, callback, errorCallback));
+        StartCoroutine(ConnectionManager.Instance.CallService(endpoint, metodo, param, callback, errorCallback));
     }
     public void StartGetPlayerInfo(string playerId, string data, System.Action<string> callback, System.Action<string> errorCallback)
     {
@@ -86,30 +86,6 @@ public partial class MegaManagerAlliance : MonoBehaviour
                 form.AddField(entry.Key, entry.Value);
             }
         }
-    }
-    // The alliance service of the game server: a GET carries the parameters in the query, other methods in the form.
-    private System.Collections.IEnumerator CallService(string endpoint, string method, ObmelorDictionary<string, string> param, System.Action<JSONClass> callback, System.Action<string> errorCallback)
-    {
-        string server = ConnectionManager.Instance.GetUrl(ConnectionManager.SERVICE.GAME);
-        string url = string.Format(CallServiceBaseUrlFormat, server, endpoint);
-        if (method == GetMethod && param != null && param.Count > 0)
-        {
-            List<string> pairs = new List<string>();
-            foreach (KeyValuePair<string, string> entry in param)
-            {
-                pairs.Add(entry.Key + "=" + entry.Value);
-            }
-            url = string.Format(CallServiceGetUrlFormat, server, endpoint, ("?" + string.Join("&", pairs.ToArray())).Replace(" ", "%20"));
-        }
-        EHTTPMethod httpMethod = method == GetMethod ? EHTTPMethod.Get : (method == "POST" ? EHTTPMethod.Post : EHTTPMethod.Put);
-        new HTTPWrapper<CallServiceData>(url, StartCoroutine, OnHTTPInit, OnHTTPResultCallService, httpMethod).Send(new CallServiceData()
-            {
-                method = method,
-                param = param,
-                callback = callback,
-                errorCallback = errorCallback
-            });
-        yield break;
     }
     private void OnHTTPResultCallService(string error, string text, CallServiceData data)
     {
