@@ -48,7 +48,7 @@ public class BattleTests
 	{
 		TestGame.BootPastTutorial();
 		Sound(new GameObject("Main Camera"));
-		MegaManager.Instance.topBar = Make<TopBarController>();
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(0);
 		Player player = PlayerManager.Instance.player;
 		player.autoBattleTs = Utils.GetTimestamp();
 		AutoBattleControl control = new GameObject("autoBattle").AddComponent<AutoBattleControl>();
@@ -70,12 +70,12 @@ public class BattleTests
 		Sound(new GameObject("Main Camera"));
 		_prefabs = new GameObject("prefabs");
 		_prefabs.SetActive(false);
-		DefenseEvolutionController popup = Make<DefenseEvolutionController>();
-		popup.upgradePanel = Make<UIDefenseUpgradePanel>();
+		DefenseEvolutionController popup = TestGame.Make<DefenseEvolutionController>(0);
+		popup.upgradePanel = TestGame.Make<UIDefenseUpgradePanel>(0);
 		popup.upgradePanel.controller = popup;
-		popup.defensePrefab = Make<UIDefense>().gameObject;
+		popup.defensePrefab = TestGame.Make<UIDefense>(0).gameObject;
 		popup.defensePrefab.AddComponent<Toggle>();
-		UIDefenseUpgrade upgrade = Make<UIDefenseUpgrade>();
+		UIDefenseUpgrade upgrade = TestGame.Make<UIDefenseUpgrade>(0);
 		upgrade.gameObject.AddComponent<Toggle>();
 		upgrade.transform.SetParent(popup.defensePrefab.transform);
 		popup.defensePrefab.GetComponent<UIDefense>().upgrades = new[] { upgrade };
@@ -119,13 +119,13 @@ public class BattleTests
 		DefenseEditorManager editor = scene.AddComponent<DefenseEditorManager>();
 		editor.newDefensesPopupControl = Closed<NewOptionsDefensePopup>();
 		editor.defensesEvoPopup = Closed<DefenseEvolutionController>();
-		editor.turretsPerSlotPrefab = Make<UISlotTurretsControl>().gameObject;
+		editor.turretsPerSlotPrefab = TestGame.Make<UISlotTurretsControl>(0).gameObject;
 		editor.turretsPerSlotPrefab.AddComponent<RectTransform>();
 		editor.turretsPerSlotPrefab.transform.SetParent(_prefabs.transform);
-		Make<DefensesBottomPanel>(p =>
+		TestGame.Make<DefensesBottomPanel>(0, p =>
 		{
-			p.titanButtonControl = Make<DefenseIconControl>(c => c.titanIconButton = true);
-			Make<DefenseIconControl>(c => c.button.AddComponent<Button>()).transform.SetParent(Child(Child(Child(p.transform, "Scroll"), "Mask"), "Grid"));
+			p.titanButtonControl = TestGame.Make<DefenseIconControl>(0, c => c.titanIconButton = true);
+			TestGame.Make<DefenseIconControl>(0, c => c.button.AddComponent<Button>()).transform.SetParent(Child(Child(Child(p.transform, "Scroll"), "Mask"), "Grid"));
 		});
 		scene.AddComponent<MegaManagerDefense>();
 		TestGame.Run(() => DefenseEditorManager.SCENARIO_INITIATED);
@@ -219,35 +219,15 @@ public class BattleTests
 		sound.musicsVolume = new float[sound.musics.Length];
 	}
 
-	// A screen component as the scene holds it: each public field naming a GameObject or a component gets one of its own.
-	private static T Make<T>(Action<T> set = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T component = go.AddComponent<T>();
-		foreach (System.Reflection.FieldInfo field in typeof(T).GetFields())
-		{
-			Type type = field.FieldType;
-			if (field.IsStatic || type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type != typeof(Transform))) continue;
-			GameObject child = new GameObject(field.Name);
-			child.transform.SetParent(go.transform);
-			field.SetValue(component, type == typeof(GameObject) ? (object)child : child.AddComponent(type));
-		}
-		if (set != null)
-			set(component);
-		go.SetActive(true);
-		return component;
-	}
-
 	// The tutorial's arrow, pilot popups and see-through button, as the scene holds them.
 	private static TutorialManager TutorialPopups()
 	{
 		TutorialManager tutorial = TutorialManager.instance;
 		tutorial.blocker.transform.Find("Button").gameObject.AddComponent<ButtonThroughControl>();
-		tutorial.arrowControl = Make<ArrowControl>();
-		tutorial.pilotPopupControl = Make<PilotPopupControl>();
-		tutorial.pilotPopupLowControl = Make<PilotPopupControl>();
-		tutorial.pilotPopupNewsControl = Make<PilotPopupNewsControl>();
+		tutorial.arrowControl = TestGame.Make<ArrowControl>(0);
+		tutorial.pilotPopupControl = TestGame.Make<PilotPopupControl>(0);
+		tutorial.pilotPopupLowControl = TestGame.Make<PilotPopupControl>(0);
+		tutorial.pilotPopupNewsControl = TestGame.Make<PilotPopupNewsControl>(0);
 		return tutorial;
 	}
 
