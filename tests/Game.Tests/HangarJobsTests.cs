@@ -341,4 +341,25 @@ public class HangarJobsTests
 		go.SetActive(true);
 		return c;
 	}
+
+	[Fact]
+	public void TheAssemblerAssignsAFreePilotToItsTitanAndSendsPilotAssign()
+	{
+		Player player = BootWith(s => { NewTitan(s, "2", new JsonObject()); ((JsonObject)s["pilots"]["nova"]).Remove("titan"); });
+		Titan titan = player.titans["2"];
+		NewAssemblerController assembler = Make<NewAssemblerController>(a =>
+		{
+			foreach (CardPiece card in new[] { a.bodyPiece, a.legsPiece, a.armLPiece, a.armRPiece }) Table(card);
+			a.pilotsPanel.pilotPrefab = Make<UINewAcademyPilot>(p => p.gameObject.AddComponent<RectTransform>()).gameObject;
+			a.skills = new[] { Make<UIAssemblerSkill>() };
+		});
+		assembler.Init(null, titan.titanData, true);
+		Assert.NotNull(assembler.rootTitan.GetComponentInChildren<Mech>());
+
+		assembler.PilotSelected(Make<UINewAcademyPilot>(p => p.pilot = "nova"));
+		assembler.PilotAssigned();
+
+		Assert.Same(titan, player.pilots["nova"].titan);
+		TestGame.Run(() => Sent("pilot_assign", c => (string)c["pilot"] == "nova" && (int)c["titan"] == 2));
+	}
 }

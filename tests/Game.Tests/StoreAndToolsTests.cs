@@ -206,6 +206,7 @@ public class StoreAndToolsTests
 	public void ALevelUpOfferSentWithTheLoginSettingsReachesThePlayerAndItsBarShowsIt()
 	{
 		TestGame.BootPastTutorial();
+		TestGame.Run(() => PlayerManager.Instance.player.offers != null);
 		int ts = Utils.GetTimestamp();
 		Assert.True(GameServer.Server.Push(TestGame.ServerPlayer.Id, "settings", "login", "{\"offers\":{\"offers\":{\"player_levelup\":{\"2\":" + ts + "}}}}"));
 		TestGame.Run(() => PlayerManager.Instance.player.offers[OfferTypes.PLAYER_LEVEL_UP].ContainsKey("2"));

@@ -1,5 +1,6 @@
-// Stand-ins for UnityEngine.Resources, AssetBundle and asset types: only the game's shipped text assets load; every other load finds nothing (null), as Unity gives for a missing asset.
+// Stand-ins for UnityEngine.Resources, AssetBundle and asset types: only the game's shipped text assets and blank placeholder prefabs (GameObjects described in Resources/<path>.json) load; every other load finds nothing (null), as Unity gives for a missing asset.
 using System;
+using System.Linq;
 namespace UnityEngine
 {
 	public class ScriptableObject : Object { }
@@ -21,7 +22,28 @@ namespace UnityEngine
 			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
 			return System.IO.File.Exists(file) ? new TextAsset { text = System.IO.File.ReadAllText(file), name = System.IO.Path.GetFileName(path) } : null;
 		}
-		public static T Load<T>(string path) where T : Object { return null; }
+		// A GameObject load builds a blank placeholder prefab from Resources/<path>.json: {"name": "...", "components": ["TypeFullName", ...], "children": [same form]}.
+		public static T Load<T>(string path) where T : Object
+		{
+			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+			if (typeof(T) != typeof(GameObject) || !System.IO.File.Exists(file)) return null;
+			// The template sits under an inactive holder kept across scenes, out of the scene as a prefab asset is; a clone of it, or the template moved under an active parent, is live.
+			if (_assets == null) { _assets = new GameObject("Resources"); _assets.SetActive(false); Object.DontDestroyOnLoad(_assets); }
+			using (var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
+				return Build(doc.RootElement, _assets.transform) as T;
+		}
+		static GameObject _assets;
+		static GameObject Build(System.Text.Json.JsonElement e, Transform parent)
+		{
+			GameObject g = new GameObject(e.GetProperty("name").GetString());
+			g.transform.SetParent(parent, false);
+			if (e.TryGetProperty("components", out var components))
+				foreach (var c in components.EnumerateArray())
+					g.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.GetString())).First(t => t != null));
+			if (e.TryGetProperty("children", out var children))
+				foreach (var c in children.EnumerateArray()) Build(c, g.transform);
+			return g;
+		}
 		public static Object Load(string path, Type systemTypeInstance) { return null; }
 		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
 		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(); }
