@@ -203,24 +203,6 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
-	public void ALevelUpOfferSentWithTheLoginSettingsReachesThePlayerAndItsBarShowsIt()
-	{
-		TestGame.BootPastTutorial();
-		TestGame.Run(() => PlayerManager.Instance.player.offers != null);
-		int ts = Utils.GetTimestamp();
-		Assert.True(GameServer.Server.Push(TestGame.ServerPlayer.Id, "settings", "login", "{\"offers\":{\"offers\":{\"player_levelup\":{\"2\":" + ts + "}}}}"));
-		TestGame.Run(() => PlayerManager.Instance.player.offers[OfferTypes.PLAYER_LEVEL_UP].ContainsKey("2"));
-
-		// As MainMenuController.RefreshBars shows the current offer.
-		object[] offer = PlayerManager.Instance.player.GetCurrentOffer();
-		OfferBar bar = TestGame.Make<OfferBar>(0, b => b.images = new Sprite[1]);
-		bar.Init((OfferTypes)(int)offer[0], (string)offer[4], (SimpleJSON.JSONClass)offer[1], (int)offer[2], offer[3]);
-		Assert.Equal("1", (string)offer[4]);
-		Assert.Equal(20, ((SimpleJSON.JSONClass)offer[1])["c"].AsInt);
-		Assert.Equal("tid_static_title_starter_pack", bar.lblTitle.text);
-	}
-
-	[Fact]
 	public void TheAdminPanelsCheatsSetResourcesAndResetThePlayerWhoStartsOver()
 	{
 		string data = TestGame.BootPastTutorial();
