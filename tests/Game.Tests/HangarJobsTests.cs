@@ -113,6 +113,22 @@ public class HangarJobsTests
 	}
 
 	[Fact]
+	public void RepairAllRepairsEveryDamagedTitanOfTheHangarForTheirCostsTogether()
+	{
+		Player player = BootWith(s => { s["titans"]["1"]["armor"] = 1; NewTitan(s, "2", new JsonObject { ["armor"] = 1 }); });
+		Titan first = player.titans["1"], second = player.titans["2"];
+		HangarController hangar = HangarScreen();
+		int cost = first.repairCost[0] + second.repairCost[0];
+
+		hangar.RepairAllPressed();
+
+		Assert.Equal(first.stats.armor, first.armor);
+		Assert.Equal(second.stats.armor, second.armor);
+		Assert.Equal(500 - cost, player.GetTitanium());
+		TestGame.Run(() => Sent("titan_repair", c => (int)c["titan"] == 1) && Sent("titan_repair", c => (int)c["titan"] == 2));
+	}
+
+	[Fact]
 	public void ASkillIsLevelledWithResourcesAndAPointAndThePointsAreRefilledWithCredits()
 	{
 		// a pilot above level 1 (xp_min 100) with its first skill at level 1
@@ -163,6 +179,44 @@ public class HangarJobsTests
 	{
 		Player player = BootWith(s => { });
 		int pieces = player.GetTitanParts().Count;
+		NewForgeController forge = Forge();
+
+		forge.buttons[0].ClaimPressed();
+
+		// forge box 1: free once (then 100 titanium), three rolls, one roll a wait of 3600 s
+		Assert.Equal(500, player.GetTitanium());
+		Assert.False(player.forge.HasFree(1));
+		Assert.NotEqual(0, player.forge.startTs);
+		// back on the boxes once the box's closing tween is over, the box opened and its content's speed-up pressed
+		forge.HomePressed();
+		StandIn.EngineLoop.RunFrame();
+		forge.buttons[0].Pressed();
+		forge.buttons[0].boxContentController.SpeedupPressed();
+		// wait_c: 5 credits end the wait
+		Assert.Equal(0, player.forge.startTs);
+		Assert.Equal(45, player.GetCredits());
+		TestGame.Run(() => Sent("forge_package", c => (int)c["package"] == 1 && c["pieces"].AsArray().Count == player.GetTitanParts().Count - pieces) && Sent("forge_recharge"));
+	}
+
+	[Fact]
+	public void APaidForgeBoxTakesItsCostAndTheNextIsRefusedWhenThePlayerCannotPay()
+	{
+		Player player = BootWith(s => s["resources"]["t"] = 300);
+		NewForgeController forge = Forge();
+
+		forge.buttons[1].ClaimPressed();
+
+		// forge box 2: 200 titanium, one roll
+		Assert.Equal(100, player.GetTitanium());
+		TestGame.Run(() => Sent("forge_package", c => (int)c["package"] == 2));
+		forge.BuyNextPressed();
+		Assert.Equal(100, player.GetTitanium());
+		Assert.True(PopupManager.Instance.popupNoResources.gameObject.activeSelf);
+	}
+
+	// The forge screen as the scene holds it (its box button and reward card prefabs), opened.
+	private static NewForgeController Forge()
+	{
 		Make<SharedEffectsManager>();
 		NewForgeController forge = Make<NewForgeController>(f =>
 		{
@@ -192,22 +246,7 @@ public class HangarJobsTests
 			new GameObject("Text").AddComponent<Text>().gameObject.AddComponent<UILocalization>().transform.SetParent(f.btnBuyNext.transform);
 		});
 		forge.Init();
-
-		forge.buttons[0].ClaimPressed();
-
-		// forge box 1: free once (then 100 titanium), three rolls, one roll a wait of 3600 s
-		Assert.Equal(500, player.GetTitanium());
-		Assert.False(player.forge.HasFree(1));
-		Assert.NotEqual(0, player.forge.startTs);
-		// back on the boxes once the box's closing tween is over, the box opened and its content's speed-up pressed
-		forge.HomePressed();
-		StandIn.EngineLoop.RunFrame();
-		forge.buttons[0].Pressed();
-		forge.buttons[0].boxContentController.SpeedupPressed();
-		// wait_c: 5 credits end the wait
-		Assert.Equal(0, player.forge.startTs);
-		Assert.Equal(45, player.GetCredits());
-		TestGame.Run(() => Sent("forge_package", c => (int)c["package"] == 1 && c["pieces"].AsArray().Count == player.GetTitanParts().Count - pieces) && Sent("forge_recharge"));
+		return forge;
 	}
 
 	// A piece card's stats table: its five stars and the damage icon under its attack root.
@@ -250,12 +289,13 @@ public class HangarJobsTests
 		state["titans"][id] = titan;
 	}
 
-	// A hangar card as the scene holds it, its repair button on a canvas, the speed-up buttons with their icon, credits and text children.
+	// A hangar card as the scene holds it, its three stars, its repair button on a canvas, the speed-up buttons with their icon, credits and text children.
 	private static HangarTitanVisualizer Hangar(Titan titan)
 	{
 		return Make<HangarTitanVisualizer>(v =>
 		{
 			v.titan = titan;
+			for (int i = 0; i < 3; i++) new GameObject("star").AddComponent<Image>().transform.SetParent(v.stars.transform);
 			v.repairButton.gameObject.AddComponent<RectTransform>().SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
 			foreach (Component button in new Component[] { v.assembleSpeedUp, v.speedButton })
 			{
@@ -266,6 +306,26 @@ public class HangarJobsTests
 				button.transform.Find("Text").gameObject.AddComponent<RectTransform>().gameObject.AddComponent<Text>();
 			}
 		});
+	}
+
+	// The hangar screen as the scene holds it, a card a collection under its centre in front of the camera, opened (the main menu hides its loading panel).
+	private static HangarController HangarScreen()
+	{
+		GameObject center = new GameObject("center");
+		foreach (TitanCollectionData data in GameDataManager.Instance.titanTypesPlain)
+		{
+			Hangar(null).transform.SetParent(center.transform);
+		}
+		center.transform.position = new Vector3(0, 0, 10);
+		Make<MainMenuController>().enabled = false;
+		HangarController hangar = Make<HangarController>(h =>
+		{
+			h.center = center;
+			h.snap = Make<SimpleRectSnap>();
+			h.mainPanel.AddComponent<RectTransform>();
+		});
+		hangar.Init();
+		return hangar;
 	}
 
 	// A player past the first tutorial whose kept state the server changed before the next start, with the scene's sound and popup managers, top bar and the shared prefabs that payments show.
