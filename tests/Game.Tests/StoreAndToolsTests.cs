@@ -118,6 +118,74 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
+	public void AnOfferThatReachesThePlayerShowsOnItsBarAndInTheStoreAndAPaidOneGivesItsContentAndSendsPurchaseClaim()
+	{
+		TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		// This start's own offers reply (an empty set; only it sets the new ConnectionManager's offers) is handled before the offer is pushed, so it can't overwrite it.
+		TestGame.Run(() => ConnectionManager.Instance.offers != null);
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(1, t => t.buildingInfo.gameObject.SetActive(false));
+		MakeSoundAndPopups();
+		PopupManager popups = PopupManager.Instance;
+		PopupStore.m_StoreController = null;
+		popups.popupStore = TestGame.Make<PopupStore>(1, s => s.topBar.buildingInfo.gameObject.SetActive(false)).GetComponent<RectTransform>();
+		OfferInStore offer = TestGame.Make<OfferInStore>(0, o => TestGame.Fill(o.gameObject.AddComponent<StoreManager>(), 0));
+		popups.popupOffer = offer.GetComponent<RectTransform>();
+		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
+		menu.enabled = false;
+		menu.buildingButtons = new BuildingButton[0];
+		menu.offerBar = TestGame.Make<OfferBar>(0, b => b.images = new Sprite[1]);
+		menu.offerBar.gameObject.SetActive(false);
+		menu.forgeBar = TestGame.Make<MainMenuBar>(0);
+		menu.timeBoxBar = TestGame.Make<TimeBoxBar>(0);
+		menu.rootForgeBadge = new GameObject("ForgeBadge");
+		menu.lblForgeBadge = TestGame.Make<Text>();
+
+		int start = Utils.GetTimestamp() - 3600;
+		// The time left, as a frame at most a second ago showed it.
+		Func<string, bool> timeLeft = text => new[] { 0, 1 }.Any(s => text == Utils.SecondsToDHMS(start + 86400 - Utils.GetTimestamp() + s));
+		Assert.True(GameServer.Server.Push(TestGame.ServerPlayer.Id, "settings", "login", "{\"offers\":{\"offers\":{\"player_levelup\":{\"2\":" + start + "}}}}"));
+		TestGame.Run(() => menu.offerBar.gameObject.activeSelf);
+		StandIn.EngineLoop.RunFrame();
+		// store.json player_levelup "2": 20 credits, a speed-up, a nova card and a tank body, for 86400 s
+		Assert.Equal(LocalizationManager.Instance.GetText("tid_static_title_starter_pack"), menu.offerBar.lblTitle.text);
+		Assert.True(timeLeft(menu.offerBar.lblTimer.text));
+
+		menu.offerBar.Pressed();
+		Assert.Equal(LocalizationManager.Instance.GetText("tid_loading_price"), offer.lblPrice.text);
+		TestGame.Run(() => PopupStore.m_StoreController != null);
+		menu.offerBar.Pressed();
+		StandIn.EngineLoop.RunFrame();
+		Assert.Equal(PopupStore.m_StoreController.products.WithID(BundleVersionBindings.BundleIdentifier + ".offer_levelup_2").metadata.localizedPriceString, offer.lblPrice.text);
+		Assert.True(timeLeft(offer.lblTimer.text));
+		Assert.Equal("20", offer.lblCreditsNumber.text);
+		Assert.Equal("1", offer.speedUpsNumber.text);
+		Assert.Equal("Nova", offer.lblPilotName.text);
+		Assert.NotNull(offer.titanPlaceStarter.GetComponentInChildren<Mech>());
+
+		int credits = player.GetCredits();
+		int speedUps = player.speedUps[1];
+		int cards = ((AcademyBuilding)player.GetBuildingByBuildingType(BuildingType.ACADEMY)).GetPilotsCards("nova");
+		StandInStore.AnswerPaid = true;
+		try
+		{
+			offer.BuyPressed();
+			TestGame.Run(() => !offer.gameObject.activeSelf);
+		}
+		finally
+		{
+			StandInStore.AnswerPaid = false;
+			PopupStore.m_StoreController = null;
+		}
+		Assert.Equal(credits + 20, player.GetCredits());
+		Assert.Equal(speedUps + 1, player.speedUps[1]);
+		Assert.Equal(cards + 1, ((AcademyBuilding)player.GetBuildingByBuildingType(BuildingType.ACADEMY)).GetPilotsCards("nova"));
+		Assert.Empty(player.offers[OfferTypes.PLAYER_LEVEL_UP]);
+		Assert.False(menu.offerBar.gameObject.activeSelf);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "purchase_claim" && (string)c["id"] == BundleVersionBindings.BundleIdentifier + ".offer_levelup_2" && c["pieces"].AsArray().Count == 1));
+	}
+
+	[Fact]
 	public void ChoosingALanguageKeepsItInTheOptionsAndTheNextLoginAsksForIt()
 	{
 		string data = TestGame.BootPastTutorial();
