@@ -120,7 +120,7 @@ public class AllianceWarMemberSlot : MonoBehaviour
 		playerData = data;
 		if (!string.IsNullOrEmpty(player.mapHash))
 		{
-			_mapName = player.id + "/" + player.mapHash;
+			_mapName = player.id + "_" + player.mapHash;
 		}
 		else
 		{

@@ -53,7 +53,7 @@ public class DefenseEditorManager : MonoBehaviour
 	public static void GetTheDefenseScenario(Action<bool, string> callback, Func<IEnumerator, Coroutine> startCoroutine, bool pvp, string levelName, bool showLoading)
 	{
 		ObmelorDictionary<string, string> fields = Utils.CreateCommonDictionary("-1");
-		fields.Add("player", levelName);
+		fields["player"] = levelName;
 		startCoroutine(ConnectionManager.Instance.CallService("player/map", "GET", fields,
 			json => callback(true, json["data"]["map"].ToString()),
 			error => callback(false, error)));

@@ -92,6 +92,7 @@ namespace GameServer
 				{
 					JsonObject player = state.Find(member).Settings();
 					player["power"] = (int?)state.Find(member).CopyState()["player"]["power"] ?? 0;
+					player["map"] = BattleRoutes.Maps.TryGetValue(int.Parse(member), out string map) ? ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)) : string.Empty;
 					players[member] = player;
 				}
 				JsonObject shown = (JsonObject)alliance.DeepClone();
@@ -107,7 +108,7 @@ namespace GameServer
 				return Server.Success(new JsonObject
 				{
 					["alliance"] = shown, ["players"] = players,
-					["war"] = War.DeepClone(), ["joined_war"] = (bool?)alliance["joined_war"] ?? false, ["wonder"] = 0
+					["war"] = War.DeepClone(), ["joined_war"] = (bool?)alliance["joined_war"] ?? false, ["wonder"] = War["wonder"].DeepClone()
 				});
 			}
 		}
@@ -203,8 +204,8 @@ namespace GameServer
 			}
 		}
 
-		// The war that alliances can join now (alliance_wars.json "wars"): step 1 is the days of peace before it.
-		public static readonly JsonObject War = new JsonObject { ["war"] = 1, ["step"] = 1, ["days"] = 0 };
+		// The war that alliances can join now (alliance_wars.json "wars"): step 1 is the days of peace before it. wonder: the alliance that holds the wonder.
+		public static readonly JsonObject War = new JsonObject { ["war"] = 1, ["step"] = 1, ["days"] = 0, ["wonder"] = 0 };
 
 		// The alliance joins the coming war; the join cost of its level (alliance_wars.json "cost") comes from its funds.
 		[Route("PUT alliance/joinwar")]
@@ -228,15 +229,22 @@ namespace GameServer
 
 		private static readonly Dictionary<int, JsonObject> _locks = new Dictionary<int, JsonObject>();
 
-		// Who edits the alliance's defence map: data.ts is when the holder took it (0 for nobody).
+		// The lock of the alliance's defence map, and in the war's third step the one lock of the wonder (key 0), held by its attacker or its repairing owner.
+		private static int LockKey(PlayerRecord caller)
+		{
+			return (int)War["step"] >= 3 ? 0 : (int)caller.CopyState()["player"]["alliance"];
+		}
+
+		// Who edits the map: data.ts is when the holder took it (0 for nobody), data.alliance the holder's alliance.
 		[Route("GET alliance/lock")]
 		public static JsonObject GetLock(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
 		{
-			int id = (int)caller.CopyState()["player"]["alliance"];
+			int id = LockKey(caller);
 			lock (_lock)
 			{
 				JsonObject held;
-				return Server.Success(new JsonObject { ["ts"] = _locks.TryGetValue(id, out held) ? held["ts"].DeepClone() : 0, ["alliance"] = id });
+				bool taken = _locks.TryGetValue(id, out held);
+				return Server.Success(new JsonObject { ["ts"] = taken ? held["ts"].DeepClone() : 0, ["alliance"] = taken ? held["alliance"].DeepClone() : id });
 			}
 		}
 
@@ -244,7 +252,7 @@ namespace GameServer
 		[Route("PUT alliance/lock")]
 		public static JsonObject PutLock(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
 		{
-			int id = (int)caller.CopyState()["player"]["alliance"];
+			int id = LockKey(caller);
 			JsonNode times = JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "alliance_wars.json")))["const"];
 			lock (_lock)
 			{
@@ -252,10 +260,109 @@ namespace GameServer
 				bool free = !_locks.TryGetValue(id, out held) || (int)held["player"] == caller.Id || (int)held["ts"] + (int)times["edit_time"] + (int)times["margin_time"] <= ServerState.Now();
 				if (free)
 				{
-					_locks[id] = held = new JsonObject { ["player"] = caller.Id, ["ts"] = ServerState.Now() };
+					_locks[id] = held = new JsonObject { ["player"] = caller.Id, ["ts"] = ServerState.Now(), ["alliance"] = caller.CopyState()["player"]["alliance"].DeepClone() };
 				}
 				return Server.Success(new JsonObject { ["acquired"] = free, ["ts"] = held["ts"].DeepClone() });
 			}
+		}
+
+		private static readonly Dictionary<string, JsonObject> _maps = new Dictionary<string, JsonObject>();
+
+		// The alliance's defence map by its hash: the layout and the titans placed on it ("<id>_ref": owner_titan).
+		[Route("GET alliance/map/edit")]
+		public static JsonObject GetMap(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			lock (_lock)
+			{
+				JsonObject map;
+				return Server.Success(_maps.TryGetValue(fields["map"], out map) ? map.DeepClone() : new JsonObject { ["map"] = new JsonObject(), ["titans"] = new JsonObject() });
+			}
+		}
+
+		// A saved map gets a new hash; titans lists the ones placed (id, ref) and removed (id) since the last save.
+		[Route("POST alliance/map/edit")]
+		public static JsonObject SaveMap(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			lock (_lock)
+			{
+				JsonObject alliance = _alliances[(int)caller.CopyState()["player"]["alliance"]];
+				JsonObject old, titans = _maps.TryGetValue((string)alliance["map"], out old) ? (JsonObject)old["titans"].DeepClone() : new JsonObject();
+				foreach (JsonNode titan in JsonNode.Parse(fields["titans"]).AsArray())
+				{
+					titans.Remove(titan["id"] + "_ref");
+					if (titan["ref"] != null)
+					{
+						titans[titan["id"] + "_ref"] = titan["ref"].DeepClone();
+					}
+				}
+				string hash = (_maps.Count + 1).ToString();
+				_maps[hash] = new JsonObject { ["map"] = JsonNode.Parse(fields["map"]), ["titans"] = titans };
+				alliance["map"] = hash;
+				return Server.Success(new JsonObject { ["map"] = hash });
+			}
+		}
+
+		// The wonder's turrets that attacks damaged, as the last one left them ("<uid>_armor"); a repair takes them off.
+		private static readonly JsonObject _wonder = new JsonObject();
+
+		// The wonder is fought on its owner's defence map.
+		[Route("GET alliance/map")]
+		public static JsonObject WonderMap(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			lock (_lock)
+			{
+				JsonObject owner;
+				return Server.Success(new JsonObject { ["hash"] = _alliances.TryGetValue((int)War["wonder"], out owner) ? owner["map"].DeepClone() : string.Empty, ["state"] = _wonder.DeepClone() });
+			}
+		}
+
+		// result: the attacker's turrets left ({uid: armor}), or the ids that the owner repaired ([uid, ...]).
+		[Route("POST alliance/map")]
+		public static JsonObject WonderResult(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			JsonNode result = JsonNode.Parse(fields["result"]);
+			lock (_lock)
+			{
+				if (result is JsonArray)
+				{
+					foreach (JsonNode uid in result.AsArray())
+					{
+						_wonder.Remove(uid + "_armor");
+					}
+				}
+				else
+				{
+					foreach (KeyValuePair<string, JsonNode> turret in result.AsObject())
+					{
+						_wonder[turret.Key + "_armor"] = turret.Value.DeepClone();
+					}
+				}
+				return Server.Success(new JsonObject());
+			}
+		}
+
+		// The attack on the wonder, or its repair, is over: its lock is free.
+		[Command("pva_end_attack")]
+		private static void WonderAttackEnd(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			lock (_lock)
+			{
+				_locks.Remove(0);
+			}
+		}
+
+		[Command("pva_end_defense")]
+		private static void WonderRepairEnd(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			WonderAttackEnd(state, player, command);
+		}
+
+		// A player's defence map that an attack is fought on: player is "<id>_<map hash>" (an alliance war member) or "<id>/<map hash>".
+		[Route("GET player/map")]
+		public static JsonObject MemberMap(ServerState state, PlayerRecord caller, Dictionary<string, string> fields)
+		{
+			string map;
+			return BattleRoutes.Maps.TryGetValue(int.Parse(fields["player"].Split('_', '/')[0]), out map) ? Server.Success(new JsonObject { ["map"] = JsonNode.Parse(map) }) : null;
 		}
 
 		// An applicant accepted by a member who may accept: the applicant joins at the lowest rank.

@@ -9,8 +9,17 @@ using UnityEngine.UI;
 using Xunit;
 using Fields = System.Collections.Generic.Dictionary<string, string>;
 
-public class AllianceTests
+public class AllianceTests : IDisposable
 {
+	// The war's step and wonder on the server stand-in, and the flags that the war's scenes leave set, back as a new test expects them.
+	public void Dispose()
+	{
+		GameServer.AllianceRoutes.War["step"] = 1;
+		GameServer.AllianceRoutes.War["wonder"] = 0;
+		GlobalVariables.Defense.GO_TO_ALLIANCES = GlobalVariables.PvP.ALLIANCE_WAR_BATTLE = GlobalVariables.PvP.IS_ALLIANCE_WARS = false;
+		GlobalVariables.PvP.EXIT_TARGET = PvPExitTarget.NULL;
+	}
+
 	[Fact]
 	public void CreatingAnAllianceWithAUniqueNameTakesTheCostSendsAllianceEditAndOpensIt()
 	{
@@ -350,7 +359,7 @@ public class AllianceTests
 	}
 
 	[Fact]
-	public void DuringThePeaceTheCaptainJoinsTheComingWarAtTheJoinCostAndTakesTheDefenceMapLock()
+	public void DuringThePeaceTheCaptainJoinsTheComingWarAtTheJoinCostTakesTheDefenceMapLockAndSavesTheMap()
 	{
 		TestGame.BootPastTutorial();
 		GameServer.PlayerRecord me = TestGame.ServerPlayer;
@@ -373,25 +382,28 @@ public class AllianceTests
 		TestGame.Run(() => TestGame.Scene == "AllianceDefenseEditor");
 		Assert.True(MegaManagerAllianceDefense.INITIAL_EDITING);
 		Assert.Equal(GlobalVariables.PvP.TS_START_LOCK, (int)GameServer.AllianceRoutes.GetLock(TestGame.Server, me, null)["data"]["ts"]);
-		GlobalVariables.Defense.GO_TO_ALLIANCES = false; // the editor's way back to the wars screen, not taken here
+
+		AllianceMapScene(true).SetActive(true);
+		TestGame.Run(() => DefenseEditorManager.SCENARIO_INITIATED && (string)GameServer.AllianceRoutes.Find(id)["map"] != string.Empty);
+		UIButtonExit exit = new GameObject("Exit").AddComponent<UIButtonExit>();
+		exit.defenseEditor = true;
+		exit.OnClick();
+		TestGame.Run(() => me.Commands.Any(c => (string)c["cmd"] == "titan_send") && TestGame.Scene == "AllianceScene");
+		JsonNode map = GameServer.AllianceRoutes.GetMap(TestGame.Server, me, new Fields { ["map"] = (string)GameServer.AllianceRoutes.Find(id)["map"] })["data"];
+		Assert.Equal(380, (int)map["map"]["slots"][0]["z"]);
 	}
 
 	[Fact]
-	public void OnceTheWarBeginsTheMapShowsTheJoinedAlliancesAndAnEnemysMembersCanBeChosen()
+	public void OnceTheWarBeginsAMemberAttacksAnEnemyMemberOnHisMapAndTheLostBattleSendsApvpStartAndApvpEnd()
 	{
 		TestGame.BootPastTutorial();
 		GameServer.PlayerRecord me = TestGame.ServerPlayer, foe = Named("Foe");
-		int mine = NewAlliance(me, "Home"), theirs = NewAlliance(foe, "Enemy");
-		foreach (GameServer.PlayerRecord captain in new[] { me, foe })
-		{
-			GameServer.AllianceRoutes.FundSend(TestGame.Server, captain, new JsonObject { ["cmd"] = "fund_send", ["t"] = 100 });
-			GameServer.AllianceRoutes.JoinWar(TestGame.Server, captain, null);
-		}
+		int mine = War(me, "Home"), theirs = War(foe, "Enemy");
+		GameServer.BattleRoutes.Maps[foe.Id] = "{\"grid\":[],\"slots\":[{\"w\":15,\"h\":6,\"x\":8,\"z\":100}],\"obstacles\":[]}";
 		GameServer.AllianceRoutes.War["step"] = 2;
 		MegaManagerAlliance scene = AllianceScene();
 		MyAlliancePanel alliance = scene.controller.myAlliancePanel;
 		TestGame.Run(() => alliance.panelMy.lblAllianceName.text.StartsWith("Home"));
-
 		alliance.WarPressed();
 		AllianceWarMapManager map = alliance.panelWars.mapManagerPanel;
 		TestGame.Run(() => map.gameObject.activeInHierarchy && !alliance.blocker.gameObject.activeSelf);
@@ -399,8 +411,143 @@ public class AllianceTests
 		map.countires.Single(c => c.lblName.text == (string)GameServer.AllianceRoutes.Find(theirs)["name"]).AttackPressed();
 		AllianceWarAttackPopup attack = scene.controller.attackPopup;
 		TestGame.Run(() => attack.gameObject.activeSelf && !attack.blocker.gameObject.activeSelf);
-		Assert.Contains(attack.memberSlot.transform.parent.GetComponentsInChildren<AllianceWarMemberSlot>(), m => m.gameObject != attack.memberSlot);
-		GameServer.AllianceRoutes.War["step"] = 1;
+		int attacks = PlayerManager.Instance.player.allianceWarAttacks;
+
+		attack.memberSlot.transform.parent.GetComponentsInChildren<AllianceWarMemberSlot>().Single(m => m.gameObject != attack.memberSlot).AttackPressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		Assert.Equal(attacks - 1, PlayerManager.Instance.player.allianceWarAttacks);
+		AllianceMapScene(false).SetActive(true);
+		TestGame.Run(() => ObjectCreationManager.instance.slotsObjects.Count > 0);
+		PlayModeUIControl.instance.LoseGame();
+
+		TestGame.Run(() => me.Commands.Any(c => (string)c["cmd"] == "apvp_end"));
+		JsonObject start = me.Commands.Single(c => (string)c["cmd"] == "apvp_start"), end = me.Commands.Single(c => (string)c["cmd"] == "apvp_end");
+		Assert.Equal(foe.Id, (int)start["defender"]);
+		Assert.Equal(foe.Id, (int)end["defender"]);
+		Assert.False((bool)end["win"]);
+	}
+
+	[Fact]
+	public void InTheWarsLastStepTheWondersOwnerTakesItsLockRepairsItsMapAndSendsPvaEndDefense()
+	{
+		TestGame.BootPastTutorial();
+		GameServer.PlayerRecord me = TestGame.ServerPlayer;
+		int mine = War(me, "Owner"), theirs = War(Named("Foe"), "Enemy");
+		GameServer.AllianceRoutes.SaveMap(TestGame.Server, me, new Fields { ["map"] = "{\"grid\":[],\"slots\":[{\"w\":15,\"h\":6,\"x\":8,\"z\":380}],\"obstacles\":[],\"barrier\":0}", ["titans"] = "[]" });
+		GameServer.AllianceRoutes.War["wonder"] = mine;
+		AllianceWarMapManager map = WarMap("Owner");
+
+		map.HideWonderOccupiedPopup();
+		map.wonderCountry.AttackPressed();
+		TestGame.Run(() => TestGame.Scene == "AllianceDefenseEditor");
+		Assert.False(MegaManagerAllianceDefense.INITIAL_EDITING);
+		Assert.Equal(mine, (int)GameServer.AllianceRoutes.GetLock(TestGame.Server, me, null)["data"]["alliance"]);
+		AllianceMapScene(true).SetActive(true);
+		TestGame.Run(() => DefenseEditorManager.SCENARIO_INITIATED);
+		Assert.Single(ObjectCreationManager.instance.slotsObjects);
+		UIButtonExit exit = new GameObject("Exit").AddComponent<UIButtonExit>();
+		exit.defenseEditor = true;
+		exit.OnClick();
+
+		TestGame.Run(() => me.Commands.Any(c => (string)c["cmd"] == "pva_end_defense") && TestGame.Scene == "AllianceScene");
+		Assert.Contains(me.Requests, r => r.Method == "POST" && r.Path == "alliance/map" && r.Fields["result"] == "[]");
+	}
+
+	[Fact]
+	public void AnAttackerTakesTheWondersLockSendsPvaStartOnItsOwnersMapAndItsEndSendsPvaEndAttack()
+	{
+		TestGame.BootPastTutorial();
+		GameServer.PlayerRecord me = TestGame.ServerPlayer, foe = Named("Foe");
+		int mine = War(me, "Raider"), theirs = War(foe, "Owner");
+		GameServer.AllianceRoutes.SaveMap(TestGame.Server, foe, new Fields { ["map"] = "{\"grid\":[],\"slots\":[{\"w\":15,\"h\":6,\"x\":8,\"z\":380}],\"obstacles\":[],\"barrier\":0}", ["titans"] = "[]" });
+		GameServer.AllianceRoutes.War["wonder"] = theirs;
+		AllianceWarMapManager map = WarMap("Raider");
+
+		map.HideWonderOccupiedPopup();
+		map.wonderCountry.AttackPressed();
+		TestGame.Run(() => TestGame.Scene == "AllianceBattleEditor");
+		Assert.True(GlobalVariables.PvP.ALLIANCE_WAR_BATTLE);
+		Assert.Equal(mine, (int)GameServer.AllianceRoutes.GetLock(TestGame.Server, foe, null)["data"]["alliance"]);
+		AllianceMapScene(false).SetActive(true);
+		TestGame.Run(() => ObjectCreationManager.instance.slotsObjects.Count > 0);
+		Assert.True(GlobalVariables.IN_PLAY_MODE && MegaManagerBattle.instance.isPvP);
+		SelectTeamPopupControl_NEW team = SelectTeam();
+		team.Init(null, new GameObject[0], false, GameDataManager.Instance.pvpStartData[GlobalVariables.PvP.LEVEL].maxTitans);
+		team.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
+		team.AttackPressedPvP();
+		TestGame.Run(() => me.Commands.Any(c => (string)c["cmd"] == "pva_start"));
+		Assert.Equal(1, (int)me.Commands.Single(c => (string)c["cmd"] == "pva_start")["titans"][0]);
+		MegaManagerBattle.instance.Quit();
+
+		TestGame.Run(() => me.Commands.Any(c => (string)c["cmd"] == "pva_end_attack") && TestGame.Scene == "AllianceScene");
+		Assert.Contains(me.Requests, r => r.Method == "POST" && r.Path == "alliance/map");
+	}
+
+	[Fact]
+	public void TheWonderShowsTheRewardsOfTheComingWarForTheAlliancesLevel()
+	{
+		TestGame.BootPastTutorial();
+		NewAlliance(TestGame.ServerPlayer, "Prize");
+		MyAlliancePanel alliance = AllianceScene().controller.myAlliancePanel;
+		TestGame.Run(() => alliance.panelMy.lblAllianceName.text.StartsWith("Prize"));
+		alliance.WarPressed();
+		AllianceWarsPrepareToWarPanel prepare = alliance.panelWars.preparePanel;
+		TestGame.Run(() => prepare.gameObject.activeInHierarchy && !alliance.blocker.gameObject.activeSelf);
+		PopupManager.Instance.popupAllianceWarsRewardPrefabRef = Placeholder<PopupAllianceWarsRewards>("PopupAllianceWarsRewards");
+
+		prepare.WonderPressed();
+
+		AllianceWarRewardPanel rewards = PopupManager.Instance.canvas.GetComponentInChildren<AllianceWarRewardPanel>();
+		Assert.Equal(GameDataManager.Instance.allianceData.warRewards[1][1].c.ToString(), rewards.lblCredits.text);
+		Assert.True(rewards.creditsRoot.activeSelf);
+		Assert.False(rewards.pieceRoot.activeSelf || rewards.pilotsRoot.activeSelf || rewards.titaniumRoot.activeSelf);
+		rewards.GetComponentInParent<PopupAllianceWarsRewards>().Close();
+		Assert.Null(PopupManager.Instance.canvas.GetComponentInChildren<AllianceWarRewardPanel>());
+	}
+
+	// The battle's select-team popup as UIManager.SelectTeamPvPSwitch opens it (BattleTests' SelectTeam).
+	private static SelectTeamPopupControl_NEW SelectTeam()
+	{
+		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
+		canvas.worldCamera = Camera.main;
+		Func<Transform, string, Transform> child = (parent, name) =>
+		{
+			Transform t = new GameObject(name).transform;
+			t.SetParent(parent);
+			return t;
+		};
+		return TestGame.Make<SelectTeamPopupControl_NEW>(0, p =>
+		{
+			p.transform.SetParent(canvas.transform);
+			p.attackButton.AddComponent<Button>();
+			p.autoBattleButton.transform.SetParent(child(p.transform, "autoBattle"));
+			p.difficultyMeter.transform.SetParent(child(p.transform, "difficulty"));
+			p.gridTitansFromHangar.gameObject.AddComponent<ScrollRect>();
+			TestGame.Make<TitanSelectTeamPopupControl_NEW>(1).transform.SetParent(child(child(p.gridTitansFromHangar, "Viewport"), "Grid"));
+			for (int i = 0; i < 3; i++)
+				TestGame.Make<SelectedTitanIcon_NEW>(1).transform.SetParent(p.gridTitansSelected);
+		});
+	}
+
+	// An alliance of the player's that joined the coming war.
+	private static int War(GameServer.PlayerRecord captain, string prefix)
+	{
+		int id = NewAlliance(captain, prefix);
+		GameServer.AllianceRoutes.FundSend(TestGame.Server, captain, new JsonObject { ["cmd"] = "fund_send", ["t"] = 100 });
+		GameServer.AllianceRoutes.JoinWar(TestGame.Server, captain, null);
+		return id;
+	}
+
+	// The war map in the war's third step, opened from the alliance's war button.
+	private static AllianceWarMapManager WarMap(string alliance)
+	{
+		GameServer.AllianceRoutes.War["step"] = 3;
+		MyAlliancePanel panel = AllianceScene().controller.myAlliancePanel;
+		TestGame.Run(() => panel.panelMy.lblAllianceName.text.StartsWith(alliance));
+		panel.WarPressed();
+		AllianceWarMapManager map = panel.panelWars.mapManagerPanel;
+		TestGame.Run(() => map.gameObject.activeInHierarchy && !panel.blocker.gameObject.activeSelf && map.wonderCountry.btnAttack.gameObject.activeSelf);
+		return map;
 	}
 
 	// Runs frames for up to ten seconds of real time: the donation's polling makes frames too quick for TestGame.Run's frame count.
@@ -412,6 +559,20 @@ public class AllianceTests
 			EngineLoop.RunFrame();
 		}
 		Assert.True(done(), "the time ran out before the condition held");
+	}
+
+	// A blank placeholder for a prefab the art left out, kept in the loader's prefab cache under the holder's uri as a precache keeps it.
+	private static GameObjectHolder Placeholder<T>(string uri) where T : Component
+	{
+		GameObject prefabs = new GameObject("prefabs");
+		prefabs.SetActive(false);
+		GameObject prefab = new GameObject(uri);
+		prefab.transform.SetParent(prefabs.transform);
+		prefab.AddComponent<RectTransform>();
+		Fill(prefab.AddComponent<T>());
+		object cache = typeof(CachingLoader).GetField("_cachedPrefabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CachingLoader.Instance);
+		((System.Collections.Generic.Dictionary<string, UnityEngine.Object>)cache)[uri] = prefab;
+		return new GameObjectHolder { uri = uri };
 	}
 
 	private static void Join(GameServer.PlayerRecord member, int alliance)
@@ -453,14 +614,7 @@ public class AllianceTests
 		EngineLoop.RunFrame();
 		GameObject root = SceneObjects();
 		root.AddComponent<AllianceWarsCallCenter>();
-		GameObject loading = new GameObject("LoadingPanel");
-		loading.transform.SetParent(root.transform);
-		loading.AddComponent<RectTransform>();
-		GameObject doors = new GameObject("panel");
-		doors.transform.SetParent(loading.transform);
-		new GameObject("DoorRight").AddComponent<RectTransform>().transform.SetParent(doors.transform);
-		new GameObject("DoorLeft").AddComponent<RectTransform>().transform.SetParent(doors.transform);
-		loading.AddComponent<UILoadingPanelControl>();
+		LoadingPanel(root);
 		MegaManagerAlliance mega = Fill(root.AddComponent<MegaManagerAlliance>());
 		AllianceCreatePanel create = mega.controller.createFindPScreen.createPanel;
 		create.createButtonText.gameObject.AddComponent<UILocalization>();
@@ -488,6 +642,92 @@ public class AllianceTests
 		}
 		root.SetActive(true);
 		return mega;
+	}
+
+	private static void LoadingPanel(GameObject root)
+	{
+		GameObject loading = new GameObject("LoadingPanel");
+		loading.transform.SetParent(root.transform);
+		loading.AddComponent<RectTransform>();
+		GameObject doors = new GameObject("panel");
+		doors.transform.SetParent(loading.transform);
+		new GameObject("DoorRight").AddComponent<RectTransform>().transform.SetParent(doors.transform);
+		new GameObject("DoorLeft").AddComponent<RectTransform>().transform.SetParent(doors.transform);
+		loading.AddComponent<UILoadingPanelControl>();
+	}
+
+	// The managers of a scene on the alliance's defence map, the editor's or the wonder battle's (as BattleTests' scenes hold them), returned inactive: the test starts it.
+	private static GameObject AllianceMapScene(bool editor)
+	{
+		GameObject prefabs = new GameObject("prefabs");
+		prefabs.SetActive(false);
+		Func<string, Type, GameObject> prefab = (name, type) =>
+		{
+			GameObject g = new GameObject(name), mesh = new GameObject("mesh");
+			g.transform.SetParent(prefabs.transform);
+			mesh.transform.SetParent(g.transform);
+			mesh.AddComponent<BoxCollider>();
+			mesh.AddComponent<DragControl>();
+			foreach (Type t in new[] { typeof(ObjectID), typeof(StatsControl), type, typeof(MoveAndSelectComponent), typeof(BattleComponent) })
+				g.AddComponent(t);
+			return g;
+		};
+		new GameObject("MainRoot");
+		GameObject scene = SceneObjects();
+		LoadingPanel(scene);
+		scene.AddComponent<Camera>();
+		Camera.main.gameObject.AddComponent<CameraControl>().manualCameraTarget = new GameObject("manualCameraTarget").transform;
+		GridControl grid = scene.AddComponent<GridControl>();
+		grid.isDefenseEditor = editor;
+		grid.slot01Mesh = grid.slot02Mesh = grid.slot03Mesh = new Mesh();
+		grid.backSlotPrefab = new GameObject("backSlot");
+		grid.backSlotPrefab.transform.SetParent(prefabs.transform);
+		new GameObject("mesh02", typeof(MeshFilter), typeof(MeshRenderer)).transform.SetParent(grid.backSlotPrefab.transform);
+		scene.AddComponent<SetStatsManager>();
+		scene.AddComponent<OptimizationManager>();
+		TestGame.Fill(scene.AddComponent<UIManager>(), 0);
+		scene.AddComponent<EffectsManager>().slotFlash = grid.backSlotPrefab;
+		UIAndCreationControl ui = scene.AddComponent<UIAndCreationControl>();
+		ui.slotPrefab = prefab("slot", typeof(SlotControl));
+		new GameObject("mesh02", typeof(MeshFilter), typeof(MeshRenderer)).transform.SetParent(ui.slotPrefab.transform);
+		new GameObject("SlotTurretsTarget").transform.SetParent(ui.slotPrefab.transform);
+		ui.slotPrefab.GetComponent<SlotControl>().barrier = new GameObject("barrier");
+		ui.slotPrefab.GetComponent<SlotControl>().barrier.SetActive(false);
+		ui.slotPrefab.GetComponent<SlotControl>().barrier.transform.SetParent(ui.slotPrefab.transform);
+		ObjectCreationManager objects = scene.AddComponent<ObjectCreationManager>();
+		objects.objects = new GameObject[24];
+		objects.groundTexturesHolder = objects.groundTexturesNormalHolder = Enumerable.Repeat(new TextureHolder { uri = "ground" }, 7).ToArray();
+		objects.objects[ObjectCreationManager.DOOR_ID] = prefab("door", typeof(DoorsControl));
+		new GameObject("AddtitionalColliders").transform.SetParent(objects.objects[ObjectCreationManager.DOOR_ID].transform);
+		objects.doors = Enumerable.Repeat(objects.objects[ObjectCreationManager.DOOR_ID], 4).ToArray();
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(0);
+		MegaManager.Instance.topBar.buildingInfo.gameObject.SetActive(false);
+		if (!editor)
+		{
+			foreach (Type manager in new[] { typeof(PlayModeUIControl), typeof(DropsManager), typeof(IntroControl), typeof(InfoBattlePanelManager), typeof(TitanSelectButtonsManager), typeof(SkillsManager), typeof(EndSequenceManager), typeof(MegaManagerBattle) })
+				TestGame.Fill(scene.AddComponent(manager), 0);
+			scene.GetComponent<PlayModeUIControl>().timerTextRectTransform.gameObject.AddComponent<Text>();
+			foreach (UILocalization label in scene.GetComponentsInChildren<UILocalization>(true))
+				label.gameObject.AddComponent<Text>();
+			scene.GetComponent<EndSequenceManager>().pilots = Enumerable.Range(0, 3).Select(i => TestGame.Make<UINewEndScreenPilot>(0, p => p.transform.SetParent(new GameObject("pilot").transform))).ToArray();
+			return scene;
+		}
+		AllianceDefenseEditorManager editorManager = scene.AddComponent<AllianceDefenseEditorManager>();
+		editorManager.newDefensesPopupControl = TestGame.Make<NewOptionsDefensePopup>(0);
+		editorManager.defensesEvoPopup = TestGame.Make<DefenseEvolutionController>(0);
+		editorManager.turretsPerSlotPrefab = TestGame.Make<UISlotTurretsControl>(0).gameObject;
+		editorManager.turretsPerSlotPrefab.transform.SetParent(prefabs.transform);
+		TestGame.Make<DefensesBottomPanel>(0, p =>
+		{
+			p.titanButtonControl = TestGame.Make<DefenseIconControl>(0, c => c.titanIconButton = true);
+			Transform grid = new GameObject("Grid").transform;
+			grid.SetParent(new GameObject("Mask").transform);
+			grid.parent.SetParent(new GameObject("Scroll").transform);
+			grid.parent.parent.SetParent(p.transform);
+			TestGame.Make<DefenseIconControl>(0, c => c.button.AddComponent<Button>()).transform.SetParent(grid);
+		});
+		scene.AddComponent<MegaManagerAllianceDefense>();
+		return scene;
 	}
 
 	// What every scene holds (camera, sound, popups) and the chat's panels and message centre that the start leaves out; returned inactive.
