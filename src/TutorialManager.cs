@@ -1079,7 +1079,10 @@ public class TutorialManager : MonoBehaviour
             } else {
                 _doNotDeactivateTut = true;
                 _stepId++;
+                EndTutorial();
             }
+        } else {
+            EndTutorial();
         }
     }
 
@@ -1544,6 +1547,9 @@ public class TutorialManager : MonoBehaviour
             MegaManager.Instance.topBar.goalButton.gameObject.SetActive(false);
             StartMainMenuBattleTutorial(5, 1);
         }
+
+        if (activeMiniTutorial != 0 && lvlName == MainMenuSceneName)
+            StartMainMenuMiniTutorial();
 
         if (lvlName == MainMenuSceneName
             && ConnectionManager.Instance != null

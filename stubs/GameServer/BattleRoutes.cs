@@ -30,6 +30,29 @@ namespace GameServer
 			});
 		}
 
+		// A PvE battle started: the level's cost (pve.json maps[pve].t/u) is taken.
+		[Command("pve_start")]
+		private static void PveStart(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			JsonNode level = JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "pve.json")))["maps"][command["pve"].ToString()];
+			player.UpdateState(s =>
+			{
+				s["resources"]["t"] = (int)s["resources"]["t"] - (int)level["t"];
+				s["resources"]["u"] = (int)s["resources"]["u"] - (int)level["u"];
+			});
+		}
+
+		// A PvE battle ended: each titan keeps the armour it came back with (titans{uid: armour}).
+		[Command("pve_end")]
+		private static void PveEnd(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			player.UpdateState(s =>
+			{
+				foreach (var titan in (JsonObject)command["titans"])
+					s["titans"][titan.Key]["armor"] = (int)titan.Value;
+			});
+		}
+
 		// A context tutorial seen to its end: kept in funnels.tutorials, which the next log-in reads.
 		[Command("tutorial_end")]
 		private static void TutorialEnd(ServerState state, PlayerRecord player, JsonObject command)

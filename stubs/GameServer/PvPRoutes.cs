@@ -22,11 +22,11 @@ namespace GameServer
 			return (int?)player.CopyState()["player"]?["trophies"] ?? 0;
 		}
 
-		// Another player as the opponent lists show them.
+		// Another player as the opponent lists show them; map is the hash of the defense map that player saved (GET player/map fetches it by "<id>/<hash>").
 		private static JsonObject Opponent(PlayerRecord player)
 		{
 			JsonObject p = player.CopyState()["player"] as JsonObject ?? new JsonObject();
-			return new JsonObject { ["player"] = player.Id, ["name"] = (string)p["name"] ?? string.Empty, ["icon"] = (int?)p["icon"] ?? 0, ["trophies"] = (int?)p["trophies"] ?? 0, ["power"] = (int?)p["power"] ?? 0, ["map"] = string.Empty, ["data"] = string.Empty };
+			return new JsonObject { ["player"] = player.Id, ["name"] = (string)p["name"] ?? string.Empty, ["icon"] = (int?)p["icon"] ?? 0, ["trophies"] = (int?)p["trophies"] ?? 0, ["power"] = (int?)p["power"] ?? 0, ["map"] = BattleRoutes.Maps.TryGetValue(player.Id, out string map) ? ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)) : string.Empty, ["data"] = string.Empty };
 		}
 
 		private static IEnumerable<PlayerRecord> Others(ServerState state, PlayerRecord caller)
@@ -172,6 +172,27 @@ namespace GameServer
 				foreach (KeyValuePair<string, JsonNode> a in (JsonObject)command["artifacts"])
 				{
 					s["artifacts"][a.Key] = Math.Max(0, ((int?)s["artifacts"][a.Key] ?? 0) - (int)a.Value);
+				}
+			});
+		}
+
+		// What the attacker took in a battle: the resources, the stolen pieces by id and the artifacts by rarity.
+		[Command("pvp_end_attacker")]
+		private static void EndAttacker(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			player.UpdateState(s =>
+			{
+				foreach (string r in new[] { "t", "u" })
+				{
+					s["resources"][r] = (int)s["resources"][r] + ((int?)command["resources"]?[r] ?? 0);
+				}
+				foreach (KeyValuePair<string, JsonNode> piece in (JsonObject)command["pieces"] ?? new JsonObject())
+				{
+					s["pieces"][piece.Key] = piece.Value.DeepClone();
+				}
+				foreach (KeyValuePair<string, JsonNode> a in (JsonObject)command["artifacts"] ?? new JsonObject())
+				{
+					s["artifacts"][a.Key] = ((int?)s["artifacts"][a.Key] ?? 0) + (int)a.Value;
 				}
 			});
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GameServer;
@@ -8,6 +9,53 @@ using Xunit;
 
 public class BattleTests
 {
+	[Fact]
+	public void ANewPlayersFirstTutorialRunsItsStepsFromTheBattleToEndTutorialWhichSendsInitState()
+	{
+		TestGame.Boot(TestGame.NewDataFolder());
+		Assert.Equal("BattleEditor", TestGame.Scene);
+		TutorialManager tutorial = TutorialPopups();
+		Assert.True(tutorial.active);
+		tutorial.panscan = new GameObject("panscan");
+		GameObject scene = new GameObject("BattleEditor");
+		Sound(scene);
+		Child(TestGame.Make<UIManager>(0).canvas.transform, "TutBlocker");
+		scene.AddComponent<TitanSelectButtonsManager>();
+		scene.AddComponent<GridControl>().doorObject = new GameObject("door");
+		scene.AddComponent<ObjectCreationManager>().slotsObjects = new List<GameObject> { new GameObject("slot") };
+		scene.AddComponent<IntroControl>();
+		scene.AddComponent<Battle0Controller>();
+		TestGame.Run(() => IntroControl.instance.callWhenFinishedForTutorial != null);
+		Button button = tutorial.blocker.transform.Find("Button").GetComponent<Button>();
+
+		// The end of the battle's intro hands on to the tutorial's first step.
+		IntroControl.instance.callWhenFinishedForTutorial();
+		Assert.True(tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		button.onClick.Invoke();
+		Assert.Equal(2, tutorial.stepId);
+		button.onClick.Invoke();
+
+		Assert.False(tutorial.active);
+		Assert.Equal("1", PlayerPrefs.GetString(TutorialManager._TUTORIAL_KEY_NAME));
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "init_state"));
+		Assert.NotEqual(0, (int)TestGame.ServerPlayer.CopyState()["buildings"]["extractor_t"]["start"]);
+	}
+
+	[Fact]
+	public void TheMiniTutorialOfANewlyWonLevelRunsInTheMainMenuToItsEnd()
+	{
+		TestGame.BootPastTutorial();
+		TutorialManager tutorial = TutorialPopups();
+		Assert.Equal(1, tutorial.TestIfRunMinitutorial(1, true));
+
+		new GameObject("home").AddComponent<BaseOrMapEndScreenButton>().OnClick();
+		TestGame.Run(() => tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		tutorial.blocker.transform.Find("Button").GetComponent<Button>().onClick.Invoke();
+
+		Assert.Equal(0, tutorial.activeMiniTutorial);
+		Assert.Equal("1", PlayerPrefs.GetString("minitut_01"));
+	}
+
 	[Fact]
 	public void ATitanOfThePlayersModelHitsATurretOfTheLevelsGridForTheMeleeDamageOfItsStats()
 	{
@@ -174,7 +222,286 @@ public class BattleTests
 		Assert.Equal(2, (int)TestGame.ServerPlayer.CopyState()["funnels"]["checkpoint"]);
 	}
 
+	[Fact]
+	public void APvEAttackTakesTheRuinsCostSendsPveStartAndTheBattleIsWonOnTheLevelsGridAndSendsPveEnd()
+	{
+		TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		Titan titan = player.completedTitans["1"];
+		RuinInfo ruin = AttackLevel1(titan);
+		Assert.Equal(500 - ruin.cost_titanium, player.GetTitanium());
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_start" && (int)c["titans"][0] == 1));
+		Assert.Equal(player.GetTitanium(), (int)TestGame.ServerPlayer.CopyState()["resources"]["t"]);
+
+		BattleComponent deployed = DeployBesideTheMortar().GetComponent<BattleComponent>();
+		StatsControl mortar = GridControl.instance.gridGameObjects[0, 10, 22].GetComponent<StatsControl>();
+		deployed.attackMelee(mortar.transform);
+		TestGame.Run(() => mortar.getCurrentArmor() < 200);
+		// The door's fall (StatsControl.Die) starts the win's end sequence; the test starts it here instead of walking to the door.
+		EndSequenceManager end = EndSequenceManager.instance;
+		end.StartEndSequence(true);
+		TestGame.Run(() => end.collectButton.activeSelf);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end" && (bool)c["win"] && (int)c["titans"]["1"] == (int)titan.armor));
+		// Two taps on the end screen (LateUpdate turns each into GoToNextStep): the reward table, then the xp and home.
+		TapEndScreen();
+		TestGame.Run(() => end.collectButton.activeSelf);
+		TapEndScreen();
+		MapRewards reward = GameDataManager.Instance.mapRewardsData[MapRewardsType.ANY_OTHER][1];
+		Assert.Equal(500 - ruin.cost_titanium + reward.t, player.GetTitanium());
+		Assert.Equal(reward.player_xp, player.xp);
+		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
+	}
+
+	[Fact]
+	public void ARetreatFromAPvEBattleLosesTheRetreatShareOfTheTitansArmourAndSendsPveEndWithWinFalse()
+	{
+		TestGame.BootPastTutorial();
+		Titan titan = PlayerManager.Instance.player.completedTitans["1"];
+		AttackLevel1(titan);
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		StatsControl deployed = DeployBesideTheMortar().GetComponent<StatsControl>();
+		float armor = deployed.getCurrentArmor();
+
+		// The pause popup's "yes" to the retreat question.
+		TestGame.Make<UIYesNoPopupPauseButtonControl>(0, b => b.yes = true).OnClick();
+
+		float left = armor * GameDataManager.Instance.GetGlobal(GLOBAL.RETREAT_ARMOR).AsFloat;
+		Assert.Equal(left, deployed.getCurrentArmor(), 3);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end" && !(bool)c["win"] && (bool)c["retreat"] && (int)c["titans"]["1"] == Mathf.RoundToInt(left)));
+		Assert.Equal(Mathf.RoundToInt(left), (int)TestGame.ServerPlayer.CopyState()["titans"]["1"]["armor"]);
+	}
+
+	[Fact]
+	public void AnAutoBattleRollsTheLevelFromTheAutobattleConfigAndTheTeamsPowerGivesTheRewardsAndSendsPveAutobattle()
+	{
+		TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		Titan titan = player.completedTitans["1"];
+		// Unlocked by an earlier level-up reward.
+		player.autoBattleUnlocked = true;
+		SelectTeamPopupControl_NEW popup = OpenLevel1(titan);
+		popup.AutobattlePressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		PlayScene();
+
+		// The team's power against the level's difficulty lands past the config's last roll step: a sure win with a tenth of the armour lost.
+		AutoBattleRollData roll = GameDataManager.Instance.newAutoBattleData.rollData.Last();
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_autobattle" && (int)c["titans"][0] == 1));
+		Assert.True(EndSequenceManager.instance._win);
+		Assert.Equal(Mathf.Clamp(titan.stats.armor - Mathf.RoundToInt(titan.stats.armor * roll.armorMin), 0, titan.stats.armor), titan.armor);
+		TapEndScreen();
+		TestGame.Run(() => player.GetTitanium() == 500 + GameDataManager.Instance.mapRewardsData[MapRewardsType.ANY_OTHER][1].t);
+	}
+
+	[Fact]
+	public void APvPAttackOnAnotherPlayersMapSendsPvpStartAndItsWinPostsTheResultAndSendsPvpEndAttackerWithTheTrophies()
+	{
+		TestGame.BootPastTutorial();
+		string opponent = ConnectionManager.userID;
+		// The opponent's defense map as its defense editor saved it (POST player/map): its canon before the slot.
+		BattleRoutes.Maps[int.Parse(opponent)] = "{\"grid\": [{\"x\": 10, \"z\": 22, \"id\": 4}], \"slots\": [{\"w\": 15, \"h\": 6, \"x\": 8, \"z\": 24}], \"obstacles\": []}";
+		// A spare piece and an artifact the opponent holds, for the winner to steal.
+		TestGame.ServerPlayer.UpdateState(st =>
+		{
+			st["pieces"]["5"] = new System.Text.Json.Nodes.JsonObject { ["class"] = "tank", ["part"] = "body", ["cat"] = "basic", ["mod"] = "x", ["rarity"] = "poor" };
+			st["artifacts"]["poor"] = 1;
+		});
+		TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		MenuScene();
+		PVPManager pvp = TestGame.Make<PVPManager>(1, m => m.oponentColonies = new[] { TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>() });
+		pvp.Open();
+		TestGame.Run(() => pvp.connectedPanel.activeSelf);
+		pvp.oponentColonies.Single(c => c.mapData != null && c.mapData["player"].Value == opponent).AttackPressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+
+		PlayScene();
+		TestGame.Run(() => GridControl.instance.doorObject != null);
+		SelectTeamPopupControl_NEW popup = SelectTeam();
+		popup.Init(null, new GameObject[0], false, GameDataManager.Instance.pvpStartData[GlobalVariables.PvP.LEVEL].maxTitans);
+		popup.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
+		popup.AttackPressedPvP();
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_start"));
+		Assert.True(PlayerPrefs.HasKey("stored_pvp"));
+		BattleComponent deployed = Deploy().GetComponent<BattleComponent>();
+		StatsControl canon = GridControl.instance.gridGameObjects[0, 10, 22].GetComponent<StatsControl>();
+		deployed.attackMelee(canon.transform);
+		TestGame.Run(() => canon.getCurrentArmor() < canon.armor);
+		// As the door's fall would, after the titan's first hit.
+		EndSequenceManager.instance.StartEndSequence(true);
+
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_end_attacker" && (bool)c["win"] && (int)c["defender"] == int.Parse(opponent) && c["pieces"].AsObject().ContainsKey("5") && (int)c["artifacts"]["poor"] == 1));
+		TestGame.Run(() => TestGame.ServerPlayer.Requests.Any(r => r.Path == "pvp/result" && r.Fields["result"] == "win"));
+		Assert.False(PlayerPrefs.HasKey("stored_pvp"));
+		Assert.Equal(1, player.artifacts["poor"]);
+		TestGame.Run(() => player.trophies == GlobalVariables.PvP.TROFIEZ_BET.win);
+		// A tap on the end screen shows the reward table, which adds the stolen resources.
+		TestGame.Run(() => EndSequenceManager.instance.collectButton.activeSelf);
+		TapEndScreen();
+		TestGame.Run(() => player.GetTitanium() == 500 + GlobalVariables.PvP.T);
+		Assert.Equal(player.GetTitanium(), (int)TestGame.ServerPlayer.CopyState()["resources"]["t"]);
+		Assert.Equal(1, (int)TestGame.ServerPlayer.CopyState()["artifacts"]["poor"]);
+	}
+
 	private static GameObject _prefabs;
+
+	// The select-team popup opened on level 1 (cleared before without its medal, so its battle tutorial doesn't run), the titan picked and the attack pressed.
+	private static RuinInfo AttackLevel1(Titan titan)
+	{
+		SelectTeamPopupControl_NEW popup = OpenLevel1(titan);
+		popup.AttackPressed();
+		return SelectTeamPopupControl_NEW._sellectedRuinInfo;
+	}
+
+	private static SelectTeamPopupControl_NEW OpenLevel1(Titan titan)
+	{
+		PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL][1] = 0;
+		MenuScene();
+		SelectTeamPopupControl_NEW popup = SelectTeam();
+		LevelGeneratorData level = GameDataManager.Instance.levelGeneratorData[PVEMode.NORMAL][1];
+		// The ruin as RuinInfo.Init sets it from the level's data.
+		RuinInfo ruin = TestGame.Make<RuinInfo>(0, r => { r.levelId = 1; r.levelData = level; r.maxTitans = level.maxTitans; r.cost_titanium = level.titaniumCost; });
+		popup.Init(ruin, new GameObject[0]);
+		popup.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
+		return popup;
+	}
+
+	// The battle scene plays level 1: its first titan button is selected, and a tap on a tile of the deploy slot (TitanSelectButtonsManager.Deploy) drops the titan beside the mortar.
+	private static GameObject DeployBesideTheMortar()
+	{
+		PlayScene();
+		return Deploy();
+	}
+
+	private static GameObject Deploy()
+	{
+		TestGame.Run(() => TitanSelectButtonsManager.instance.deployingTitan);
+		typeof(TitanSelectButtonsManager).GetMethod("Deploy", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TitanSelectButtonsManager.instance, new object[] { 10, 24 });
+		TestGame.Run(() => !ObjectCreationManager.ALL_TITANS_ON_GRID[0].objectId.blocked);
+		return ObjectCreationManager.ALL_TITANS_ON_GRID[0].obj;
+	}
+
+	// The select-team popup as SingleMapController loads it under its 3D canvas: one titan icon in the hangar grid, three selected slots.
+	private static SelectTeamPopupControl_NEW SelectTeam()
+	{
+		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
+		canvas.worldCamera = Camera.main;
+		return TestGame.Make<SelectTeamPopupControl_NEW>(0, p =>
+		{
+			p.transform.SetParent(canvas.transform);
+			p.attackButton.AddComponent<Button>();
+			TestGame.Fill(p.autoBattleButton, 0);
+			TestGame.Fill(p.refillButton, 0);
+			p.autoBattleButton.transform.SetParent(Child(p.transform, "autoBattle"));
+			p.difficultyMeter.transform.SetParent(Child(p.transform, "difficulty"));
+			p.gridTitansFromHangar.gameObject.AddComponent<ScrollRect>();
+			TestGame.Make<TitanSelectTeamPopupControl_NEW>(1).transform.SetParent(Child(Child(p.gridTitansFromHangar, "Viewport"), "Grid"));
+			for (int i = 0; i < 3; i++)
+				TestGame.Make<SelectedTitanIcon_NEW>(1).transform.SetParent(p.gridTitansSelected);
+		});
+	}
+
+	private static void TapEndScreen()
+	{
+		EndSequenceManager end = EndSequenceManager.instance;
+		end.StartCoroutine((System.Collections.IEnumerator)typeof(EndSequenceManager).GetMethod("GoToNextStep", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(end, null));
+		StandIn.EngineLoop.RunFrames(2);
+	}
+
+	// A reward card template of the end screen: the card under the holder that each reward clones.
+	private static GameObject Card<T>(string name) where T : Component
+	{
+		T card = TestGame.Make<T>(1, c => c.name = name);
+		card.transform.SetParent(Child(_prefabs.transform, "cardHolder"));
+		return card.gameObject;
+	}
+
+	// A skill button of the battle's skill panel, its widgets only (the titan it serves is set when it is deployed).
+	private static GameObject SkillButton(string name)
+	{
+		UITitanSkillButton b = new GameObject(name).AddComponent<UITitanSkillButton>();
+		foreach (FieldInfo f in typeof(UITitanSkillButton).GetFields().Where(f => f.FieldType == typeof(GameObject) || f.FieldType.Namespace == "UnityEngine.UI"))
+			f.SetValue(b, f.FieldType == typeof(GameObject) ? (object)new GameObject(f.Name) : new GameObject(f.Name).AddComponent(f.FieldType));
+		b.transform.SetParent(new GameObject("skills").transform);
+		return b.transform.parent.gameObject;
+	}
+
+	// The main menu's camera, top bar and loading doors.
+	private static void MenuScene()
+	{
+		Sound(new GameObject("Main Camera"));
+		TopBar();
+		LoadingDoors();
+	}
+
+	private static void TopBar()
+	{
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(0, t => { TestGame.Fill(t.goalButton, 0); t.goalButton.notificationText.text = "0"; t.buildingInfo.gameObject.SetActive(false); });
+	}
+
+	// The scenes' loading doors (UILoadingPanelControl finds its panel and doors by name).
+	private static void LoadingDoors()
+	{
+		GameObject loading = new GameObject("UILoadingPanel");
+		loading.SetActive(false);
+		loading.AddComponent<RectTransform>();
+		Transform panel = Child(loading.transform, "panel");
+		foreach (string door in new[] { "DoorRight", "DoorLeft" })
+			Child(panel, door).gameObject.AddComponent<RectTransform>();
+		loading.AddComponent<UILoadingPanelControl>();
+		loading.SetActive(true);
+		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
+		ChatManager.Instance.allPanel = new GameObject("allPanel");
+		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
+	}
+
+	// BattleScene with the managers, panels and buttons that a battle in play mode reads.
+	private static void PlayScene()
+	{
+		BattleScene();
+		LoadingDoors();
+		MegaManagerBattle.instance.retreatButton = new GameObject("retreat");
+		TopBar();
+		GameObject scene = MegaManagerBattle.instance.gameObject;
+		scene.AddComponent<DropsManager>();
+		TestGame.Make<IntroControl>(0, i => i.gameObject.AddComponent<Camera>());
+		scene.AddComponent<OptimizationManager>();
+		scene.AddComponent<SkillsManager>();
+		scene.AddComponent<TaskManager>();
+		UIAndCreationControl.instance.slotPrefab.transform.Find("mesh02").gameObject.AddComponent<MeshFilter>().gameObject.AddComponent<MeshRenderer>();
+		ObjectCreationManager.instance.groundTexturesHolder = ObjectCreationManager.instance.groundTexturesNormalHolder = Enum.GetValues(typeof(EnviroTypes)).Cast<EnviroTypes>().Select(e => new TextureHolder()).ToArray();
+		GridControl.instance.backSlotPrefab = UIAndCreationControl.instance.slotPrefab;
+		EffectsManager.instance.slotFlash = UIAndCreationControl.instance.slotPrefab;
+		TestGame.Make<UIManager>(0, m =>
+		{
+			m.skillsPanelTitans = TestGame.Make<SkillsPanelOverTitansControl>(0).gameObject;
+			m.floatingDamageNumber = TestGame.Make<UIFloatingDamageNumberControl>(0, c => c.gameObject.AddComponent<Text>()).gameObject;
+			m.floatingDamageNumber.transform.SetParent(_prefabs.transform);
+		});
+		TestGame.Make<InfoBattlePanelManager>(0);
+		TestGame.Make<PlayModeUIControl>(0, p => p.timerTextRectTransform.gameObject.AddComponent<Text>());
+		TestGame.Make<TitanSelectButtonsManager>(0, m =>
+		{
+			m.buttonsTitans = new[] { TestGame.Make<UITitanButton>(0).gameObject };
+			m.buttonsSkills = new[] { "skill_button01", "skill_button02", "skill_button" }.Select(SkillButton).ToArray();
+		});
+		TestGame.Make<MoveTargetControl>(0);
+		TestGame.Make<UIBattlePauseButtonControl>(0, b => { b.gameObject.AddComponent<Button>(); b.gameObject.AddComponent<Image>(); });
+		EffectsManager.instance.dustFallFxPrefab = UIAndCreationControl.instance.selectionPlanePrefab = new GameObject("fx");
+		EffectsManager.instance.dustFallFxPrefab.transform.SetParent(_prefabs.transform);
+		TestGame.Make<EndSequenceManager>(1, e =>
+		{
+			e.textTrofiezWon.gameObject.AddComponent<Text>();
+			e.homeButtonBase.AddComponent<BaseOrMapEndScreenButton>();
+			e.pilots = Enumerable.Range(0, 3).Select(i => TestGame.Make<UINewEndScreenPilot>(0, c => c.transform.SetParent(Child(e.pilotsGrid, "slot")))).ToArray();
+			e.newSkills = Enumerable.Range(0, 3).Select(i => TestGame.Make<NewSkillEndScreen>(0)).ToArray();
+			e.resources = Card<FullResourcesCard>("FullResources");
+			ResourcesCard r = e.resources.GetComponent<FullResourcesCard>().card;
+			r.titaniumObjs = r.uraniumObjs = r.creditsObjs = new[] { new GameObject(), new GameObject() };
+			e.xpFullCard = Card<FullXpCard>("FullXpCard");
+		});
+	}
 
 	// The battle scene's managers, with the prefabs that the scene's fields hold.
 	private static void BattleScene()
@@ -219,7 +546,7 @@ public class BattleTests
 		sound.musicsVolume = new float[sound.musics.Length];
 	}
 
-	// The tutorial's arrow, pilot popups and see-through button, as the scene holds them.
+	// The tutorial's arrow, pilot popups and see-through button, as the scene holds them: closed, kept with the tutorial between scenes.
 	private static TutorialManager TutorialPopups()
 	{
 		TutorialManager tutorial = TutorialManager.instance;
@@ -228,6 +555,11 @@ public class BattleTests
 		tutorial.pilotPopupControl = TestGame.Make<PilotPopupControl>(0);
 		tutorial.pilotPopupLowControl = TestGame.Make<PilotPopupControl>(0);
 		tutorial.pilotPopupNewsControl = TestGame.Make<PilotPopupNewsControl>(0);
+		foreach (Component popup in new Component[] { tutorial.arrowControl, tutorial.pilotPopupControl, tutorial.pilotPopupLowControl, tutorial.pilotPopupNewsControl })
+		{
+			popup.transform.SetParent(tutorial.transform);
+			popup.gameObject.SetActive(false);
+		}
 		return tutorial;
 	}
 
