@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 // The editor of the player's own defense (the DefenseEditor scene), beside AllianceDefenseEditorManager for the
 // alliance map: it lays out the saved scenario, keeps how many turrets each slot still takes, places the
-// turret being deployed where the player taps, and saves the scenario (kept in PlayerPrefs and sent to the
+// turret or titan being deployed where the player taps, and saves the scenario (kept in PlayerPrefs and sent to the
 // game server's player/map, from where a PvP attacker's battle gets it).
 public class DefenseEditorManager : MonoBehaviour
 {
@@ -71,6 +71,9 @@ public class DefenseEditorManager : MonoBehaviour
 		// "NULL" loads the saved map, seeded from the shipped default map on the first visit.
 		SaveLoadManager.loadScenarioXmlDefense("NULL", 0, false);
 		CountFreeTurrets();
+		// The bottom panel's tallies recounted from the map, as the alliance editor does (the slots' free turrets are counted above).
+		DefensesBottomPanel.instance.UpdateTurretsNumber(false);
+		DefensesBottomPanel.instance.UpdateTitansNumber(false);
 		SCENARIO_INITIATED = true;
 	}
 
@@ -155,7 +158,7 @@ public class DefenseEditorManager : MonoBehaviour
 
 	void Update()
 	{
-		if (!deployingDefense || !deplyingTitan.Equals(default(KeyValuePair<string, Titan>)) || GlobalVariables.IGNORE_NEXT_TAP_ON_GRID)
+		if ((!deployingDefense && deplyingTitan.Value == null) || GlobalVariables.IGNORE_NEXT_TAP_ON_GRID)
 			return;
 		if (Input.touchCount != 1 || Input.GetTouch(0).phase != TouchPhase.Ended || Mathf.Abs(CameraControl.DELTA_MOVE) > 22f)
 			return;
@@ -164,28 +167,67 @@ public class DefenseEditorManager : MonoBehaviour
 			if (hit.collider.gameObject.layer != (int)GridLayer.UNITY_TERRAIN_RAYCAST_LAYER)
 				continue;
 			GlobalVariables.IGNORE_NEXT_TAP_ON_GRID = true;
-			int x = Mathf.RoundToInt(hit.point.x), z = Mathf.RoundToInt(hit.point.z);
-			int id = getDefenseIDBasedOnName(_currentDeployingName);
-			GameObject defense = ObjectCreationManager.instance.createObject(GridControl.instance.GetDefensePrefab(id), id, x, z, true, false, "-1", 1);
-			ObjectID objectId = defense.GetComponent<ObjectID>();
-			StatsControl stats = defense.GetComponent<StatsControl>();
-			if (GridControl.instance.registerMeOnGrid(id, defense, x, z, true, stats) && CheckIfCanPlaceDefenseOnThisSlot(z, _currentDeployingName)
-				&& DefensesBottomPanel.instance.RemoveDefense(_currentDeployingName))
-			{
-				UpdateSlots(z, -1);
-				objectId.uniqueId = GridControl.instance.GetFirstUniqueId();
-				SetStatsManager.instance.SetStatstoThisDefense(defense, false);
-				GridControl.instance.registerMeOnGrid(id, defense, x, z, false, stats);
-				deployingDefense = false;
-			}
-			else
-			{
-				ObjectCreationManager.ALL_OBJECTS_ON_GRID.Remove(defense);
-				ObjectCreationManager.ALL_DEFENSES.Remove(objectId.myBattleObject);
-				Destroy(defense);
-				UIManager.instance.CreateFloatingUIElementInMousePosition(UIManager.instance.invalidDestinationPrefab, "tid_invalid_destination");
-			}
+			Place(Mathf.RoundToInt(hit.point.x), Mathf.RoundToInt(hit.point.z));
 			return;
+		}
+	}
+
+	// The tapped tile takes the titan picked in the select-team popup (DeployPressed), else the turret picked in the bottom panel.
+	private void Place(int x, int z)
+	{
+		if (deplyingTitan.Value != null)
+		{
+			PlaceTitan(x, z);
+			return;
+		}
+		int id = getDefenseIDBasedOnName(_currentDeployingName);
+		GameObject defense = ObjectCreationManager.instance.createObject(GridControl.instance.GetDefensePrefab(id), id, x, z, true, false, "-1", 1);
+		ObjectID objectId = defense.GetComponent<ObjectID>();
+		StatsControl stats = defense.GetComponent<StatsControl>();
+		if (GridControl.instance.registerMeOnGrid(id, defense, x, z, true, stats) && CheckIfCanPlaceDefenseOnThisSlot(z, _currentDeployingName)
+			&& DefensesBottomPanel.instance.RemoveDefense(_currentDeployingName))
+		{
+			UpdateSlots(z, -1);
+			SetStatsManager.instance.SetStatstoThisDefense(defense, false);
+			GridControl.instance.registerMeOnGrid(id, defense, x, z, false, stats);
+			deployingDefense = false;
+		}
+		else
+		{
+			ObjectCreationManager.ALL_OBJECTS_ON_GRID.Remove(defense);
+			ObjectCreationManager.ALL_DEFENSES.Remove(objectId.myBattleObject);
+			Destroy(defense);
+			UIManager.instance.CreateFloatingUIElementInMousePosition(UIManager.instance.invalidDestinationPrefab, "tid_invalid_destination");
+		}
+	}
+
+	// As the alliance editor places one, up to the level's titans; a placed titan defends (Titan.defender sends titans_defending).
+	private void PlaceTitan(int x, int z)
+	{
+		KeyValuePair<string, Titan> titan = deplyingTitan;
+		deplyingTitan = new KeyValuePair<string, Titan>();
+		if (GridControl.instance.gridIDs[0, x, z] != 0)
+		{
+			UIManager.instance.CreateFloatingUIElementInMousePosition(UIManager.instance.invalidDestinationPrefab, "tid_invalid_destination");
+			return;
+		}
+		GameObject titanObject = GridControl.instance.CreateTitian(titan, x, z);
+		ObjectID objectId = titanObject.GetComponent<ObjectID>();
+		if (DefensesBottomPanel.instance.RemoveTitan(titan.Value))
+			titan.Value.defender = true;
+		else
+		{
+			GridControl.instance.unregisterMeFromGrid(objectId.myID, x, z, titanObject.GetComponent<StatsControl>());
+			ObjectCreationManager.ALL_OBJECTS_ON_GRID.Remove(titanObject);
+			ObjectCreationManager.ALL_TITANS_ON_GRID.Remove(objectId.myBattleObject);
+			defendingTitans.Remove(titan.Value);
+			Destroy(titanObject);
+			UIManager.instance.CreateFloatingUIElementInMousePosition(UIManager.instance.invalidDestinationPrefab, "tid_maximum_titans");
+		}
+		if (DefenseIconControl.CURRENT_DEFENSE_ICON != null)
+		{
+			DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
+			DefenseIconControl.CURRENT_DEFENSE_ICON = null;
 		}
 	}
 }

@@ -495,6 +495,14 @@ public class PopupManager : MonoBehaviour
 
     public void ShowPieceTooltipPopup(PlayerTitanPart ptp, string pos, NewAssemblerController assembleController, bool allSet)
     {
+        // the second tooltip opens beside a first one still open
+        RectTransform popup = popupPieceTolltip.gameObject.activeSelf ? popupPieceTolltip02 : popupPieceTolltip;
+        back.SetActive(true);
+        canvas.gameObject.SetActive(true);
+        popup.gameObject.SetActive(true);
+
+        popup.GetComponent<PopupPieceTooltip>().Init(ptp, pos, true, assembleController, allSet);
+        openedPieceTooltips.Add(pos);
     }
 
     public void CheckCurrentPopup()

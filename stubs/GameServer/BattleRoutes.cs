@@ -53,6 +53,13 @@ namespace GameServer
 			});
 		}
 
+		// The titans defending the player's map: locked.titans_defense (uids as text), which the next log-in reads.
+		[Command("titans_defending")]
+		private static void TitansDefending(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			player.UpdateState(s => s["locked"]["titans_defense"] = new JsonArray(((JsonArray)command["titans"]).Select(t => (JsonNode)t.ToString()).ToArray()));
+		}
+
 		// A context tutorial seen to its end: kept in funnels.tutorials, which the next log-in reads.
 		[Command("tutorial_end")]
 		private static void TutorialEnd(ServerState state, PlayerRecord player, JsonObject command)

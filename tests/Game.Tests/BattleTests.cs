@@ -145,39 +145,8 @@ public class BattleTests
 	public void TheDefenseEditorLaysOutTheDefaultMapAndSavesItToTheServer()
 	{
 		TestGame.BootPastTutorial();
-		_prefabs = new GameObject("prefabs");
-		_prefabs.SetActive(false);
-		new GameObject("MainRoot");
-		GameObject scene = new GameObject("DefenseEditor");
-		Sound(scene);
-		scene.AddComponent<CameraControl>();
-		scene.AddComponent<GridControl>().isDefenseEditor = true;
-		scene.AddComponent<SetStatsManager>();
-		scene.AddComponent<OptimizationManager>();
-		scene.AddComponent<UIManager>().panelBack = new GameObject("panelBack");
-		UIAndCreationControl ui = scene.AddComponent<UIAndCreationControl>();
-		ui.slotPrefab = Prefab("slot", typeof(SlotControl));
-		new GameObject("mesh02").transform.SetParent(ui.slotPrefab.transform);
-		new GameObject("SlotTurretsTarget").transform.SetParent(ui.slotPrefab.transform);
-		ObjectCreationManager objects = scene.AddComponent<ObjectCreationManager>();
-		objects.objects = new GameObject[24];
-		objects.objects[ObjectCreationManager.DOOR_ID] = BattlePrefab("door", typeof(DoorsControl));
-		Child(objects.objects[ObjectCreationManager.DOOR_ID].transform, "AddtitionalColliders");
-		objects.doors = Enumerable.Repeat(objects.objects[ObjectCreationManager.DOOR_ID], 4).ToArray();
-		DefenseEditorManager editor = scene.AddComponent<DefenseEditorManager>();
-		editor.newDefensesPopupControl = Closed<NewOptionsDefensePopup>();
-		editor.defensesEvoPopup = Closed<DefenseEvolutionController>();
-		editor.turretsPerSlotPrefab = TestGame.Make<UISlotTurretsControl>(0).gameObject;
-		editor.turretsPerSlotPrefab.AddComponent<RectTransform>();
-		editor.turretsPerSlotPrefab.transform.SetParent(_prefabs.transform);
-		TestGame.Make<DefensesBottomPanel>(0, p =>
-		{
-			p.titanButtonControl = TestGame.Make<DefenseIconControl>(0, c => c.titanIconButton = true);
-			TestGame.Make<DefenseIconControl>(0, c => c.button.AddComponent<Button>()).transform.SetParent(Child(Child(Child(p.transform, "Scroll"), "Mask"), "Grid"));
-		});
-		scene.AddComponent<MegaManagerDefense>();
-		TestGame.Run(() => DefenseEditorManager.SCENARIO_INITIATED);
-		Assert.Single(objects.slotsObjects);
+		DefenseEditorManager editor = DefenseEditor();
+		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
 		bool saved = false;
 		editor.SaveScenario(() => saved = true);
@@ -344,7 +313,96 @@ public class BattleTests
 		Assert.Equal(1, (int)TestGame.ServerPlayer.CopyState()["artifacts"]["poor"]);
 	}
 
+	[Fact]
+	public void TheDefenseEditorPlacesATurretAndATitanOnTheSlotAndTheSavedMapHoldsThem()
+	{
+		TestGame.BootPastTutorial();
+		DefenseEditorManager editor = DefenseEditor();
+
+		PickTitanToDeploy();
+		TapGround(15, 103);
+		DefensesBottomPanel.instance.iconsControls[0].OnClick();
+		TapGround(10, 101);
+		bool saved = false;
+		editor.SaveScenario(() => saved = true);
+
+		TestGame.Run(() => saved);
+		SimpleJSON.JSONArray grid = SimpleJSON.JSON.Parse(BattleRoutes.Maps[TestGame.ServerPlayer.Id])["grid"].AsArray;
+		Assert.Contains(grid, e => e["x"].AsInt == 10 && e["z"].AsInt == 101 && e["id"].AsInt == DefenseEditorManager.getDefenseIDBasedOnName("canon"));
+		Assert.Contains(grid, e => e["x"].AsInt == 15 && e["z"].AsInt == 103 && e["id"].AsInt == Tools.TITAN_5_ID && e["ai"].AsInt == 10001);
+		Assert.Equal(0, DefensesBottomPanel.instance.iconsControls[0].number);
+	}
+
+	[Fact]
+	public void ATitanPlacedInTheDefenseEditorDefendsAndTitansDefendingSendsItToTheServer()
+	{
+		TestGame.BootPastTutorial();
+		DefenseEditor();
+
+		PickTitanToDeploy();
+		TapGround(15, 103);
+
+		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "titans_defending" && c["titans"].AsArray().Single().GetValue<int>() == 1));
+		Assert.Equal("1", (string)TestGame.ServerPlayer.CopyState()["locked"]["titans_defense"][0]);
+	}
+
 	private static GameObject _prefabs;
+
+	// The DefenseEditor scene's objects (MegaManagerDefense lays out the player's map on the defense building's level), until the scenario is built.
+	private static DefenseEditorManager DefenseEditor()
+	{
+		_prefabs = new GameObject("prefabs");
+		_prefabs.SetActive(false);
+		new GameObject("MainRoot");
+		GameObject scene = new GameObject("DefenseEditor");
+		Sound(scene);
+		scene.AddComponent<CameraControl>();
+		scene.AddComponent<GridControl>().isDefenseEditor = true;
+		scene.AddComponent<SetStatsManager>();
+		scene.AddComponent<OptimizationManager>();
+		scene.AddComponent<UIManager>().panelBack = new GameObject("panelBack");
+		UIAndCreationControl ui = scene.AddComponent<UIAndCreationControl>();
+		ui.slotPrefab = Prefab("slot", typeof(SlotControl));
+		new GameObject("mesh02").transform.SetParent(ui.slotPrefab.transform);
+		new GameObject("SlotTurretsTarget").transform.SetParent(ui.slotPrefab.transform);
+		ObjectCreationManager objects = scene.AddComponent<ObjectCreationManager>();
+		objects.objects = new GameObject[24];
+		objects.objects[ObjectCreationManager.DOOR_ID] = BattlePrefab("door", typeof(DoorsControl));
+		Child(objects.objects[ObjectCreationManager.DOOR_ID].transform, "AddtitionalColliders");
+		objects.doors = Enumerable.Repeat(objects.objects[ObjectCreationManager.DOOR_ID], 4).ToArray();
+		DefenseEditorManager editor = scene.AddComponent<DefenseEditorManager>();
+		editor.btnDeployTitan = new GameObject("btnDeployTitan").AddComponent<Button>();
+		editor.newDefensesPopupControl = Closed<NewOptionsDefensePopup>();
+		editor.defensesEvoPopup = Closed<DefenseEvolutionController>();
+		editor.turretsPerSlotPrefab = TestGame.Make<UISlotTurretsControl>(0).gameObject;
+		editor.turretsPerSlotPrefab.AddComponent<RectTransform>();
+		editor.turretsPerSlotPrefab.transform.SetParent(_prefabs.transform);
+		TestGame.Make<DefensesBottomPanel>(0, p =>
+		{
+			p.titanButtonControl = TestGame.Make<DefenseIconControl>(0, c => c.titanIconButton = true);
+			TestGame.Make<DefenseIconControl>(0, c => c.button.AddComponent<Button>()).transform.SetParent(Child(Child(Child(p.transform, "Scroll"), "Mask"), "Grid"));
+		});
+		scene.AddComponent<MegaManagerDefense>();
+		TestGame.Run(() => DefenseEditorManager.SCENARIO_INITIATED);
+		return editor;
+	}
+
+	// A tap on the ground's tile (x, z): DefenseEditorManager.Update hands it to its private Place, which only a touch reaches.
+	private static void TapGround(int x, int z)
+	{
+		typeof(DefenseEditorManager).GetMethod("Place", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DefenseEditorManager.instance, new object[] { x, z });
+	}
+
+	// The editor's select-team popup (deployTitan): the player's titan picked, then its deploy button.
+	private static void PickTitanToDeploy()
+	{
+		SelectTeamPopupControl_NEW popup = SelectTeam();
+		popup.deployTitan = true;
+		popup.Init(null, new GameObject[0]);
+		popup.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
+		popup.DeployPressed();
+	}
 
 	// The select-team popup opened on level 1 (cleared before without its medal, so its battle tutorial doesn't run), the titan picked and the attack pressed.
 	private static RuinInfo AttackLevel1(Titan titan)

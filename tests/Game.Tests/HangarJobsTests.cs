@@ -195,7 +195,8 @@ public class HangarJobsTests
 		// wait_c: 5 credits end the wait
 		Assert.Equal(0, player.forge.startTs);
 		Assert.Equal(45, player.GetCredits());
-		TestGame.Run(() => Sent("forge_package", c => (int)c["package"] == 1 && c["pieces"].AsArray().Count == player.GetTitanParts().Count - pieces) && Sent("forge_recharge"));
+		// a roll of no piece sends no "pieces"
+		TestGame.Run(() => Sent("forge_package", c => (int)c["package"] == 1 && (c["pieces"]?.AsArray().Count ?? 0) == player.GetTitanParts().Count - pieces) && Sent("forge_recharge"));
 	}
 
 	[Fact]
@@ -407,13 +408,7 @@ public class HangarJobsTests
 	{
 		Player player = BootWith(s => { NewTitan(s, "2", new JsonObject()); ((JsonObject)s["pilots"]["nova"]).Remove("titan"); });
 		Titan titan = player.titans["2"];
-		NewAssemblerController assembler = Make<NewAssemblerController>(a =>
-		{
-			foreach (CardPiece card in new[] { a.bodyPiece, a.legsPiece, a.armLPiece, a.armRPiece }) Table(card);
-			a.pilotsPanel.pilotPrefab = Make<UINewAcademyPilot>(p => p.gameObject.AddComponent<RectTransform>()).gameObject;
-			a.skills = new[] { Make<UIAssemblerSkill>() };
-		});
-		assembler.Init(null, titan.titanData, true);
+		NewAssemblerController assembler = Assembler(null, titan);
 		Assert.NotNull(assembler.rootTitan.GetComponentInChildren<Mech>());
 
 		assembler.PilotSelected(Make<UINewAcademyPilot>(p => p.pilot = "nova"));
@@ -421,5 +416,59 @@ public class HangarJobsTests
 
 		Assert.Same(titan, player.pilots["nova"].titan);
 		TestGame.Run(() => Sent("pilot_assign", c => (string)c["pilot"] == "nova" && (int)c["titan"] == 2));
+	}
+
+	[Fact]
+	public void APieceOfTheAssemblersTitanShowsItsTooltipWhoseFuseButtonOpensTheFuserOnThatTitan()
+	{
+		Player player = BootWith(s => { NewTitan(s, "2", new JsonObject()); s["unlocked"]["fuser"] = true; });
+		Titan titan = player.titans["2"];
+		HangarController hangar = HangarScreen();
+		// the fuser screen, with its inventory's one piece button, pieces toggle and rank-up button
+		FusionController fuser = hangar.fusionController = Fuser(player);
+		fuser.inventory.twoButtonsRoot.SetParent(new GameObject().transform);
+		Make<InventoryPiece>(p => p.gameObject.AddComponent<RectTransform>()).transform.SetParent(fuser.inventory.twoButtonsRoot);
+		fuser.togglePieces = Make<SwitchableButton>().gameObject;
+		fuser.artifactsPanel.artifacts = new FusionArtifact[0];
+		fuser.artifactsPanel.btnRankUp.gameObject.AddComponent<PayResourcesButton>();
+		NewAssemblerController assembler = Assembler(hangar, titan);
+		// the popup manager's first piece tooltip, closed: its stars, the set's part and bonus texts with their gradients, the set's images
+		PopupPieceTooltip tooltip = Make<PopupPieceTooltip>(t =>
+		{
+			t.changingColor = new Image[0];
+			t.stars = Enumerable.Range(0, 5).Select(i => new GameObject()).ToArray();
+			Text[] texts = Enumerable.Range(0, 6).Select(i => new GameObject().AddComponent<Gradient>().gameObject.AddComponent<Text>()).ToArray();
+			t.eachBodySetPart = texts.Take(4).ToArray();
+			t.bonuses = texts.Skip(4).ToArray();
+			t.eachPieceImage = Enumerable.Range(0, 4).Select(i => new GameObject().AddComponent<Image>()).ToArray();
+			PopupManager.Instance.popupPieceTolltip = t.gameObject.AddComponent<RectTransform>();
+		});
+		tooltip.gameObject.SetActive(false);
+
+		assembler.PiecePressed(assembler.bodyPiece);
+
+		Assert.True(tooltip.gameObject.activeSelf);
+		// no text in data: the collection's name key and the level key show as they are
+		Assert.Equal("tid_collections_name_2", tooltip.lblTitle.text);
+		Assert.Equal("tid_level " + titan.body.level, tooltip.pieceLevel.text);
+		Assert.Equal(titan.body.armor.GetFormatedNumberString(), tooltip.pieceValue.text);
+		Assert.True(tooltip.fuseButton.gameObject.activeSelf);
+		tooltip.GoToFuserPressed();
+		Assert.False(tooltip.gameObject.activeSelf);
+		Assert.True(fuser.gameObject.activeSelf);
+		Assert.Same(titan, fuser.baseTitan);
+	}
+
+	// The assembler as the scene holds it (its piece cards' tables, pilot prefab and a skill), opened on the titan.
+	private static NewAssemblerController Assembler(HangarController hangar, Titan titan)
+	{
+		NewAssemblerController assembler = Make<NewAssemblerController>(a =>
+		{
+			foreach (CardPiece card in new[] { a.bodyPiece, a.legsPiece, a.armLPiece, a.armRPiece }) Table(card);
+			a.pilotsPanel.pilotPrefab = Make<UINewAcademyPilot>(p => p.gameObject.AddComponent<RectTransform>()).gameObject;
+			a.skills = new[] { Make<UIAssemblerSkill>() };
+		});
+		assembler.Init(hangar, titan.titanData, true);
+		return assembler;
 	}
 }
