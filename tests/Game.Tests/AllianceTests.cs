@@ -471,7 +471,7 @@ public class AllianceTests : IDisposable
 		AllianceMapScene(false).SetActive(true);
 		TestGame.Run(() => ObjectCreationManager.instance.slotsObjects.Count > 0);
 		Assert.True(GlobalVariables.IN_PLAY_MODE && MegaManagerBattle.instance.isPvP);
-		SelectTeamPopupControl_NEW team = SelectTeam();
+		SelectTeamPopupControl_NEW team = BattleTests.SelectTeam();
 		team.Init(null, new GameObject[0], false, GameDataManager.Instance.pvpStartData[GlobalVariables.PvP.LEVEL].maxTitans);
 		team.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
 		team.AttackPressedPvP();
@@ -503,30 +503,6 @@ public class AllianceTests : IDisposable
 		Assert.False(rewards.pieceRoot.activeSelf || rewards.pilotsRoot.activeSelf || rewards.titaniumRoot.activeSelf);
 		rewards.GetComponentInParent<PopupAllianceWarsRewards>().Close();
 		Assert.Null(PopupManager.Instance.canvas.GetComponentInChildren<AllianceWarRewardPanel>());
-	}
-
-	// The battle's select-team popup as UIManager.SelectTeamPvPSwitch opens it (BattleTests' SelectTeam).
-	private static SelectTeamPopupControl_NEW SelectTeam()
-	{
-		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
-		canvas.worldCamera = Camera.main;
-		Func<Transform, string, Transform> child = (parent, name) =>
-		{
-			Transform t = new GameObject(name).transform;
-			t.SetParent(parent);
-			return t;
-		};
-		return TestGame.Make<SelectTeamPopupControl_NEW>(0, p =>
-		{
-			p.transform.SetParent(canvas.transform);
-			p.attackButton.AddComponent<Button>();
-			p.autoBattleButton.transform.SetParent(child(p.transform, "autoBattle"));
-			p.difficultyMeter.transform.SetParent(child(p.transform, "difficulty"));
-			p.gridTitansFromHangar.gameObject.AddComponent<ScrollRect>();
-			TestGame.Make<TitanSelectTeamPopupControl_NEW>(1).transform.SetParent(child(child(p.gridTitansFromHangar, "Viewport"), "Grid"));
-			for (int i = 0; i < 3; i++)
-				TestGame.Make<SelectedTitanIcon_NEW>(1).transform.SetParent(p.gridTitansSelected);
-		});
 	}
 
 	// An alliance of the player's that joined the coming war.

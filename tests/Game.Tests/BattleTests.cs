@@ -441,7 +441,7 @@ public class BattleTests
 	}
 
 	// The select-team popup as SingleMapController loads it under its 3D canvas: one titan icon in the hangar grid, three selected slots.
-	private static SelectTeamPopupControl_NEW SelectTeam()
+	internal static SelectTeamPopupControl_NEW SelectTeam()
 	{
 		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
 		canvas.worldCamera = Camera.main;
