@@ -163,6 +163,41 @@ public class MainMenuJobsTests
 	}
 
 	[Fact]
+	public void TheUpgradePopupOfTheMainBaseAndAnExtractorAtLevel3ShowsTheirTablesOfLevels1To9()
+	{
+		string data = TestGame.BootPastTutorial();
+		TestGame.ServerPlayer.UpdateState(s =>
+		{
+			s["buildings"]["main_base"]["level"] = 3;
+			s["buildings"]["extractor_t"]["level"] = 3;
+		});
+		TestGame.Boot(data);
+		Scene();
+		PopupBuildingUpgrade upgrade = Make<PopupBuildingUpgrade>(p =>
+		{
+			p.gameObject.AddComponent<RectTransform>();
+			p.requirements = new[] { Make<BuildingRequirement>() };
+			p.btn.gameObject.AddComponent<Button>();
+			p.deactiveOnProgress = new GameObject[0];
+			for (int i = 0; i < 30; i++)
+			{
+				new GameObject("Cell").AddComponent<Text>().transform.SetParent(p.table3content.transform);
+			}
+		});
+		Func<int, string> cell = i => upgrade.table3content.transform.GetChild(i).GetComponent<Text>().text;
+
+		upgrade.Init(null, BuildingType.MAIN_BASE);
+		Assert.True(upgrade.table3.activeSelf);
+		Assert.Equal(new[] { "3", "15000", "15000" }, Enumerable.Range(9, 3).Select(cell));
+		Assert.Equal(new[] { "9", "45000", "45000" }, Enumerable.Range(27, 3).Select(cell));
+		Assert.Equal(-280 + 2 * 199.3f, upgrade.currentLevelMarker3.anchoredPosition.x, 3);
+
+		upgrade.Init(null, BuildingType.EXTRACTOR_T);
+		Assert.Equal(new[] { "3", "300", "3000" }, Enumerable.Range(9, 3).Select(cell));
+		Assert.Equal(new[] { "9", "900", "9000" }, Enumerable.Range(27, 3).Select(cell));
+	}
+
+	[Fact]
 	public void AClosedBuildingOpensForItsLevelCostAndNotWithTooFewResources()
 	{
 		string data = TestGame.BootPastTutorial();
