@@ -164,7 +164,7 @@ namespace GameServer
 				["compensation"] = 0,
 				["version"] = state.ConfigVersion,
 				["group"] = ((char)('a' + (player.Id - 1) % 26)).ToString(),
-				["config"] = state.ConfigList(),
+				["config"] = state.ConfigList(fields.GetValueOrDefault("lang")),
 				["state"] = player.CopyState()
 			};
 			return Success(data);

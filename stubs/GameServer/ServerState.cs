@@ -96,12 +96,22 @@ namespace GameServer
 			}
 		}
 
-		public JsonObject ConfigList()
+		// The texts come in the login's language: texts_<lang>.json stands as "texts" (texts.json, English, when there is none).
+		public JsonObject ConfigList(string lang)
 		{
 			JsonObject list = new JsonObject();
 			foreach (string file in Directory.GetFiles(DataFolder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
 			{
-				list[Path.GetFileNameWithoutExtension(file)] = Hash(file);
+				string name = Path.GetFileNameWithoutExtension(file);
+				if (!name.StartsWith("texts_"))
+				{
+					list[name] = Hash(file);
+				}
+			}
+			string texts = Path.Combine(DataFolder, "texts_" + lang + ".json");
+			if (File.Exists(texts))
+			{
+				list["texts"] = Hash(texts);
 			}
 			return list;
 		}

@@ -186,7 +186,7 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
-	public void ChoosingALanguageKeepsItInTheOptionsAndTheNextLoginAsksForIt()
+	public void ChoosingALanguageKeepsItInTheOptionsAndTheNextLoginAsksForItAndShowsItsTexts()
 	{
 		string data = TestGame.BootPastTutorial();
 		OptionsController options = TestGame.Make<OptionsController>(1, o => o.languageChooser.flagPrefab = TestGame.Make<OptionsLanguageFlag>().gameObject);
@@ -200,6 +200,7 @@ public class StoreAndToolsTests
 		TestGame.Run(() => ConnectionManager.reloading);
 		TestGame.Boot(data);
 		Assert.Equal("es", TestGame.ServerPlayer.Requests.Last(r => r.Path == "login").Fields["lang"]);
+		Assert.Equal("Necesita Hangar nivel 2", LocalizationManager.Instance.GetText("tid_building_requirement", "Hangar", 2));
 	}
 
 	[Fact]
