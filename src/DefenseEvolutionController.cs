@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The defenses' evolution popup of the defense editor: a card per defense, the chosen defense or upgrade, and the points spent, sent as one command when the popup closes.
+// The defenses' evolution popup of the defense editor: a card per defense, the chosen defense or upgrade, and the points spent, sent as one command when the popup closes, or given back for credits.
 public class DefenseEvolutionController : MonoBehaviour
 {
 	public ToggleGroup toggleGroup;
@@ -81,6 +81,23 @@ public class DefenseEvolutionController : MonoBehaviour
 		int points;
 		_upgrades[turret].TryGetValue(evo, out points);
 		_upgrades[turret][evo] = points + 1;
+	}
+
+	// The points spent on the evolutions given back for the defense config's price in credits.
+	public void ResetPointsPressed()
+	{
+		int titanium, uranium, credits;
+		if (!PlayerManager.Instance.player.ResourcesAvailable(0, 0, GameDataManager.Instance.resetPointsCredits, out titanium, out uranium, out credits))
+		{
+			PopupManager.Instance.ShowPopupNoCredits(credits);
+			SoundManager.instance.PlayClick(ButtonClicks.ERROR);
+			return;
+		}
+		PlayerManager.Instance.player.RemoveResources(0, 0, GameDataManager.Instance.resetPointsCredits, "defense_reset", "defense");
+		PlayerManager.Instance.player.ResetPoints();
+		PlayerManager.Instance.player.SaveData();
+		CommandManager.Instance.SendDefenseBuyCommand();
+		Init();
 	}
 
 	public void SendDefensesUpgradeCommand()

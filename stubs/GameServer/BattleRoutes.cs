@@ -94,5 +94,19 @@ namespace GameServer
 				}
 			});
 		}
+
+		// The defenses' points given back: each turret's evolutions cleared to the first one's 0, for the defense config's reset_points_credits.
+		[Command("defense_buy")]
+		private static void DefenseBuy(ServerState state, PlayerRecord player, JsonObject command)
+		{
+			int price = (int)JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "defense.json")))["const"]["reset_points_credits"];
+			player.UpdateState(s =>
+			{
+				JsonObject defenses = (JsonObject)s["buildings"]["defense"]["defenses"];
+				foreach (string turret in defenses.Select(d => d.Key).ToList())
+					defenses[turret] = new JsonArray(0);
+				s["resources"]["c"] = (int)s["resources"]["c"] - price;
+			});
+		}
 	}
 }

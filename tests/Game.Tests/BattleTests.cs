@@ -112,10 +112,11 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void APointAddedToATurretsEvolutionIsSpentAndSentWhenThePopupCloses()
+	public void APointAddedToATurretsEvolutionIsSpentAndSentWhenThePopupClosesAndThePointsAreGivenBackForCredits()
 	{
 		TestGame.BootPastTutorial();
-		Sound(new GameObject("Main Camera"));
+		TopBar();
+		PvPTests.MakeSoundAndPopups();
 		_prefabs = new GameObject("prefabs");
 		_prefabs.SetActive(false);
 		DefenseEvolutionController popup = TestGame.Make<DefenseEvolutionController>(0);
@@ -139,6 +140,19 @@ public class BattleTests
 		popup.SendDefensesUpgradeCommand();
 		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "defense_upgrade"));
 		Assert.Equal(1, (int)TestGame.ServerPlayer.CopyState()["buildings"]["defense"]["defenses"]["canon"][0]);
+
+		// reset_points_credits: 10
+		popup.ResetPointsPressed();
+		Assert.Equal(0, PlayerManager.Instance.player.defenses["canon"].evos[0]);
+		Assert.Equal("3/3", popup.lblPoints.text);
+		Assert.Equal(40, PlayerManager.Instance.player.GetCredits());
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "defense_buy"));
+		Assert.Equal(0, (int)TestGame.ServerPlayer.CopyState()["buildings"]["defense"]["defenses"]["canon"][0]);
+		Assert.Equal(40, (int)TestGame.ServerPlayer.CopyState()["resources"]["c"]);
+		PlayerManager.Instance.player.RemoveResources(0, 0, 35, "test", "defense");
+		popup.ResetPointsPressed();
+		Assert.True(PopupManager.Instance.popupStore.gameObject.activeSelf);
+		Assert.Equal(5, PlayerManager.Instance.player.GetCredits());
 	}
 
 	[Fact]

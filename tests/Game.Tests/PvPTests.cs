@@ -223,7 +223,7 @@ public class PvPTests : IDisposable
 		});
 	}
 
-	private static void MakeSoundAndPopups()
+	internal static void MakeSoundAndPopups()
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		int sounds = Enum.GetValues(typeof(Sounds)).Length;
