@@ -109,6 +109,10 @@ namespace GameServer
 				state.AddStat(ctx.Request.Method, rest, fields);
 				reply = Success(new JsonObject());
 			}
+			else if (host.Contains("toolbox"))
+			{
+				reply = ToolsRoutes.Call(state, ctx.Request.Method, rest, fields);
+			}
 			else if (host.Contains("game-services") || host.Contains("player-maps"))
 			{
 				reply = Game(state, ctx.Request.Method, rest, fields);

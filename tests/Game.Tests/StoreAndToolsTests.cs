@@ -271,6 +271,32 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
+	public void TheMapCreatorBuildsItsRuinsFromTheToolsServersSourceAndUploadsTheMap()
+	{
+		TestGame.BootPastTutorial();
+		GameObject ruin = new GameObject("ruin");
+		ruin.SetActive(false);
+		ruin.AddComponent<RectTransform>();
+		ruin.AddComponent<RuinInfo>();
+		SingleMapCreator creator = TestGame.Make<SingleMapCreator>(0, c => c.ruinPrefab = ruin);
+		// data/tools/single_map.json: 6 ruins
+		TestGame.Run(() => Loaded(creator));
+
+		creator.CreateRandomMap();
+		creator.GenerateArtifacts();
+
+		Assert.Equal(6, creator.rootNode.transform.childCount);
+		creator.StartCoroutine(creator.UploadMap(new SimpleJSON.JSONClass { { "ruins", new SimpleJSON.JSONData(6) } }));
+		TestGame.Run(() => GameServer.ToolsRoutes.Uploads.ContainsKey("config-generator/tw/single_map"));
+		Assert.Equal("6", SimpleJSON.JSON.Parse(GameServer.ToolsRoutes.Uploads["config-generator/tw/single_map"])["ruins"].Value);
+	}
+
+	private static bool Loaded(SingleMapCreator creator)
+	{
+		return typeof(SingleMapCreator).GetField("objData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator) != null;
+	}
+
+	[Fact]
 	public void TheAdminPanelsCheatsSetResourcesAndResetThePlayerWhoStartsOver()
 	{
 		string data = TestGame.BootPastTutorial();
