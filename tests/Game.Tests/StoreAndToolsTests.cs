@@ -247,7 +247,7 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
-	public void TheMapToolsConvertAnXmlScenarioSaveTheEditorsOneAndKeepTheTimer()
+	public void TheMapToolsConvertAnXmlScenarioListTheShippedOnesSaveTheEditorsOneAndKeepTheTimer()
 	{
 		TestGame.BootPastTutorial();
 		string json = XML_ToJSONTools.XML_ToJSON_BattleMap("<map><grid><c x=\"3\" z=\"4\">778</c><c x=\"5\" z=\"6\">777</c><c x=\"12\" z=\"40\">778</c></grid></map>");
@@ -255,6 +255,9 @@ public class StoreAndToolsTests
 
 		TestGame.Make<ObjectCreationManager>(0);
 		UIAndCreationControl editor = TestGame.Make<UIAndCreationControl>(0);
+		// The editor's save/load and slots windows list what ships in src/Resources.
+		Assert.Equal(new[] { "1", "1a_1", "alliancemap" }, SaveLoadManager.getAllScenariosSavesFileNames());
+		Assert.Equal(new[] { "0 1" }, SaveLoadManager.getAllSlotsPrefabsNames());
 		GridControl grid = TestGame.Make<GridControl>(0, g => g.isDefenseEditor = true);
 		grid.InitObjects();
 		// The editor's paint mode leaves an unwalkable object on each painted tile.

@@ -11,7 +11,7 @@ namespace UnityEngine
 	}
 	public class ResourceRequest : AsyncOperation
 	{
-		public Object asset { get { return null; } }
+		public Object asset { get; internal set; }
 		internal ResourceRequest() { _isDone = true; }
 	}
 	public static class Resources
@@ -53,8 +53,16 @@ namespace UnityEngine
 			return g;
 		}
 		public static Object Load(string path, Type systemTypeInstance) { return null; }
-		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(); }
+		// Every asset that ships in the folder Resources/<path> and the folders under it, each loaded as Load<GameObject> or Load loads it.
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			string root = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"), dir = System.IO.Path.Combine(root, path);
+			if (!System.IO.Directory.Exists(dir)) return new T[0];
+			return System.IO.Directory.GetFiles(dir, "*.json", System.IO.SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+				.Select(f => System.IO.Path.ChangeExtension(System.IO.Path.GetRelativePath(root, f), null).Replace('\\', '/'))
+				.Select(p => (typeof(T) == typeof(GameObject) ? Load<GameObject>(p) : Load(p)) as T).Where(a => a != null).ToArray();
+		}
+		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op._isDone = true; return op; }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return StandIn.Lifecycle.FindAllIncludingInactive(type); }
