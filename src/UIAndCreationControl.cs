@@ -107,6 +107,33 @@ public class UIAndCreationControl : MonoBehaviour {
 	void Awake() {
 		instance = this;
 	}
+	// The editor's buttons that open its windows, and each open window.
+	void OnGUI() {
+		if (GUI.Button(new Rect(10, 10, 100, 30), "Slot"))
+			_showWindow = true;
+		if (GUI.Button(new Rect(110, 10, 100, 30), "Save/Load")) {
+			_namesOfFilesSavedScenarios = SaveLoadManager.getAllScenariosSavesFileNames();
+			_showWindowSaveLoadSceario = true;
+		}
+		if (GUI.Button(new Rect(210, 10, 100, 30), "Timer"))
+			_showWindowTime = true;
+		if (GUI.Button(new Rect(310, 10, 100, 30), "Obstacles"))
+			_showWindowObstacles = true;
+		if (GUI.Button(new Rect(410, 10, 100, 30), "Slots"))
+			_showWindowSlotsPrefabs = true;
+		if (_showWindow)
+			_windowRect = GUI.Window(0, _windowRect, doMyWindow, "Slot");
+		if (_showWindowSaveLoadSceario)
+			_windowRectSaveLoadSceario = GUI.Window(1, _windowRectSaveLoadSceario, doMyWindowSaveLoadSceario, "Save/Load");
+		if (_showWindowTime)
+			_windowRectTime = GUI.Window(2, _windowRectTime, doMyWindowTime, "Timer");
+		if (_showWindowObstacles)
+			_windowRectObstacles = GUI.Window(3, _windowRectObstacles, doMyWindowObstacles, "Obstacles");
+		if (_showWindowSlotsPrefabs)
+			_windowRectSlotsPrefabs = GUI.Window(4, _windowRectSlotsPrefabs, doMyWindowSlotsPrefabs, "Slots");
+		if (_showWindowInfo)
+			_windowRectInfo = GUI.Window(5, _windowRectInfo, doMyWindowInfo, "Info");
+	}
 	IEnumerator PostTheDefenseScenario (string json, string mapname) {
 		WWWForm form = new WWWForm();
 		form.AddField("data", json );

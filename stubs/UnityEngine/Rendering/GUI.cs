@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GUI and GUILayout (Unity immediate-mode GUI): draws nothing, so no button is ever pressed and fields keep their text.
+// Stand-in for UnityEngine.GUI and GUILayout (Unity immediate-mode GUI): draws nothing, so no button is ever pressed and fields keep their text; a window calls its function.
 namespace UnityEngine
 {
 	public static class GUI
@@ -8,6 +8,9 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) { }
 		public static string TextField(Rect position, string text) { return text; }
 		public static void DragWindow() { }
+		public delegate void WindowFunction(int id);
+		// A window draws its content at once and stays where it is (no drag without input).
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 	}
 	public static class GUILayout
 	{

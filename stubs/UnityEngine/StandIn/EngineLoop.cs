@@ -28,6 +28,7 @@ namespace StandIn
 			Scheduler.TickInvokes();
 			Scheduler.Tick(false);
 			Send(mbs, "LateUpdate");
+			Send(mbs, "OnGUI");
 			Scheduler.Tick(true);
 			Lifecycle.ProcessDestroys();
 			UnityEngine.SceneManagement.SceneManager.ProcessPendingLoad();
