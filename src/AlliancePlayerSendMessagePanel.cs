@@ -172,7 +172,7 @@ public class AlliancePlayerSendMessagePanel : MonoBehaviour, IResourcesModuleHoo
 			dic.Add("head","p2p");
 			dic.Add("to",player.id);
 			dic.Add("body","text");
-			dic.Add("text",WWW.UnEscapeURL(message.text));
+			dic.Add("text",WWW.EscapeURL(message.text));
 			PVPCommunicationManager.Instance.StartCallService("message","POST",dic,SuccessSendingMsg,CouldntSendMsg);
 		}else{
 			var myBuilding = (AlliancesBuilding)PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE);

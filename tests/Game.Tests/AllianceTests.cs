@@ -225,7 +225,7 @@ public class AllianceTests : IDisposable
 
 		Slot(my, ann).SendPressed();
 		TestGame.Run(() => !blocker.activeSelf);
-		my.alliancePlayerMessage.message.text = "Well fought";
+		my.alliancePlayerMessage.message.text = "2+2 = 100% sure";
 		my.alliancePlayerMessage.SendPressed();
 		TestGame.Run(() => !blocker.activeSelf);
 		my.WriteAllianceMessagePressed();
@@ -240,7 +240,7 @@ public class AllianceTests : IDisposable
 
 		Fields none = new Fields();
 		JsonNode toAnn = GameServer.AllianceRoutes.Messages(TestGame.Server, ann, none)["data"][0];
-		Assert.Equal("Well fought", WWW.UnEscapeURL((string)toAnn["text"]));
+		Assert.Equal("2+2 = 100% sure", WWW.UnEscapeURL((string)toAnn["text"]));
 		Assert.Equal(TestGame.ServerPlayer.Id, (int)toAnn["from"]);
 		JsonNode toAlliance = GameServer.AllianceRoutes.Messages(TestGame.Server, ann, new Fields { ["alliance"] = id.ToString() })["data"][0];
 		Assert.Equal("All to the wonder", WWW.UnEscapeURL((string)toAlliance["text"]));
