@@ -288,10 +288,10 @@ public class AllianceFundsPanel : MonoBehaviour {
         int currentT = allianceInfo["alliance"].AsObject["resources"].AsObject["t"].AsInt;
         int currentU = allianceInfo["alliance"].AsObject["resources"].AsObject["u"].AsInt;
 
-        // Polls while both totals are below baseline plus the amount sent, and stops once either
-        // reaches it. A baseline of 800 plus 200 sent polls until the server reports at least 1000
-        // titanium.
-        while (this.currentT + sentT > currentT && this.currentU + sentU > currentU)
+        // Polls while either total is below baseline plus the amount sent, and stops once both
+        // reach it. A baseline of 800 plus 200 titanium sent polls until the server reports at
+        // least 1000 titanium.
+        while (this.currentT + sentT > currentT || this.currentU + sentU > currentU)
         {
             string url = "https://" + ConnectionManager.Instance.GetUrl(ConnectionManager.SERVICE.GAME) + "/alliance/state";
 

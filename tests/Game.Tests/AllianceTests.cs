@@ -198,7 +198,12 @@ public class AllianceTests : IDisposable
 		Player player = PlayerManager.Instance.player;
 		int titanium = player.GetTitanium(), uranium = player.GetUranium();
 
+		// Titanium alone, then uranium: the panel shows each new total.
 		funds.titaniumSlider.value = funds.titaniumSlider.maxValue;
+		funds.uraniumSlider.value = 0;
+		funds.DonatePressed();
+		RunFor(() => funds.allObj.activeSelf && funds.lblTitaniumCurrent.text == "300");
+		Assert.False(funds.btnLevelUp.interactable);
 		funds.uraniumSlider.value = funds.uraniumSlider.maxValue;
 		funds.DonatePressed();
 		RunFor(() => funds.allObj.activeSelf && funds.btnLevelUp.interactable);
