@@ -248,7 +248,7 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
-	public void TheMapToolsConvertAnXmlScenarioSaveTheEditorsOneAndKeepTheTimer()
+	public void TheMapToolsConvertAnXmlScenarioListTheShippedOnesSaveTheEditorsOneAndKeepTheTimer()
 	{
 		TestGame.BootPastTutorial();
 		string json = XML_ToJSONTools.XML_ToJSON_BattleMap("<map><grid><c x=\"3\" z=\"4\">778</c><c x=\"5\" z=\"6\">777</c><c x=\"12\" z=\"40\">778</c></grid></map>");
@@ -256,6 +256,9 @@ public class StoreAndToolsTests
 
 		TestGame.Make<ObjectCreationManager>(0);
 		UIAndCreationControl editor = TestGame.Make<UIAndCreationControl>(0);
+		// The editor's save/load and slots windows list what ships in src/Resources.
+		Assert.Equal(new[] { "1", "1a_1", "alliancemap" }, SaveLoadManager.getAllScenariosSavesFileNames());
+		Assert.Equal(new[] { "0 1" }, SaveLoadManager.getAllSlotsPrefabsNames());
 		GridControl grid = TestGame.Make<GridControl>(0, g => g.isDefenseEditor = true);
 		grid.InitObjects();
 		// The editor's paint mode leaves an unwalkable object on each painted tile.
@@ -269,6 +272,32 @@ public class StoreAndToolsTests
 		GlobalVariables.TIME_TO_LOOSE = time + 10f;
 		editor.resetTimer();
 		Assert.Equal(time, GlobalVariables.TIME_TO_LOOSE);
+	}
+
+	[Fact]
+	public void TheMapCreatorBuildsItsRuinsFromTheToolsServersSourceAndUploadsTheMap()
+	{
+		TestGame.BootPastTutorial();
+		GameObject ruin = new GameObject("ruin");
+		ruin.SetActive(false);
+		ruin.AddComponent<RectTransform>();
+		ruin.AddComponent<RuinInfo>();
+		SingleMapCreator creator = TestGame.Make<SingleMapCreator>(0, c => c.ruinPrefab = ruin);
+		// data/tools/single_map.json: 6 ruins
+		TestGame.Run(() => Loaded(creator));
+
+		creator.CreateRandomMap();
+		creator.GenerateArtifacts();
+
+		Assert.Equal(6, creator.rootNode.transform.childCount);
+		creator.StartCoroutine(creator.UploadMap(new SimpleJSON.JSONClass { { "ruins", new SimpleJSON.JSONData(6) } }));
+		TestGame.Run(() => GameServer.ToolsRoutes.Uploads.ContainsKey("config-generator/tw/single_map"));
+		Assert.Equal("6", SimpleJSON.JSON.Parse(GameServer.ToolsRoutes.Uploads["config-generator/tw/single_map"])["ruins"].Value);
+	}
+
+	private static bool Loaded(SingleMapCreator creator)
+	{
+		return typeof(SingleMapCreator).GetField("objData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator) != null;
 	}
 
 	[Fact]
