@@ -12,6 +12,15 @@ namespace GameServer
 			return JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, file + ".json")));
 		}
 
+		// Adds resources as Player.AddResources does: titanium and uranium no higher than the main base's storage (main_base.json limits), none below 0.
+		internal static void AddResources(ServerState state, JsonNode s, int t, int u, int c)
+		{
+			JsonNode limits = Data(state, "main_base")["limits"][((int)s["buildings"]["main_base"]["level"]).ToString()];
+			s["resources"]["t"] = Math.Max(Math.Min((int)s["resources"]["t"] + t, (int)limits["t_max"]), 0);
+			s["resources"]["u"] = Math.Max(Math.Min((int)s["resources"]["u"] + u, (int)limits["u_max"]), 0);
+			s["resources"]["c"] = Math.Max((int)s["resources"]["c"] + c, 0);
+		}
+
 		// Adds what the extractor gathered since its start (its level's rate an hour, up to its max) and starts it again.
 		[Command("extractor_collect")]
 		private static void ExtractorCollect(ServerState state, PlayerRecord player, JsonObject command)
@@ -24,7 +33,8 @@ namespace GameServer
 				JsonNode extractor = s["buildings"]["extractor_" + resource];
 				JsonNode level = levels[((int)extractor["level"]).ToString()];
 				double gathered = Math.Min((ts - (int)extractor["start"]) * (int)level["production"] / 3600.0, (int)level["max"]);
-				s["resources"][resource] = (int)s["resources"][resource] + (int)Math.Round(gathered, MidpointRounding.ToEven);
+				int amount = (int)Math.Round(gathered, MidpointRounding.ToEven);
+				AddResources(state, s, resource == "t" ? amount : 0, resource == "u" ? amount : 0, 0);
 				extractor["start"] = ts;
 			});
 		}

@@ -38,7 +38,11 @@ public class MainMenuJobsTests
 	public void TheTitaniumExtractorFillsByItsRateUpToItsMaxAndIsCollected()
 	{
 		string data = TestGame.BootPastTutorial();
-		TestGame.ServerPlayer.UpdateState(s => s["buildings"]["extractor_t"]["start"] = GameServer.ServerState.Now() - 3600);
+		TestGame.ServerPlayer.UpdateState(s =>
+		{
+			s["buildings"]["extractor_t"]["start"] = GameServer.ServerState.Now() - 3600;
+			s["resources"]["t"] = 4500;
+		});
 		TestGame.Boot(data);
 		Scene();
 		Player player = PlayerManager.Instance.player;
@@ -57,10 +61,14 @@ public class MainMenuJobsTests
 		});
 		screen.collectPressed();
 
-		Assert.Equal(titanium + 1000, player.GetTitanium());
+		// The main base's storage holds what the extractor gathered past it.
+		Assert.Equal(player.GetMaximumTitaniumStorage(), player.GetTitanium());
+		Assert.True(titanium + 1000 > player.GetTitanium());
 		Assert.Equal(0, extractor.gathered());
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
-		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "extractor_collect" && (string)c["resource"] == "t") && (int)record.CopyState()["resources"]["t"] == titanium + 1000);
+		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "extractor_collect" && (string)c["resource"] == "t") && (int)record.CopyState()["resources"]["t"] != 4500);
+		TestGame.Boot(data);
+		Assert.Equal(player.GetTitanium(), PlayerManager.Instance.player.GetTitanium());
 	}
 
 	[Fact]
