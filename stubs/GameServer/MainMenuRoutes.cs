@@ -56,7 +56,7 @@ namespace GameServer
 			});
 		}
 
-		// An upgrade that ran out (upgrade_done) or was sped up (upgrade_finish) raises the building's level and ends its timer.
+		// An upgrade that ran out (upgrade_done) or was finished at once (upgrade_finish) raises the building's level and ends its timer.
 		[Command("upgrade_done")]
 		private static void UpgradeDone(ServerState state, PlayerRecord player, JsonObject command)
 		{
@@ -68,10 +68,34 @@ namespace GameServer
 			});
 		}
 
+		// Speed-up items used on an upgrade (speedups{type: count}) are taken from the player's, those beyond them were bought at
+		// their price in credits (items.json), and the timer is shortened by their time; the upgrade ends once its time is reached,
+		// or at once when no item was used (the free finish of its last minutes).
 		[Command("upgrade_finish")]
 		private static void UpgradeFinish(ServerState state, PlayerRecord player, JsonObject command)
 		{
-			UpgradeDone(state, player, command);
+			string building = (string)command["building"];
+			JsonObject used = command["speedups"] as JsonObject ?? new JsonObject();
+			JsonNode items = Data(state, "items")["speedups"];
+			bool done = used.Count == 0;
+			player.UpdateState(s =>
+			{
+				JsonNode owned = s["items"]["speedups"];
+				JsonNode up = s["buildings"]["up"];
+				foreach (var pair in used)
+				{
+					int count = (int)pair.Value;
+					int had = (int?)owned[pair.Key] ?? 0;
+					owned[pair.Key] = Math.Max(had - count, 0);
+					s["resources"]["c"] = (int)s["resources"]["c"] - Math.Max(count - had, 0) * (int)items[pair.Key]["c"];
+					up[building] = ((int?)up[building] ?? 0) - count * (int)items[pair.Key]["time"] * 60;
+				}
+				done = done || ((int?)up[building] ?? 0) <= (int)command["ts"];
+			});
+			if (done)
+			{
+				UpgradeDone(state, player, command);
+			}
 		}
 
 		// A claimed goal gives its reward (reward_t, reward_u or reward_c in goals.json, whose groups "battles" and "upgrades" the client names "battle" and "upgrade").

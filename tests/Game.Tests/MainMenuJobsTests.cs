@@ -167,7 +167,13 @@ public class MainMenuJobsTests
 		Assert.Equal(0, player.speedUps[1]);
 		Assert.Equal(45, player.GetCredits());
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
-		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "upgrade_finish" && (string)c["building"] == "hangar"));
+		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "upgrade_finish" && (string)c["building"] == "hangar") && (int)record.CopyState()["resources"]["c"] == 45);
+		TestGame.Boot(data);
+		player = PlayerManager.Instance.player;
+		Assert.Equal(end - 5 * 60 - 60 * 60, player.upgradeInfo["hangar"].upgradeTime);
+		Assert.Equal(1, player.GetBuildingLevelByBuildingType(BuildingType.HANGAR));
+		Assert.Equal(0, player.speedUps[1]);
+		Assert.Equal(45, player.GetCredits());
 	}
 
 	[Fact]
