@@ -1,6 +1,7 @@
 // Stand-in for the game's servers: the main menu's command effects on the kept state (extractors, building upgrades, goals, level-up).
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -98,18 +99,32 @@ namespace GameServer
 			}
 		}
 
-		// A claimed goal gives its reward (reward_t, reward_u or reward_c in goals.json, whose groups "battles" and "upgrades" the client names "battle" and "upgrade").
+		// A claimed goal gives its reward (reward_t, reward_u or reward_c in goals.json) and is kept in its group's claimed list
+		// (goals.daily, battles, upgrades or titans), which the next log-in reads. A claim in another interval of the day than
+		// goals.daily_start first clears the daily goals, as GoalsManager.CheckDeleteProgressDaily does before the client claims.
 		[Command("goal_claim")]
 		private static void GoalClaim(ServerState state, PlayerRecord player, JsonObject command)
 		{
+			string group = (string)command["group"];
+			int id = (int)command["goal"];
+			int ts = (int)command["ts"];
 			JsonNode goals = Data(state, "goals");
-			JsonNode goal = (goals[(string)command["group"]] ?? goals[(string)command["group"] + "s"])[((int)command["goal"]).ToString()];
+			JsonNode goal = goals[group][id.ToString()];
+			int interval = 86400 / (int)goals["const"]["interval_per_day"];
 			player.UpdateState(s =>
 			{
-				foreach (string resource in new[] { "t", "u", "c" })
+				JsonNode kept = s["goals"];
+				if ((int)kept["daily_start"] / interval != ts / interval)
 				{
-					s["resources"][resource] = (int)s["resources"][resource] + ((int?)goal["reward_" + resource] ?? 0);
+					foreach (string param in ((JsonObject)kept["daily_params"]).Select(p => p.Key).ToList())
+					{
+						kept["daily_params"][param] = 0;
+					}
+					kept["daily"] = new JsonArray();
+					kept["daily_start"] = ts;
 				}
+				((JsonArray)kept[group]).Add(id);
+				AddResources(state, s, (int?)goal["reward_t"] ?? 0, (int?)goal["reward_u"] ?? 0, (int?)goal["reward_c"] ?? 0);
 			});
 		}
 

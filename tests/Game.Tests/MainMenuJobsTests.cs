@@ -100,7 +100,7 @@ public class MainMenuJobsTests
 	[Fact]
 	public void AWonBattleReadiesTheDailyGoalWhichIsClaimedAndResetWithTheInterval()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Scene();
 		Player player = PlayerManager.Instance.player;
 		GoalsManager goals = GoalsManager.instance;
@@ -130,6 +130,14 @@ public class MainMenuJobsTests
 		Assert.Equal(0, goals.GetNumberOfReadyToClaimGoals(GoalCategory.DAILY));
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
 		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "goal_claim" && (string)c["group"] == "daily" && (int)c["goal"] == 1) && (int)record.CopyState()["resources"]["t"] == titanium + 100);
+
+		// The next start: the goal stays claimed once, in the interval that it was claimed in.
+		TestGame.Boot(data);
+		player = PlayerManager.Instance.player;
+		goals = GoalsManager.instance;
+		goals.CheckDeleteProgressDaily();
+		Assert.Equal(new[] { 1 }, player.goals.claimed[GoalCategory.DAILY]);
+		Assert.Equal(titanium + 100, player.GetTitanium());
 
 		player.goals.goalsLastDeletedTs -= 86400;
 		goals.RefreshGoals();
