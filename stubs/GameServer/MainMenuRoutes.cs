@@ -128,18 +128,33 @@ namespace GameServer
 			});
 		}
 
-		// The player reaches the next level and gets its resources (player.json level2xp).
+		// The player reaches the next level and gets its rewards (player.json level2xp) as PopupLevelUpRewards gives them: its
+		// resources, and its buildings' upgrades: a built building below the level named is set one below it and its upgrade
+		// timed from the command (buildings.json), as UpgradeBuilding starts it.
 		[Command("player_levelup")]
 		private static void PlayerLevelUp(ServerState state, PlayerRecord player, JsonObject command)
 		{
 			JsonNode levels = Data(state, "player")["level2xp"];
+			JsonNode buildings = Data(state, "buildings");
 			player.UpdateState(s =>
 			{
 				int level = (int)s["player"]["level"] + 1;
 				s["player"]["level"] = level;
-				foreach (string resource in new[] { "t", "u", "c" })
+				JsonNode reward = levels[level.ToString()];
+				foreach (var resource in (JsonObject)reward["resources"])
 				{
-					s["resources"][resource] = (int)s["resources"][resource] + ((int?)levels[level.ToString()]["resources"][resource] ?? 0);
+					int amount = (int)resource.Value;
+					AddResources(state, s, resource.Key == "t" ? amount : 0, resource.Key == "u" ? amount : 0, resource.Key == "c" ? amount : 0);
+				}
+				foreach (var building in (JsonObject)reward["buildings"])
+				{
+					int current = (int)s["buildings"][building.Key]["level"];
+					int target = (int)building.Value;
+					if (current > 0 && current < target)
+					{
+						s["buildings"][building.Key]["level"] = target - 1;
+						s["buildings"]["up"][building.Key] = (int)command["ts"] + (int)buildings[building.Key][target.ToString()]["time"];
+					}
 				}
 			});
 		}

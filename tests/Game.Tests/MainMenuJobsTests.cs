@@ -232,7 +232,7 @@ public class MainMenuJobsTests
 	[Fact]
 	public void ReachingALevelsXpGivesThatLevelsRewardsAndSendsTheLevelUp()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Scene();
 		Player player = PlayerManager.Instance.player;
 		MegaManager.Instance.topBar = Make<TopBarController>(t => t.buildingInfo.gameObject.SetActive(false));
@@ -251,6 +251,11 @@ public class MainMenuJobsTests
 			});
 			card.gameObject.name = "FullResources";
 			card.transform.SetParent(slot.transform);
+			GameObject buildingSlot = new GameObject("BuildingSlot");
+			buildingSlot.transform.SetParent(p.content);
+			p.building = Make<FullBuildingCard>(c => c.infoFrameObj.AddComponent<RectTransform>()).gameObject;
+			p.building.name = "FullBuildingCard";
+			p.building.transform.SetParent(buildingSlot.transform);
 		}, false);
 		Make<PopupManager>(p => p.popupLevelUpRewards = popup.gameObject.AddComponent<RectTransform>());
 		TestGame.Run(() => player.offers != null);
@@ -264,10 +269,16 @@ public class MainMenuJobsTests
 
 		Assert.Equal(titanium + 200, player.GetTitanium());
 		Assert.Equal(uranium + 100, player.GetUranium());
+		// The level's building reward: the academy's upgrade to level 2 runs.
+		int upgradeEnd = player.upgradeInfo["academy"].upgradeTime;
+		Assert.Equal(1, player.GetBuildingLevelByBuildingType(BuildingType.ACADEMY));
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
 		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "player_levelup") && (int)record.CopyState()["resources"]["t"] == titanium + 200 && popup.btnCollect.interactable);
 		popup.CollectPressed();
 		Assert.False(popup.gameObject.activeSelf);
+		TestGame.Boot(data);
+		Assert.Equal(upgradeEnd, PlayerManager.Instance.player.upgradeInfo["academy"].upgradeTime);
+		Assert.Equal(1, PlayerManager.Instance.player.GetBuildingLevelByBuildingType(BuildingType.ACADEMY));
 	}
 
 	// The player model as Player.SaveData writes it.
