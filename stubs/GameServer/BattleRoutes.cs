@@ -1,4 +1,5 @@
-// Stand-in for the game's servers: the battle scenes' command effects on the kept state (auto-battle points, defense evolutions, ended tutorials) and the saved defense maps.
+// Stand-in for the game's servers: the battle scenes' command effects on the kept state (auto-battle points, PvE ends, defense evolutions, ended tutorials) and the saved defense maps.
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -42,14 +43,45 @@ namespace GameServer
 			});
 		}
 
-		// A PvE battle ended: each titan keeps the armour it came back with (titans{uid: armour}).
+		// A PvE battle ended: each titan keeps the armour it came back with (titans{uid: armour}). A win adds what EndSequenceManager
+		// adds from the level's rewards (pve.json map_new_rewards on a first clear, else map_replay_rewards; the command tells no
+		// medal, so the level enters maps.pve.progress with none): titanium and uranium as Player.AddResources adds them, free
+		// forge rolls, the player's xp, and the xp shared among the titans still standing to their pilots, each up to the xp of the
+		// level that its medals allow (academy.json), as Utils.ManagePilotXP adds it.
 		[Command("pve_end")]
 		private static void PveEnd(ServerState state, PlayerRecord player, JsonObject command)
 		{
+			JsonNode pve = JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "pve.json")));
+			JsonNode academy = JsonNode.Parse(File.ReadAllText(Path.Combine(state.DataFolder, "academy.json")));
+			string level = command["pve"].ToString();
+			JsonObject titans = (JsonObject)command["titans"];
 			player.UpdateState(s =>
 			{
-				foreach (var titan in (JsonObject)command["titans"])
+				foreach (var titan in titans)
 					s["titans"][titan.Key]["armor"] = (int)titan.Value;
+				JsonObject progress = (JsonObject)s["maps"]["pve"]["progress"];
+				if (!(bool)command["win"])
+					return;
+				JsonNode reward = pve[progress.ContainsKey(level) ? "map_replay_rewards" : "map_new_rewards"][level];
+				if (!progress.ContainsKey(level))
+					progress[level] = 0;
+				MainMenuRoutes.AddResources(state, s, (int)reward["t"], (int)reward["u"], 0);
+				JsonObject forge = (JsonObject)s["buildings"]["forge"]["types"];
+				foreach (var pack in (JsonObject)reward["forge_packages"])
+				{
+					if (forge[pack.Key] == null)
+						forge[pack.Key] = new JsonObject { ["free"] = 0 };
+					forge[pack.Key]["free"] = ((int?)forge[pack.Key]["free"] ?? 0) + (int)pack.Value;
+				}
+				s["player"]["xp"] = (int)s["player"]["xp"] + (int)reward["player_xp"];
+				List<string> standing = titans.Where(t => (int)t.Value > 0).Select(t => t.Key).ToList();
+				foreach (var pilot in ((JsonObject)s["pilots"]).Where(p => standing.Contains((string)p.Value["titan"])))
+				{
+					JsonNode data = academy["pilots"][pilot.Key];
+					float last = (int)data["level_max"] - 1, max = (int)academy["medals"][((int)pilot.Value["medals"]).ToString()] - 1;
+					int maxXp = (int)Math.Round(((int)data["xp_last"] - (int)data["xp_max"]) / (last * last) * max * max + ((int)data["xp_max"] - (int)data["xp_min"]) / last * max + (int)data["xp_min"], MidpointRounding.ToEven);
+					pilot.Value["xp"] = Math.Min((int)pilot.Value["xp"] + (int)Math.Round((double)(int)reward["xp"] / standing.Count, MidpointRounding.ToEven), maxXp);
+				}
 			});
 		}
 

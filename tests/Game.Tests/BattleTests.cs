@@ -194,7 +194,7 @@ public class BattleTests
 	[Fact]
 	public void APvEAttackTakesTheRuinsCostSendsPveStartAndTheBattleIsWonOnTheLevelsGridAndSendsPveEnd()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Player player = PlayerManager.Instance.player;
 		Titan titan = player.completedTitans["1"];
 		RuinInfo ruin = AttackLevel1(titan);
@@ -220,6 +220,15 @@ public class BattleTests
 		Assert.Equal(500 - ruin.cost_titanium + reward.t, player.GetTitanium());
 		Assert.Equal(reward.player_xp, player.xp);
 		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
+		// The next start: the win's rewards, xp and progress.
+		int pilotXp = titan.pilot.xp;
+		Assert.True(pilotXp > 0);
+		TestGame.Boot(data);
+		Player next = PlayerManager.Instance.player;
+		Assert.Equal(player.GetTitanium(), next.GetTitanium());
+		Assert.Equal(reward.player_xp, next.xp);
+		Assert.Equal(pilotXp, next.completedTitans["1"].pilot.xp);
+		Assert.Equal(0, next.availablePveMaps[PVEMode.NORMAL][1]);
 	}
 
 	[Fact]
