@@ -92,7 +92,6 @@ namespace GameServer
 				{
 					JsonObject player = state.Find(member).Settings();
 					player["power"] = (int?)state.Find(member).CopyState()["player"]["power"] ?? 0;
-					player["map"] = BattleRoutes.Maps.TryGetValue(int.Parse(member), out string map) ? ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)) : string.Empty;
 					players[member] = player;
 				}
 				JsonObject shown = (JsonObject)alliance.DeepClone();

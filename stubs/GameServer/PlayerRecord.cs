@@ -105,7 +105,7 @@ namespace GameServer
 			lock (_lock) { return _connections.Where(c => c.Socket.State == WebSocketState.Open).ToList(); }
 		}
 
-		// player/state?data=settings, as MegaManager.GotPlayer reads it.
+		// player/state?data=settings, as MegaManager.GotPlayer reads it: map is the hash of the saved defense map, as alliance/state gives it.
 		public JsonObject Settings()
 		{
 			lock (_lock)
@@ -115,7 +115,7 @@ namespace GameServer
 				{
 					["alliance"] = (int?)player["alliance"] ?? 0,
 					["icon"] = (int?)player["icon"] ?? 0,
-					["map"] = string.Empty,
+					["map"] = BattleRoutes.Maps.TryGetValue(Id, out string map) ? ServerState.Hash(Encoding.UTF8.GetBytes(map)) : string.Empty,
 					["data"] = ServerState.Hash(Encoding.UTF8.GetBytes(_state.ToJsonString())),
 					["name"] = (string)player["name"] ?? string.Empty
 				};

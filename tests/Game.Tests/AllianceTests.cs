@@ -584,7 +584,7 @@ public class AllianceTests : IDisposable
 	}
 
 	// The alliance scene's objects, as AllianceController's load of it would find them.
-	private static MegaManagerAlliance AllianceScene()
+	internal static MegaManagerAlliance AllianceScene()
 	{
 		SceneManager.LoadScene("AllianceScene");
 		EngineLoop.RunFrame();

@@ -144,7 +144,7 @@ public class BattleTests
 	[Fact]
 	public void TheDefenseEditorLaysOutTheDefaultMapAndSavesItToTheServer()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		DefenseEditorManager editor = DefenseEditor();
 		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
@@ -155,6 +155,12 @@ public class BattleTests
 		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
 		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
 		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
+		// The next start: the player's settings name the saved map by its hash, as the alliance's members list does.
+		TestGame.Boot(data);
+		AllianceMainController alliance = AllianceTests.AllianceScene().controller;
+		FieldInfo me = typeof(AllianceMainController).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance);
+		TestGame.Run(() => me.GetValue(alliance) != null);
+		Assert.Equal(ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)), ((AlliancePlayer)me.GetValue(alliance)).mapHash);
 	}
 
 	[Fact]
