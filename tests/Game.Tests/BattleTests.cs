@@ -158,7 +158,7 @@ public class BattleTests
 	[Fact]
 	public void TheDefenseEditorLaysOutTheDefaultMapAndSavesItToTheServer()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		DefenseEditorManager editor = DefenseEditor();
 		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
@@ -169,6 +169,12 @@ public class BattleTests
 		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
 		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
 		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
+		// The next start: the player's settings name the saved map by its hash, as the alliance's members list does.
+		TestGame.Boot(data);
+		AllianceMainController alliance = AllianceTests.AllianceScene().controller;
+		FieldInfo me = typeof(AllianceMainController).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance);
+		TestGame.Run(() => me.GetValue(alliance) != null);
+		Assert.Equal(ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)), ((AlliancePlayer)me.GetValue(alliance)).mapHash);
 	}
 
 	[Fact]
@@ -208,7 +214,7 @@ public class BattleTests
 	[Fact]
 	public void APvEAttackTakesTheRuinsCostSendsPveStartAndTheBattleIsWonOnTheLevelsGridAndSendsPveEnd()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Player player = PlayerManager.Instance.player;
 		Titan titan = player.completedTitans["1"];
 		RuinInfo ruin = AttackLevel1(titan);
@@ -234,6 +240,15 @@ public class BattleTests
 		Assert.Equal(500 - ruin.cost_titanium + reward.t, player.GetTitanium());
 		Assert.Equal(reward.player_xp, player.xp);
 		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
+		// The next start: the win's rewards, xp and progress.
+		int pilotXp = titan.pilot.xp;
+		Assert.True(pilotXp > 0);
+		TestGame.Boot(data);
+		Player next = PlayerManager.Instance.player;
+		Assert.Equal(player.GetTitanium(), next.GetTitanium());
+		Assert.Equal(reward.player_xp, next.xp);
+		Assert.Equal(pilotXp, next.completedTitans["1"].pilot.xp);
+		Assert.Equal(0, next.availablePveMaps[PVEMode.NORMAL][1]);
 	}
 
 	[Fact]

@@ -38,7 +38,11 @@ public class MainMenuJobsTests
 	public void TheTitaniumExtractorFillsByItsRateUpToItsMaxAndIsCollected()
 	{
 		string data = TestGame.BootPastTutorial();
-		TestGame.ServerPlayer.UpdateState(s => s["buildings"]["extractor_t"]["start"] = GameServer.ServerState.Now() - 3600);
+		TestGame.ServerPlayer.UpdateState(s =>
+		{
+			s["buildings"]["extractor_t"]["start"] = GameServer.ServerState.Now() - 3600;
+			s["resources"]["t"] = 4500;
+		});
 		TestGame.Boot(data);
 		Scene();
 		Player player = PlayerManager.Instance.player;
@@ -57,10 +61,14 @@ public class MainMenuJobsTests
 		});
 		screen.collectPressed();
 
-		Assert.Equal(titanium + 1000, player.GetTitanium());
+		// The main base's storage holds what the extractor gathered past it.
+		Assert.Equal(player.GetMaximumTitaniumStorage(), player.GetTitanium());
+		Assert.True(titanium + 1000 > player.GetTitanium());
 		Assert.Equal(0, extractor.gathered());
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
-		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "extractor_collect" && (string)c["resource"] == "t") && (int)record.CopyState()["resources"]["t"] == titanium + 1000);
+		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "extractor_collect" && (string)c["resource"] == "t") && (int)record.CopyState()["resources"]["t"] != 4500);
+		TestGame.Boot(data);
+		Assert.Equal(player.GetTitanium(), PlayerManager.Instance.player.GetTitanium());
 	}
 
 	[Fact]
@@ -92,7 +100,7 @@ public class MainMenuJobsTests
 	[Fact]
 	public void AWonBattleReadiesTheDailyGoalWhichIsClaimedAndResetWithTheInterval()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Scene();
 		Player player = PlayerManager.Instance.player;
 		GoalsManager goals = GoalsManager.instance;
@@ -122,6 +130,14 @@ public class MainMenuJobsTests
 		Assert.Equal(0, goals.GetNumberOfReadyToClaimGoals(GoalCategory.DAILY));
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
 		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "goal_claim" && (string)c["group"] == "daily" && (int)c["goal"] == 1) && (int)record.CopyState()["resources"]["t"] == titanium + 100);
+
+		// The next start: the goal stays claimed once, in the interval that it was claimed in.
+		TestGame.Boot(data);
+		player = PlayerManager.Instance.player;
+		goals = GoalsManager.instance;
+		goals.CheckDeleteProgressDaily();
+		Assert.Equal(new[] { 1 }, player.goals.claimed[GoalCategory.DAILY]);
+		Assert.Equal(titanium + 100, player.GetTitanium());
 
 		player.goals.goalsLastDeletedTs -= 86400;
 		goals.RefreshGoals();
@@ -159,7 +175,13 @@ public class MainMenuJobsTests
 		Assert.Equal(0, player.speedUps[1]);
 		Assert.Equal(45, player.GetCredits());
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
-		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "upgrade_finish" && (string)c["building"] == "hangar"));
+		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "upgrade_finish" && (string)c["building"] == "hangar") && (int)record.CopyState()["resources"]["c"] == 45);
+		TestGame.Boot(data);
+		player = PlayerManager.Instance.player;
+		Assert.Equal(end - 5 * 60 - 60 * 60, player.upgradeInfo["hangar"].upgradeTime);
+		Assert.Equal(1, player.GetBuildingLevelByBuildingType(BuildingType.HANGAR));
+		Assert.Equal(0, player.speedUps[1]);
+		Assert.Equal(45, player.GetCredits());
 	}
 
 	[Fact]
@@ -245,7 +267,7 @@ public class MainMenuJobsTests
 	[Fact]
 	public void ReachingALevelsXpGivesThatLevelsRewardsAndSendsTheLevelUp()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		Scene();
 		Player player = PlayerManager.Instance.player;
 		MegaManager.Instance.topBar = Make<TopBarController>(t => t.buildingInfo.gameObject.SetActive(false));
@@ -264,6 +286,11 @@ public class MainMenuJobsTests
 			});
 			card.gameObject.name = "FullResources";
 			card.transform.SetParent(slot.transform);
+			GameObject buildingSlot = new GameObject("BuildingSlot");
+			buildingSlot.transform.SetParent(p.content);
+			p.building = Make<FullBuildingCard>(c => c.infoFrameObj.AddComponent<RectTransform>()).gameObject;
+			p.building.name = "FullBuildingCard";
+			p.building.transform.SetParent(buildingSlot.transform);
 		}, false);
 		Make<PopupManager>(p => p.popupLevelUpRewards = popup.gameObject.AddComponent<RectTransform>());
 		TestGame.Run(() => player.offers != null);
@@ -277,10 +304,16 @@ public class MainMenuJobsTests
 
 		Assert.Equal(titanium + 200, player.GetTitanium());
 		Assert.Equal(uranium + 100, player.GetUranium());
+		// The level's building reward: the academy's upgrade to level 2 runs.
+		int upgradeEnd = player.upgradeInfo["academy"].upgradeTime;
+		Assert.Equal(1, player.GetBuildingLevelByBuildingType(BuildingType.ACADEMY));
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
 		TestGame.Run(() => record.Commands.Any(c => (string)c["cmd"] == "player_levelup") && (int)record.CopyState()["resources"]["t"] == titanium + 200 && popup.btnCollect.interactable);
 		popup.CollectPressed();
 		Assert.False(popup.gameObject.activeSelf);
+		TestGame.Boot(data);
+		Assert.Equal(upgradeEnd, PlayerManager.Instance.player.upgradeInfo["academy"].upgradeTime);
+		Assert.Equal(1, PlayerManager.Instance.player.GetBuildingLevelByBuildingType(BuildingType.ACADEMY));
 	}
 
 	// The player model as Player.SaveData writes it.
