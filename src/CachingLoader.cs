@@ -212,9 +212,10 @@ public class CachingLoader : GenericSingleton<CachingLoader>, ICleanupable, IIni
     }
 
     /// <summary>
-    /// A live cached object for the index is returned as is, and a cached clone is not instantiated
-    /// again. On a miss with an empty subName, the source is the prefab cache or Resources. With a
-    /// subName, every asset at uri is loaded and cached by name. An empty uri returns null without
+    /// A live cached object for the index is returned as is, except to an Instantiate load, which
+    /// always makes a clone of its own and caches it in place of the last. On a miss with an empty
+    /// subName, the source is the prefab cache or Resources. With a subName, every asset at uri is
+    /// loaded and cached by name. An empty uri returns null without
     /// caching anything.
     /// </summary>
     public T Load<T>(string uri, string subName = null, string key = null, ECachingLoaderOptions options = ECachingLoaderOptions.None, System.Action<Object> onPreInstantiation = null, string loadTag = null) where T : Object
@@ -235,7 +236,7 @@ public class CachingLoader : GenericSingleton<CachingLoader>, ICleanupable, IIni
         index.key = internalKey;
         index.loadTag = loadTag;
 
-		if (!_cachedInstances.TryGetValue(index, out obj) || obj == null)
+		if (instantiate || !_cachedInstances.TryGetValue(index, out obj) || obj == null)
 		{
 			if (!string.IsNullOrEmpty(uri))
 			{
