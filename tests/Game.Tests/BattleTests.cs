@@ -445,19 +445,9 @@ public class BattleTests
 	{
 		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
 		canvas.worldCamera = Camera.main;
-		return TestGame.Make<SelectTeamPopupControl_NEW>(0, p =>
-		{
-			p.transform.SetParent(canvas.transform);
-			p.attackButton.AddComponent<Button>();
-			TestGame.Fill(p.autoBattleButton, 0);
-			TestGame.Fill(p.refillButton, 0);
-			p.autoBattleButton.transform.SetParent(Child(p.transform, "autoBattle"));
-			p.difficultyMeter.transform.SetParent(Child(p.transform, "difficulty"));
-			p.gridTitansFromHangar.gameObject.AddComponent<ScrollRect>();
-			TestGame.Make<TitanSelectTeamPopupControl_NEW>(1).transform.SetParent(Child(Child(p.gridTitansFromHangar, "Viewport"), "Grid"));
-			for (int i = 0; i < 3; i++)
-				TestGame.Make<SelectedTitanIcon_NEW>(1).transform.SetParent(p.gridTitansSelected);
-		});
+		GameObject popup = ObjectsInstantiator.LoadObject(GenericSingleton<CachingLoader>.Instance.Load<GameObject>("NewUI/PopupSelectTeam"));
+		popup.transform.SetParent(canvas.transform);
+		return popup.GetComponent<SelectTeamPopupControl_NEW>();
 	}
 
 	private static void TapEndScreen()

@@ -22,7 +22,7 @@ namespace UnityEngine
 			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
 			return System.IO.File.Exists(file) ? new TextAsset { text = System.IO.File.ReadAllText(file), name = System.IO.Path.GetFileName(path) } : null;
 		}
-		// A GameObject load builds a blank placeholder prefab from Resources/<path>.json: {"name": "...", "components": ["TypeFullName", ...], "fields": {"TypeFullName": {"field": value}}, "children": [same form]}.
+		// A GameObject load builds a blank placeholder prefab from Resources/<path>.json: {"name": "...", "components": ["TypeFullName", ...], "fields": {"TypeFullName": {"field": value}}, "children": [same form]}; a field that holds an object names its path below the object it is set on ("" for that object), the component of the field's type on it for a component.
 		public static T Load<T>(string path) where T : Object
 		{
 			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
@@ -40,16 +40,17 @@ namespace UnityEngine
 			if (e.TryGetProperty("components", out var components))
 				foreach (var c in components.EnumerateArray())
 					g.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.GetString())).First(t => t != null));
+			if (e.TryGetProperty("children", out var children))
+				foreach (var c in children.EnumerateArray()) Build(c, g.transform);
 			if (e.TryGetProperty("fields", out var fields))
 				foreach (var c in fields.EnumerateObject())
 					foreach (var f in c.Value.EnumerateObject())
 					{
 						Component component = g.GetComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.Name)).First(t => t != null));
 						System.Reflection.FieldInfo field = component.GetType().GetField(f.Name);
-						field.SetValue(component, System.Text.Json.JsonSerializer.Deserialize(f.Value.GetRawText(), field.FieldType));
+						Transform target = typeof(Object).IsAssignableFrom(field.FieldType) ? g.transform.Find(f.Value.GetString()) : null;
+						field.SetValue(component, target == null ? System.Text.Json.JsonSerializer.Deserialize(f.Value.GetRawText(), field.FieldType) : field.FieldType == typeof(GameObject) ? (object)target.gameObject : target.GetComponent(field.FieldType));
 					}
-			if (e.TryGetProperty("children", out var children))
-				foreach (var c in children.EnumerateArray()) Build(c, g.transform);
 			return g;
 		}
 		public static Object Load(string path, Type systemTypeInstance) { return null; }
