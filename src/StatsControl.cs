@@ -42,6 +42,9 @@ public class StatsControl : MonoBehaviour
 	public Skill currentRapairShieldSkill;
 	public bool isDead;
 	public bool inDropAction;
+	// The damage this object dealt since the last frame, given back to it as armor: null until the drain skill
+	// (TitansPilotComponent, type 26) makes the list, so kept out of serialization, which would make it empty.
+	[System.NonSerialized]
 	public List<float> toAddArmor;
 
 	public Slider armorSlider;

@@ -68,7 +68,7 @@ public class BattleTests
 		SaveLoadManager.loadScenarioXml(UIAndCreationControl.CURRENT_LOADED_LEVEL);
 		SetStatsManager.instance.initSetStatsToAllObjects();
 
-		GameObject turret = GridControl.instance.gridGameObjects[0, 10, 22];
+		GameObject turret = GridControl.instance.gridGameObjects[0, 16, 115];
 		StatsControl turretStats = turret.GetComponent<StatsControl>();
 		Assert.Equal(ObjectID.MORTAR_ID, turret.GetComponent<ObjectID>().myID);
 		Assert.Equal(200f, turretStats.armor);
@@ -78,7 +78,7 @@ public class BattleTests
 		new GameObject("Pfb_FX_Dust_Loop").AddComponent<ParticleSystem>().transform.SetParent(prefab.transform);
 		new GameObject("FX_Energy_Shield").transform.SetParent(prefab.transform);
 		prefab.GetComponent<ObjectID>().myID = ObjectID.TANK_ID;
-		GameObject titanObject = UnityEngine.Object.Instantiate(prefab, new Vector3(10, 0, 21), Quaternion.identity);
+		GameObject titanObject = UnityEngine.Object.Instantiate(prefab, new Vector3(16, 0, 114), Quaternion.identity);
 		titanObject.GetComponent<ObjectID>().titanClass = titan;
 		SetStatsManager.instance.prepareArmsForTitan(titanObject, titan);
 		SetStatsManager.instance.setStatsToThisTitan(titanObject.GetComponent<StatsControl>(), titan, false);
@@ -192,33 +192,41 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void APvEAttackTakesTheRuinsCostSendsPveStartAndTheBattleIsWonOnTheLevelsGridAndSendsPveEnd()
+	public void APvEAttackFromTheRadarMapTakesTheRuinsCostSendsPveStartAndTheBattleRunsToTheDoorsFallAndSendsPveEnd()
 	{
 		TestGame.BootPastTutorial();
 		Player player = PlayerManager.Instance.player;
 		Titan titan = player.completedTitans["1"];
-		RuinInfo ruin = AttackLevel1(titan);
+		player.availablePveMaps[PVEMode.NORMAL][1] = 0;
+		SingleMapController map = RadarMap();
+		RuinInfo ruin = Level1Ruin();
+		map.ButtonPressed(ruin);
+		map.BattlePressed();
 		Assert.Equal(500 - ruin.cost_titanium, player.GetTitanium());
 		TestGame.Run(() => TestGame.Scene == "BattleEditor");
 		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_start" && (int)c["titans"][0] == 1));
 		Assert.Equal(player.GetTitanium(), (int)TestGame.ServerPlayer.CopyState()["resources"]["t"]);
 
-		BattleComponent deployed = DeployBesideTheMortar().GetComponent<BattleComponent>();
-		StatsControl mortar = GridControl.instance.gridGameObjects[0, 10, 22].GetComponent<StatsControl>();
-		deployed.attackMelee(mortar.transform);
-		TestGame.Run(() => mortar.getCurrentArmor() < 200);
-		// The door's fall (StatsControl.Die) starts the win's end sequence; the test starts it here instead of walking to the door.
+		// Dropped two tiles short of the mortar, the titan breaks it, walks to the door and breaks it, hit by the mortar's shots.
+		PlayScene();
+		StatsControl deployed = Deploy(16, 113).GetComponent<StatsControl>();
 		EndSequenceManager end = EndSequenceManager.instance;
-		end.StartEndSequence(true);
-		TestGame.Run(() => end.collectButton.activeSelf);
-		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end" && (bool)c["win"] && (int)c["titans"]["1"] == (int)titan.armor));
-		// Two taps on the end screen (LateUpdate turns each into GoToNextStep): the reward table, then the xp and home.
-		TapEndScreen();
-		TestGame.Run(() => end.collectButton.activeSelf);
-		TapEndScreen();
-		MapRewards reward = GameDataManager.Instance.mapRewardsData[MapRewardsType.ANY_OTHER][1];
-		Assert.Equal(500 - ruin.cost_titanium + reward.t, player.GetTitanium());
-		Assert.Equal(reward.player_xp, player.xp);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end"));
+		System.Text.Json.Nodes.JsonNode sent = TestGame.ServerPlayer.Commands.Last(c => (string)c["cmd"] == "pve_end");
+		Assert.True((bool)sent["win"]);
+		Assert.Equal(Mathf.RoundToInt(deployed.getCurrentArmor()), (int)sent["titans"]["1"]);
+		Assert.InRange((int)sent["titans"]["1"], 1, (int)titan.stats.armor - 1);
+		// The mortar down, the level is cleared with its medal. Three taps on the end screen (LateUpdate turns each into
+		// GoToNextStep): the full clear's reward table, the replay's, then the xp and home.
+		Assert.Equal(1, player.availablePveMaps[PVEMode.NORMAL][1]);
+		for (int tap = 0; tap < 3; tap++)
+		{
+			TestGame.Run(() => end.collectButton.activeSelf);
+			TapEndScreen();
+		}
+		MapRewards reward = GameDataManager.Instance.mapRewardsData[MapRewardsType.ANY_OTHER][1], medal = GameDataManager.Instance.mapRewardsData[MapRewardsType.FOR_100_PERCENT][1];
+		Assert.Equal(500 - ruin.cost_titanium + reward.t + medal.t, player.GetTitanium());
+		Assert.Equal(reward.player_xp + medal.player_xp, player.xp);
 		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
 	}
 
@@ -229,7 +237,8 @@ public class BattleTests
 		Titan titan = PlayerManager.Instance.player.completedTitans["1"];
 		AttackLevel1(titan);
 		TestGame.Run(() => TestGame.Scene == "BattleEditor");
-		StatsControl deployed = DeployBesideTheMortar().GetComponent<StatsControl>();
+		PlayScene();
+		StatsControl deployed = Deploy(16, 113).GetComponent<StatsControl>();
 		float armor = deployed.getCurrentArmor();
 
 		// The pause popup's "yes" to the retreat question.
@@ -293,7 +302,7 @@ public class BattleTests
 		popup.AttackPressedPvP();
 		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_start"));
 		Assert.True(PlayerPrefs.HasKey("stored_pvp"));
-		BattleComponent deployed = Deploy().GetComponent<BattleComponent>();
+		BattleComponent deployed = Deploy(10, 20).GetComponent<BattleComponent>();
 		StatsControl canon = GridControl.instance.gridGameObjects[0, 10, 22].GetComponent<StatsControl>();
 		deployed.attackMelee(canon.transform);
 		TestGame.Run(() => canon.getCurrentArmor() < canon.armor);
@@ -417,30 +426,45 @@ public class BattleTests
 		PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL][1] = 0;
 		MenuScene();
 		SelectTeamPopupControl_NEW popup = SelectTeam();
-		LevelGeneratorData level = GameDataManager.Instance.levelGeneratorData[PVEMode.NORMAL][1];
-		// The ruin as RuinInfo.Init sets it from the level's data.
-		RuinInfo ruin = TestGame.Make<RuinInfo>(0, r => { r.levelId = 1; r.levelData = level; r.maxTitans = level.maxTitans; r.cost_titanium = level.titaniumCost; });
-		popup.Init(ruin, new GameObject[0]);
+		popup.Init(Level1Ruin(), new GameObject[0]);
 		popup.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
 		return popup;
 	}
 
-	// The battle scene plays level 1: its first titan button is selected, and a tap on a tile of the deploy slot (TitanSelectButtonsManager.Deploy) drops the titan beside the mortar.
-	private static GameObject DeployBesideTheMortar()
-	{
-		PlayScene();
-		return Deploy();
-	}
-
-	private static GameObject Deploy()
+	// A tap on a tile of the deploy slot (TitanSelectButtonsManager.Deploy) once the titan buttons are up (the first one selected) drops the titan there.
+	private static GameObject Deploy(int x, int z)
 	{
 		TestGame.Run(() => TitanSelectButtonsManager.instance.deployingTitan);
-		typeof(TitanSelectButtonsManager).GetMethod("Deploy", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TitanSelectButtonsManager.instance, new object[] { 10, 24 });
-		TestGame.Run(() => !ObjectCreationManager.ALL_TITANS_ON_GRID[0].objectId.blocked);
-		return ObjectCreationManager.ALL_TITANS_ON_GRID[0].obj;
+		typeof(TitanSelectButtonsManager).GetMethod("Deploy", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TitanSelectButtonsManager.instance, new object[] { x, z });
+		BattleObject deployed = ObjectCreationManager.ALL_TITANS_ON_GRID.First(t => Mathf.RoundToInt(t.transform.position.x) == x && Mathf.RoundToInt(t.transform.position.z) == z);
+		TestGame.Run(() => !deployed.objectId.blocked);
+		return deployed.obj;
 	}
 
-	// The select-team popup as SingleMapController loads it under its 3D canvas: one titan icon in the hangar grid, three selected slots.
+	// The radar map's controller as the RadarScene holds it, with the auto-battle control and the 3D canvas that its popup opens under; its Start, which lays the ruins out from the scene's art, is left out (disabled).
+	private static SingleMapController RadarMap()
+	{
+		MenuScene();
+		new GameObject("autoBattle").AddComponent<AutoBattleControl>();
+		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
+		canvas.worldCamera = Camera.main;
+		return TestGame.Make<SingleMapController>(0, m =>
+		{
+			m.enabled = false;
+			m.canvas3D = canvas.gameObject;
+			m.canvasesToTurnOff = new GameObject[0];
+			m.btnBattle.gameObject.AddComponent<Image>();
+		});
+	}
+
+	// Level 1's ruin as RuinInfo.Init sets it from the level's data, with its name label (RuinName).
+	private static RuinInfo Level1Ruin()
+	{
+		LevelGeneratorData level = GameDataManager.Instance.levelGeneratorData[PVEMode.NORMAL][1];
+		return TestGame.Make<RuinInfo>(1, r => { r.levelId = 1; r.levelData = level; r.maxTitans = level.maxTitans; r.cost_titanium = level.titaniumCost; });
+	}
+
+	// The select-team popup as SingleMapController and UIManager load it (NewUI/PopupSelectTeam), under a 3D canvas.
 	internal static SelectTeamPopupControl_NEW SelectTeam()
 	{
 		Canvas canvas = new GameObject("canvas3D").AddComponent<Canvas>();
@@ -513,7 +537,8 @@ public class BattleTests
 		TopBar();
 		GameObject scene = MegaManagerBattle.instance.gameObject;
 		scene.AddComponent<DropsManager>();
-		TestGame.Make<IntroControl>(0, i => i.gameObject.AddComponent<Camera>());
+		// The info panels that the intro's end and the first drop show (none on level 1) and the titan buttons' titans are set at run time.
+		TestGame.Make<IntroControl>(0, i => { i.gameObject.AddComponent<Camera>(); i.panelToShowOnFinish = null; });
 		scene.AddComponent<OptimizationManager>();
 		scene.AddComponent<SkillsManager>();
 		scene.AddComponent<TaskManager>();
@@ -531,7 +556,8 @@ public class BattleTests
 		TestGame.Make<PlayModeUIControl>(0, p => p.timerTextRectTransform.gameObject.AddComponent<Text>());
 		TestGame.Make<TitanSelectButtonsManager>(0, m =>
 		{
-			m.buttonsTitans = new[] { TestGame.Make<UITitanButton>(0).gameObject };
+			m.panelInfotoShow = null;
+			m.buttonsTitans = Enumerable.Range(0, 3).Select(i => TestGame.Make<UITitanButton>(0, b => b.myTitan = null).gameObject).ToArray();
 			m.buttonsSkills = new[] { "skill_button01", "skill_button02", "skill_button" }.Select(SkillButton).ToArray();
 		});
 		TestGame.Make<MoveTargetControl>(0);
@@ -575,7 +601,9 @@ public class BattleTests
 		ObjectCreationManager objects = scene.AddComponent<ObjectCreationManager>();
 		objects.objects = new GameObject[24];
 		objects.objects[ObjectID.MORTAR_ID] = BattlePrefab("mortar", typeof(DefensesAnimationControl));
+		Child(objects.objects[ObjectID.MORTAR_ID].transform, "Dummy_Shot_R");
 		GameObject door = BattlePrefab("door", typeof(DoorsControl));
+		TestGame.Fill(door.GetComponent<DoorsControl>(), 0);
 		objects.objects[ObjectCreationManager.DOOR_ID] = door;
 		objects.doors = new[] { door, door, door, door };
 	}
