@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using GameServer;
@@ -212,7 +213,7 @@ public class BattleTests
 		StatsControl deployed = Deploy(16, 113).GetComponent<StatsControl>();
 		EndSequenceManager end = EndSequenceManager.instance;
 		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end"));
-		System.Text.Json.Nodes.JsonNode sent = TestGame.ServerPlayer.Commands.Last(c => (string)c["cmd"] == "pve_end");
+		JsonNode sent = TestGame.ServerPlayer.Commands.Last(c => (string)c["cmd"] == "pve_end");
 		Assert.True((bool)sent["win"]);
 		Assert.Equal(Mathf.RoundToInt(deployed.getCurrentArmor()), (int)sent["titans"]["1"]);
 		Assert.InRange((int)sent["titans"]["1"], 1, (int)titan.stats.armor - 1);
@@ -228,6 +229,44 @@ public class BattleTests
 		Assert.Equal(500 - ruin.cost_titanium + reward.t + medal.t, player.GetTitanium());
 		Assert.Equal(reward.player_xp + medal.player_xp, player.xp);
 		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
+	}
+
+	[Fact]
+	public void TwoTitansPickedInTheSelectTeamPopupThatTheMapOpensGoIntoTheBattleAsTwoModelsOfTheirOwnAndBothEndInPveEnd()
+	{
+		// A second tank and a second pilot in it, in the player's state.
+		string data = TestGame.BootPastTutorial();
+		TestGame.ServerPlayer.UpdateState(s =>
+		{
+			string[] parts = { "body", "legs", "arm_melee", "arm_melee" };
+			for (int i = 0; i < 4; i++)
+				s["pieces"][(5 + i).ToString()] = JsonNode.Parse("{\"class\": \"tank\", \"part\": \"" + parts[i] + "\", \"cat\": \"basic\", \"mod\": \"x\", \"rarity\": \"poor\", \"titan\": \"2\"}");
+			s["titans"]["2"] = JsonNode.Parse("{\"body\": \"5\", \"legs\": \"6\", \"arml\": \"7\", \"armr\": \"8\", \"xp\": 1}");
+			s["pilots"]["richy"] = JsonNode.Parse("{\"titan\": \"2\", \"xp\": 0, \"medals\": 1, \"skills\": {}}");
+		});
+		TestGame.Boot(data);
+		PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL][1] = 0;
+		SingleMapController map = RadarMap();
+
+		// Past the tutorial levels the map's battle button opens the select-team popup (NewUI/PopupSelectTeam).
+		map.StartSelectTeamPopup(Level1Ruin());
+		SelectTeamPopupControl_NEW popup = map.selectTeamPopup.GetComponent<SelectTeamPopupControl_NEW>();
+		foreach (TitanSelectTeamPopupControl_NEW icon in popup.gridTitansFromHangar.GetComponentsInChildren<TitanSelectTeamPopupControl_NEW>())
+			icon.TitanPressed();
+		popup.AttackPressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_start" && c["titans"].AsArray().Count == 2));
+
+		PlayScene();
+		GameObject first = Deploy(16, 113);
+		TitanSelectButtonsManager.instance.buttonsTitans[1].GetComponent<UITitanButton>().OnClick();
+		GameObject second = Deploy(12, 113);
+		Assert.NotSame(first, second);
+		Assert.Equal(new[] { "1", "2" }, new[] { first, second }.Select(t => t.GetComponent<ObjectID>().titanClass.uid).OrderBy(u => u));
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end"));
+		JsonNode sent = TestGame.ServerPlayer.Commands.Last(c => (string)c["cmd"] == "pve_end");
+		Assert.True((bool)sent["win"]);
+		Assert.Equal(new[] { "1", "2" }, sent["titans"].AsObject().Select(t => t.Key).OrderBy(u => u));
 	}
 
 	[Fact]
