@@ -23,12 +23,17 @@ namespace Host
 			chatRoot.SetActive(false);
 			ChatController chat = Panel("ChatController", chatRoot).AddComponent<ChatController>();
 			chat.chatWindow = Panel("ChatWindow", chat.gameObject);
-			chat.globalRoom = Room("GlobalRoom", chat.chatWindow);
-			chat.allianceRoom = Room("AllianceRoom", chat.chatWindow);
+			GameObject chatLine = ChatLine();
+			chat.globalRoom = Room("GlobalRoom", chat.chatWindow, chatLine);
+			chat.allianceRoom = Room("AllianceRoom", chat.chatWindow, chatLine);
 			chat.allianceToggle = Panel("AllianceToggle", chat.chatWindow).AddComponent<Toggle>();
 			chat.unreadObj = Panel("Unread", chat.gameObject);
 			chat.lblUnread = Panel("UnreadLabel", chat.unreadObj).AddComponent<Text>();
-			chatRoot.AddComponent<ChatManager>().chatController = chat;
+			ChatManager chatManager = chatRoot.AddComponent<ChatManager>();
+			chatManager.chatController = chat;
+			chatManager.allPanel = Panel("AllPanel", chatRoot);
+			chatManager.chatPanel = Panel("ChatPanel", chatManager.allPanel);
+			chatManager.messagesController = Panel("MessagesController", chatManager.allPanel).AddComponent<MessagesController>();
 			GoalsManager goals = managers.AddComponent<GoalsManager>();
 			goals.blocker = Panel("GoalsBlocker", managers);
 			TutorialManager tutorial = managers.AddComponent<TutorialManager>();
@@ -56,11 +61,31 @@ namespace Host
 			return connection;
 		}
 
-		private static RoomChatPanel Room(string name, GameObject parent)
+		private static RoomChatPanel Room(string name, GameObject parent, GameObject chatLine)
 		{
 			RoomChatPanel room = Panel(name, parent).AddComponent<RoomChatPanel>();
-			room.rootLines = Panel("Lines", room.gameObject);
+			room.scrollRect = Panel("Scroll", room.gameObject).AddComponent<ScrollRect>();
+			room.rootLines = Panel("Lines", room.scrollRect.gameObject);
+			room.ChatLinePrefab = chatLine;
 			return room;
+		}
+
+		// The chat line prefab, missing art: a blank placeholder with the parts that ChatLine and its icon set,
+		// under an inactive holder kept across scenes, out of the scene as a prefab asset is.
+		private static GameObject ChatLine()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			Object.DontDestroyOnLoad(prefabs);
+			ChatLine line = Panel("ChatLine", prefabs).AddComponent<ChatLine>();
+			line.lblName = Panel("Name", line.gameObject).AddComponent<Text>();
+			line.lblMessage = Panel("Message", line.gameObject).AddComponent<Text>();
+			line.lblTime = Panel("Time", line.gameObject).AddComponent<Text>();
+			line.playerIcon = Panel("PlayerIcon", line.gameObject).AddComponent<PlayerIconChat>();
+			line.playerIcon.loadingObj = Panel("Loading", line.playerIcon.gameObject);
+			line.playerIcon.imgPlayerIcon = Panel("Icon", line.playerIcon.gameObject).AddComponent<Image>();
+			line.playerIcon.btn = line.playerIcon.gameObject.AddComponent<Button>();
+			return line.gameObject;
 		}
 
 		private static GameObject Panel(string name, GameObject parent)

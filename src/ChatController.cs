@@ -30,7 +30,8 @@ public class ChatController : MonoBehaviour
 	{
 		globalRoom.Init(ChatManager.globalRoomName);
 		allianceRoom.Init("alliance");
-		SetFactionData();
+		if (PlayerManager.Instance.player != null)
+			SetFactionData();
 		chatWindow.SetActive(opened);
 		RefreshUnread();
 	}

@@ -20,9 +20,6 @@ public class ServerPushTests
 		TestGame.Run(() => player.battleResults.ContainsKey("5_" + me + "_9"));
 		Assert.Equal(1, PVPCommunicationManager.Instance.currentAttacks);
 
-		Assert.True(GameServer.Server.Push(me, "chat", "global", "{\"msg\":\"hi\",\"ts\":5,\"player\":8,\"icon\":0,\"name\":\"Eve\"}"));
-		TestGame.Run(() => ChatManager.Instance.messages.ContainsKey("global") && ChatManager.Instance.messages["global"].Any(m => m.message == "hi" && m.sender == "Eve"));
-
 		Assert.True(GameServer.Server.Push(me, "settings", "login", "{\"offers\":{\"offers\":{\"player_levelup\":{\"2\":77}}}}"));
 		TestGame.Run(() => player.offers[OfferTypes.PLAYER_LEVEL_UP].ContainsKey("2"));
 		Assert.Equal(77, player.offers[OfferTypes.PLAYER_LEVEL_UP]["2"]);

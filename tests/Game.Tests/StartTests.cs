@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 public class StartTests
@@ -33,5 +34,21 @@ public class StartTests
 
 		Assert.False(TutorialManager.instance.active);
 		Assert.NotEqual(0, ConnectionManager.Instance.objData["state"]["buildings"]["extractor_t"]["start"].AsInt);
+	}
+
+	[Fact]
+	public void ALineThatAnotherPlayerSaysAtTheStartIsShownInItsRoom()
+	{
+		TestGame.BootPastTutorial();
+		ChatManager chat = ChatManager.Instance;
+		// The start's own logs come first: the line said after them can only come by its push.
+		TestGame.Run(() => chat.messages.ContainsKey("global") && chat.messages.ContainsKey("alliance"));
+		GameServer.PlayerRecord eve = TestGame.Server.Login(System.Guid.NewGuid().ToString());
+		eve.UpdateState(s => s["player"]["name"] = "Eve");
+
+		GameServer.AllianceRoutes.Chat(TestGame.Server, eve, new JsonObject { ["channel"] = "chat", ["type"] = "global", ["data"] = new JsonObject { ["msg"] = "Welcome" } });
+
+		RoomChatPanel room = chat.chatController.globalRoom;
+		TestGame.Run(() => room.rootLines.GetComponentsInChildren<ChatLine>(true).Any(l => l.lblMessage.text == "Welcome" && l.lblName.text == "Eve"));
 	}
 }
