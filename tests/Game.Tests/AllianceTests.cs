@@ -742,14 +742,8 @@ public class AllianceTests : IDisposable
 		messages.transform.SetParent(ChatManager.Instance.transform);
 		foreach (RoomChatPanel room in new[] { ChatManager.Instance.chatController.globalRoom, ChatManager.Instance.chatController.allianceRoom })
 		{
-			room.ChatLinePrefab = new GameObject("ChatLine");
-			room.ChatLinePrefab.SetActive(false);
-			Fill(room.ChatLinePrefab.AddComponent<ChatLine>());
 			room.input = new GameObject("Input").AddComponent<InputField>();
-			room.scrollRect = new GameObject("Scroll").AddComponent<ScrollRect>();
 		}
-		ChatManager.Instance.allPanel = ChatManager.Instance.chatController.gameObject;
-		ChatManager.Instance.chatPanel = ChatManager.Instance.chatController.chatWindow;
 		ChatManager.Instance.messagesController = Fill(messages.AddComponent<MessagesController>());
 		foreach (BuildingInfo info in root.GetComponentsInChildren<BuildingInfo>(true).Concat(messages.GetComponentsInChildren<BuildingInfo>(true)))
 		{

@@ -509,9 +509,6 @@ public class BattleTests
 			Child(panel, door).gameObject.AddComponent<RectTransform>();
 		loading.AddComponent<UILoadingPanelControl>();
 		loading.SetActive(true);
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 	}
 
 	// BattleScene with the managers, panels and buttons that a battle in play mode reads.
@@ -566,9 +563,6 @@ public class BattleTests
 	{
 		_prefabs = new GameObject("prefabs");
 		_prefabs.SetActive(false);
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 		GameObject scene = new GameObject("Battle");
 		Sound(scene);
 		scene.AddComponent<CameraControl>();

@@ -207,9 +207,6 @@ public class PvPTests : IDisposable
 		foreach (string door in new[] { "DoorRight", "DoorLeft" })
 			new GameObject(door).AddComponent<RectTransform>().transform.SetParent(panel.transform);
 		loading.AddComponent<UILoadingPanelControl>();
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 		loading.SetActive(true);
 	}
 

@@ -35,7 +35,6 @@ public class StoreAndToolsTests
 	{
 		TestGame.BootPastTutorial();
 		MakeSoundAndPopups();
-		ChatManager.Instance.messagesController = TestGame.Make<MessagesController>(0);
 		PopupCreateProfile popup = TestGame.Make<PopupCreateProfile>();
 		popup.pictureToggles = new[] { TestGame.Make<Toggle>(), TestGame.Make<Toggle>() };
 		popup.pictureToggles[1].isOn = true;
