@@ -1,4 +1,4 @@
-// The bridge to the studio's native crash reporter, which only iOS builds carry.
+// Stand-in for the bridge to the studio's native crash reporter (an iOS plug-in): the process's memory, no crash logs to send.
 public static class WKCrashRepoterMethods
 {
 	// The memory the application holds, in bytes.

@@ -1,6 +1,6 @@
+// Stand-in for the bindings that read the native bundle's version and identifier: the application's, as the build sets them.
 using UnityEngine;
 
-// The bundle's version and identifier, as the build sets them.
 public static class BundleVersionBindings
 {
 	public static string BundleVersion
