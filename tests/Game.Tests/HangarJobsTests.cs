@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,7 +45,7 @@ public class HangarJobsTests
 		// xp 500 is level 3, rank 1's last (rank_1_max 3)
 		Player player = BootWith(s => { s["titans"]["1"]["xp"] = 500; s["artifacts"]["poor"] = 2; });
 		FusionController fuser = Fuser(player);
-		fuser.artifactsPanel.artifacts = new[] { Make<FusionArtifact>(a => a.back.AddComponent<RectTransform>()) };
+		fuser.artifactsPanel.artifacts = new[] { TestGame.Make<FusionArtifact>(2, a => a.back.AddComponent<RectTransform>()) };
 		fuser.artifactsPanel.btnRankUp.gameObject.AddComponent<PayResourcesButton>();
 		fuser.RefreshArtifacts();
 		fuser.rankAnimation.glows = Glows(1);
@@ -77,8 +76,8 @@ public class HangarJobsTests
 		hangar.SpeedupAssemblePressed();
 		Assert.True(titan.collect <= Utils.GetTimestamp());
 		// the main menu's bars that a claim refreshes (its own start left out) and the claim's effect
-		Make<MainMenuController>().enabled = false;
-		Make<SharedEffectsManager>().titanAssembledFx = new GameObject("AssembledFx");
+		TestGame.Make<MainMenuController>(2).enabled = false;
+		TestGame.Make<SharedEffectsManager>(2).titanAssembledFx = new GameObject("AssembledFx");
 		new GameObject("Titan").AddComponent<Animator>().transform.SetParent(hangar.rootNode);
 		hangar.ClaiMAssemblePressed();
 		Assert.True(titan.collected);
@@ -134,9 +133,9 @@ public class HangarJobsTests
 		// a pilot above level 1 (xp_min 100) with its first skill at level 1
 		Player player = BootWith(s => { s["pilots"]["nova"]["xp"] = 1000; s["pilots"]["nova"]["skills"]["shield_wall"] = 1; });
 		AcademyBuilding academy = (AcademyBuilding)player.GetBuildingByBuildingType(BuildingType.ACADEMY);
-		AcademyController screen = Make<AcademyController>();
+		AcademyController screen = TestGame.Make<AcademyController>(2);
 		screen.skillsPointPanel.buyButton.gameObject.AddComponent<RectTransform>().SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform);
-		UIAcademySkill skill = Make<UIAcademySkill>(k =>
+		UIAcademySkill skill = TestGame.Make<UIAcademySkill>(2, k =>
 		{
 			k.gameObject.AddComponent<RectTransform>();
 			k.btnLevelUp.gameObject.AddComponent<RectTransform>();
@@ -144,7 +143,7 @@ public class HangarJobsTests
 		});
 		screen.skillsPanel.skills = new UISkill[] { skill };
 		StandIn.EngineLoop.RunFrame();
-		screen.PilotSelected(Make<UINewAcademyPilot>(p => p.pilot = "nova"));
+		screen.PilotSelected(TestGame.Make<UINewAcademyPilot>(2, p => p.pilot = "nova"));
 		Assert.True(skill.btnLevelUp.gameObject.activeSelf);
 
 		skill.LevelUpPressed();
@@ -218,11 +217,11 @@ public class HangarJobsTests
 	// The forge screen as the scene holds it (its box button and reward card prefabs), opened.
 	private static NewForgeController Forge()
 	{
-		Make<SharedEffectsManager>();
-		NewForgeController forge = Make<NewForgeController>(f =>
+		TestGame.Make<SharedEffectsManager>(2);
+		NewForgeController forge = TestGame.Make<NewForgeController>(2, f =>
 		{
-			f.snap = Make<SimpleRectSnap>();
-			f.boxButtonPrefab = Make<ForgeTypeButton>(b =>
+			f.snap = TestGame.Make<SimpleRectSnap>(2);
+			f.boxButtonPrefab = TestGame.Make<ForgeTypeButton>(3, b =>
 			{
 				b.bgs = new Sprite[1];
 				b.imgs = new Sprite[1];
@@ -236,7 +235,7 @@ public class HangarJobsTests
 				}
 				b.lblFree.gameObject.AddComponent<UILocalization>();
 				b.boxContentController.lblFree.gameObject.AddComponent<UILocalization>();
-			}, 3).gameObject;
+			}).gameObject;
 			f.pieceRoot = Card<FullCardPiece>(c =>
 			{
 				Table(c.card);
@@ -260,7 +259,7 @@ public class HangarJobsTests
 	// A forge reward card prefab, with its "btn" child.
 	private static GameObject Card<T>(Action<T> set = null) where T : Component
 	{
-		GameObject card = Make(set).gameObject;
+		GameObject card = TestGame.Make(2, set).gameObject;
 		new GameObject("btn").transform.SetParent(card.transform);
 		return card;
 	}
@@ -293,7 +292,7 @@ public class HangarJobsTests
 	// A hangar card as the scene holds it, its three stars, its repair button on a canvas, the speed-up buttons with their icon, credits and text children.
 	private static HangarTitanVisualizer Hangar(Titan titan)
 	{
-		return Make<HangarTitanVisualizer>(v =>
+		return TestGame.Make<HangarTitanVisualizer>(2, v =>
 		{
 			v.titan = titan;
 			for (int i = 0; i < 3; i++) new GameObject("star").AddComponent<Image>().transform.SetParent(v.stars.transform);
@@ -318,11 +317,11 @@ public class HangarJobsTests
 			Hangar(null).transform.SetParent(center.transform);
 		}
 		center.transform.position = new Vector3(0, 0, 10);
-		Make<MainMenuController>().enabled = false;
-		HangarController hangar = Make<HangarController>(h =>
+		TestGame.Make<MainMenuController>(2).enabled = false;
+		HangarController hangar = TestGame.Make<HangarController>(2, h =>
 		{
 			h.center = center;
-			h.snap = Make<SimpleRectSnap>();
+			h.snap = TestGame.Make<SimpleRectSnap>(2);
 			h.mainPanel.AddComponent<RectTransform>();
 		});
 		hangar.Init();
@@ -336,15 +335,15 @@ public class HangarJobsTests
 		TestGame.ServerPlayer.UpdateState(change);
 		TestGame.Boot(data);
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		Make<SoundManager>(s =>
+		TestGame.Make<SoundManager>(2, s =>
 		{
 			s.sounds = new AudioClip[Enum.GetValues(typeof(Sounds)).Length];
 			s.soundsVolume = new float[s.sounds.Length];
 			s.soundsRandomPitch = new Vector2[s.sounds.Length];
 		});
-		MegaManager.Instance.topBar = Make<TopBarController>();
-		Make<PopupManager>(p => p.popupNoResources = Make<PopupNoResources>().gameObject.AddComponent<RectTransform>());
-		SharedImagesManagerEx.Instance.flotingResources = Make<UIFloatingResources>().gameObject.AddComponent<RectTransform>().gameObject;
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(2);
+		TestGame.Make<PopupManager>(2, p => p.popupNoResources = TestGame.Make<PopupNoResources>(2).gameObject.AddComponent<RectTransform>());
+		SharedImagesManagerEx.Instance.flotingResources = TestGame.Make<UIFloatingResources>(2).gameObject.AddComponent<RectTransform>().gameObject;
 		GameObject floatingText = new GameObject("FloatingText");
 		floatingText.AddComponent<RectTransform>().gameObject.AddComponent<Text>().gameObject.AddComponent<UIFloatingText>();
 		SharedImagesManagerEx.Instance.floatingText = floatingText;
@@ -354,7 +353,7 @@ public class HangarJobsTests
 	// The fuser screen as the scene holds it, with the titan picked and the materials dropped in its slots.
 	private static FusionController Fuser(Player player, params string[] materials)
 	{
-		FusionController fuser = Make<FusionController>(f => f.materialSlots = materials.Select(m => Make<PieceButtonController>(s =>
+		FusionController fuser = TestGame.Make<FusionController>(2, f => f.materialSlots = materials.Select(m => TestGame.Make<PieceButtonController>(2, s =>
 		{
 			s.gameObject.AddComponent<Button>();
 			s.ptp = player.GetTitanParts()[m];
@@ -372,35 +371,7 @@ public class HangarJobsTests
 	// The glow images of a fuse or rank animation, one a slot.
 	private static Image[] Glows(int slots)
 	{
-		return Enumerable.Range(0, slots).Select(i => Make<ImageFader>().gameObject.AddComponent<Image>()).ToArray();
-	}
-
-	// A scene object: its UI fields set to new stand-in components (game components depth levels deep), then woken.
-	private static T Make<T>(Action<T> set = null, int depth = 2) where T : Component
-	{
-		return (T)Make(typeof(T), depth, c => set?.Invoke((T)c));
-	}
-
-	private static Component Make(Type type, int depth, Action<Component> set)
-	{
-		GameObject go = new GameObject(type.Name);
-		go.SetActive(false);
-		Component c = go.AddComponent(type);
-		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.GetValue(c) == null))
-		{
-			if (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform))
-			{
-				GameObject child = new GameObject(f.Name);
-				f.SetValue(c, f.FieldType == typeof(Transform) ? (object)child.transform : child);
-			}
-			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && (depth > 0 || f.FieldType.Assembly == typeof(GameObject).Assembly))
-			{
-				f.SetValue(c, Make(f.FieldType, depth - 1, null));
-			}
-		}
-		set?.Invoke(c);
-		go.SetActive(true);
-		return c;
+		return Enumerable.Range(0, slots).Select(i => TestGame.Make<ImageFader>(2).gameObject.AddComponent<Image>()).ToArray();
 	}
 
 	[Fact]
@@ -411,7 +382,7 @@ public class HangarJobsTests
 		NewAssemblerController assembler = Assembler(null, titan);
 		Assert.NotNull(assembler.rootTitan.GetComponentInChildren<Mech>());
 
-		assembler.PilotSelected(Make<UINewAcademyPilot>(p => p.pilot = "nova"));
+		assembler.PilotSelected(TestGame.Make<UINewAcademyPilot>(2, p => p.pilot = "nova"));
 		assembler.PilotAssigned();
 
 		Assert.Same(titan, player.pilots["nova"].titan);
@@ -427,13 +398,13 @@ public class HangarJobsTests
 		// the fuser screen, with its inventory's one piece button, pieces toggle and rank-up button
 		FusionController fuser = hangar.fusionController = Fuser(player);
 		fuser.inventory.twoButtonsRoot.SetParent(new GameObject().transform);
-		Make<InventoryPiece>(p => p.gameObject.AddComponent<RectTransform>()).transform.SetParent(fuser.inventory.twoButtonsRoot);
-		fuser.togglePieces = Make<SwitchableButton>().gameObject;
+		TestGame.Make<InventoryPiece>(2, p => p.gameObject.AddComponent<RectTransform>()).transform.SetParent(fuser.inventory.twoButtonsRoot);
+		fuser.togglePieces = TestGame.Make<SwitchableButton>(2).gameObject;
 		fuser.artifactsPanel.artifacts = new FusionArtifact[0];
 		fuser.artifactsPanel.btnRankUp.gameObject.AddComponent<PayResourcesButton>();
 		NewAssemblerController assembler = Assembler(hangar, titan);
 		// the popup manager's first piece tooltip, closed: its stars, the set's part and bonus texts with their gradients, the set's images
-		PopupPieceTooltip tooltip = Make<PopupPieceTooltip>(t =>
+		PopupPieceTooltip tooltip = TestGame.Make<PopupPieceTooltip>(2, t =>
 		{
 			t.changingColor = new Image[0];
 			t.stars = Enumerable.Range(0, 5).Select(i => new GameObject()).ToArray();
@@ -462,11 +433,11 @@ public class HangarJobsTests
 	// The assembler as the scene holds it (its piece cards' tables, pilot prefab and a skill), opened on the titan.
 	private static NewAssemblerController Assembler(HangarController hangar, Titan titan)
 	{
-		NewAssemblerController assembler = Make<NewAssemblerController>(a =>
+		NewAssemblerController assembler = TestGame.Make<NewAssemblerController>(2, a =>
 		{
 			foreach (CardPiece card in new[] { a.bodyPiece, a.legsPiece, a.armLPiece, a.armRPiece }) Table(card);
-			a.pilotsPanel.pilotPrefab = Make<UINewAcademyPilot>(p => p.gameObject.AddComponent<RectTransform>()).gameObject;
-			a.skills = new[] { Make<UIAssemblerSkill>() };
+			a.pilotsPanel.pilotPrefab = TestGame.Make<UINewAcademyPilot>(2, p => p.gameObject.AddComponent<RectTransform>()).gameObject;
+			a.skills = new[] { TestGame.Make<UIAssemblerSkill>(2) };
 		});
 		assembler.Init(hangar, titan.titanData, true);
 		return assembler;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
@@ -48,7 +47,7 @@ public class MainMenuJobsTests
 		CustomTime.serverTime = GameServer.ServerState.Now() + 36000;
 		Assert.Equal(1000, extractor.gathered());
 		int titanium = player.GetTitanium();
-		NewExtractorTitaniumController screen = Make<NewExtractorTitaniumController>(c =>
+		NewExtractorTitaniumController screen = TestGame.Make<NewExtractorTitaniumController>(2, c =>
 		{
 			c.extractorType = ExtractorType.TITANIUM;
 			c.statsTexts = new[] { StatsRow(), StatsRow() };
@@ -102,13 +101,13 @@ public class MainMenuJobsTests
 		Assert.Equal(1, goals.GetNumberOfReadyToClaimGoals(GoalCategory.DAILY));
 
 		Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
-		SharedImagesManagerEx.Instance.flotingResources = Make<UIFloatingResources>(f => f.gameObject.AddComponent<RectTransform>()).gameObject;
-		goals.popupAllGoals = Make<PopupAllGoalsControl>(p =>
+		SharedImagesManagerEx.Instance.flotingResources = TestGame.Make<UIFloatingResources>(2, f => f.gameObject.AddComponent<RectTransform>()).gameObject;
+		goals.popupAllGoals = TestGame.Make<PopupAllGoalsControl>(2, p =>
 		{
 			p.currentCategory = GoalCategory.DAILY;
-			p.goalPrefab = Make<GoalUIElementControl>(g => g.gameObject.AddComponent<Image>()).gameObject;
+			p.goalPrefab = TestGame.Make<GoalUIElementControl>(2, g => g.gameObject.AddComponent<Image>()).gameObject;
 		}, false);
-		GoalUIElementControl row = Make<GoalUIElementControl>(g =>
+		GoalUIElementControl row = TestGame.Make<GoalUIElementControl>(2, g =>
 		{
 			g.gameObject.AddComponent<Image>();
 			g.buttonReward.AddComponent<RectTransform>();
@@ -138,13 +137,13 @@ public class MainMenuJobsTests
 		TestGame.Boot(data);
 		Scene();
 		Player player = PlayerManager.Instance.player;
-		MegaManager.Instance.topBar = Make<TopBarController>(t => t.buildingInfo.gameObject.SetActive(false));
-		PopupSpeedUpItems items = Make<PopupSpeedUpItems>(p => p.items = new[] { Make<SpeedUpUIItem>(), Make<SpeedUpUIItem>() }, false);
-		Make<PopupManager>(p => p.popupSpeedUp = items.gameObject.AddComponent<RectTransform>());
-		PopupBuildingUpgrade upgrade = Make<PopupBuildingUpgrade>(p =>
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(2, t => t.buildingInfo.gameObject.SetActive(false));
+		PopupSpeedUpItems items = TestGame.Make<PopupSpeedUpItems>(2, p => p.items = new[] { TestGame.Make<SpeedUpUIItem>(2), TestGame.Make<SpeedUpUIItem>(2) }, false);
+		TestGame.Make<PopupManager>(2, p => p.popupSpeedUp = items.gameObject.AddComponent<RectTransform>());
+		PopupBuildingUpgrade upgrade = TestGame.Make<PopupBuildingUpgrade>(2, p =>
 		{
 			p.gameObject.AddComponent<RectTransform>();
-			p.requirements = new[] { Make<BuildingRequirement>() };
+			p.requirements = new[] { TestGame.Make<BuildingRequirement>(2) };
 			p.btn.gameObject.AddComponent<Button>();
 			p.deactiveOnProgress = new GameObject[0];
 		});
@@ -174,11 +173,11 @@ public class MainMenuJobsTests
 		TestGame.Boot(data);
 		Scene();
 		Player player = PlayerManager.Instance.player;
-		PopupManager popups = Make<PopupManager>(p => p.popupNoResources = Make<PopupNoResources>().gameObject.AddComponent<RectTransform>());
+		PopupManager popups = TestGame.Make<PopupManager>(2, p => p.popupNoResources = TestGame.Make<PopupNoResources>(2).gameObject.AddComponent<RectTransform>());
 		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
 		menu.enabled = false;
 		menu.buildingButtons = new BuildingButton[0];
-		PopupBuildingClosed popup = Make<PopupBuildingClosed>(p =>
+		PopupBuildingClosed popup = TestGame.Make<PopupBuildingClosed>(2, p =>
 		{
 			p.gameObject.AddComponent<RectTransform>();
 			p.requirements = new BuildingRequirement[0];
@@ -213,14 +212,14 @@ public class MainMenuJobsTests
 		TestGame.BootPastTutorial();
 		Scene();
 		Player player = PlayerManager.Instance.player;
-		MegaManager.Instance.topBar = Make<TopBarController>(t => t.buildingInfo.gameObject.SetActive(false));
-		PopupLevelUpRewards popup = Make<PopupLevelUpRewards>(p =>
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(2, t => t.buildingInfo.gameObject.SetActive(false));
+		PopupLevelUpRewards popup = TestGame.Make<PopupLevelUpRewards>(2, p =>
 		{
 			p.content = new GameObject("Content").AddComponent<RectTransform>();
 			GameObject slot = new GameObject("Slot");
 			slot.transform.SetParent(p.content);
 			p.resources.transform.SetParent(slot.transform);
-			FullResourcesCard card = Make<FullResourcesCard>(c =>
+			FullResourcesCard card = TestGame.Make<FullResourcesCard>(2, c =>
 			{
 				c.infoFrameObj.AddComponent<RectTransform>();
 				c.card.titaniumObjs = new[] { new GameObject(), new GameObject() };
@@ -230,7 +229,7 @@ public class MainMenuJobsTests
 			card.gameObject.name = "FullResources";
 			card.transform.SetParent(slot.transform);
 		}, false);
-		Make<PopupManager>(p => p.popupLevelUpRewards = popup.gameObject.AddComponent<RectTransform>());
+		TestGame.Make<PopupManager>(2, p => p.popupLevelUpRewards = popup.gameObject.AddComponent<RectTransform>());
 		TestGame.Run(() => player.offers != null);
 		int titanium = player.GetTitanium();
 		int uranium = player.GetUranium();
@@ -261,7 +260,7 @@ public class MainMenuJobsTests
 	private static void Scene()
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		Make<SoundManager>(s =>
+		TestGame.Make<SoundManager>(2, s =>
 		{
 			s.sounds = new AudioClip[Enum.GetValues(typeof(Sounds)).Length];
 			s.soundsVolume = new float[s.sounds.Length];
@@ -282,32 +281,5 @@ public class MainMenuJobsTests
 			label.transform.SetParent(row.transform);
 		}
 		return row.transform;
-	}
-
-	// A scene object: its UI fields set to new stand-in components (game components two levels deep), then woken.
-	private static T Make<T>(Action<T> set = null, bool active = true) where T : Component
-	{
-		return (T)Make(typeof(T), 2, c => set?.Invoke((T)c), active);
-	}
-
-	private static Component Make(Type type, int depth, Action<Component> set, bool active = true)
-	{
-		GameObject go = new GameObject(type.Name);
-		go.SetActive(false);
-		Component c = go.AddComponent(type);
-		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.GetValue(c) == null))
-		{
-			if (f.FieldType == typeof(GameObject))
-			{
-				f.SetValue(c, new GameObject(f.Name));
-			}
-			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && (depth > 0 || f.FieldType.Assembly == typeof(GameObject).Assembly))
-			{
-				f.SetValue(c, Make(f.FieldType, depth - 1, null));
-			}
-		}
-		set?.Invoke(c);
-		go.SetActive(active);
-		return c;
 	}
 }

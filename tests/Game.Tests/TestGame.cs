@@ -87,8 +87,8 @@ public static class TestGame
 		Xunit.Assert.True(EngineLoop.RunUntil(done, 6000), "the frames ran out before the condition held");
 	}
 
-	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth).
-	public static T Make<T>(int depth = 1, Action<T> set = null) where T : Component
+	// A screen component as the scene holds it: each public field naming an object gets one of its own (children filled to depth); active unless it starts closed.
+	public static T Make<T>(int depth = 1, Action<T> set = null, bool active = true) where T : Component
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
@@ -96,7 +96,7 @@ public static class TestGame
 		T component = go.GetComponent<T>() ?? go.AddComponent<T>();
 		Fill(component, depth);
 		if (set != null) set(component);
-		go.SetActive(true);
+		go.SetActive(active);
 		return component;
 	}
 
