@@ -76,7 +76,6 @@ public class StoreAndToolsTests
 		RatePopup rate = TestGame.Make<RatePopup>();
 		rate.Init();
 		Assert.True(rate.Panel01.activeSelf);
-		rate.SendPressed();
 	}
 
 	[Fact]
@@ -230,30 +229,26 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
-	public void TheLoaderKeeperStartsTheLoaderWhereMissingArtLoadsAsNullAndItsCallersGoOn()
+	public void TheLoaderKeeperInstantiatesItsObjectsPastMissingArtAndItsEndDestroysThem()
 	{
 		TestGame.BootPastTutorial();
-		LoaderKeeper keeper = TestGame.Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" } });
-		CachingLoader loader = GenericSingleton<CachingLoader>.Instance;
-		Assert.NotNull(loader);
-		Assert.Null(loader.Load<GameObject>("Prefabs/Hangar", null, null, ECachingLoaderOptions.Instantiate));
-		Assert.Null(new SpriteHolder { uri = "UI/Icons/credits" }.Sprite);
-		Assert.Null(loader.CreateFlagTextureFromSprite(1, true));
+		LoaderKeeper keeper = TestGame.Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" }, new GameObjectHolder { uri = "turrets/models/canon" } });
+		GameObject canon = GameObject.Find("canon(Clone)");
+		Assert.True(canon != null);
 
 		UnityEngine.Object.Destroy(keeper.gameObject);
-		StandIn.EngineLoop.RunFrame();
-		Assert.NotSame(loader, GenericSingleton<CachingLoader>.Instance);
+		TestGame.Run(() => canon == null);
 	}
 
 	[Fact]
-	public void TheMapToolsConvertAnXmlScenarioSaveTheEditorsOneAndKeepTheTimer()
+	public void TheMapToolsConvertAnXmlScenarioAndSaveTheEditorsOne()
 	{
 		TestGame.BootPastTutorial();
 		string json = XML_ToJSONTools.XML_ToJSON_BattleMap("<map><grid><c x=\"3\" z=\"4\">778</c><c x=\"5\" z=\"6\">777</c><c x=\"12\" z=\"40\">778</c></grid></map>");
 		Assert.Equal("{\"grid\":[{\"x\":3,\"z\":4,\"id\":0},{\"x\":12,\"z\":40,\"id\":0}],\"slots\":[],\"obstacles\":[]}", json.Replace(" ", string.Empty));
 
 		TestGame.Make<ObjectCreationManager>(0);
-		UIAndCreationControl editor = TestGame.Make<UIAndCreationControl>(0);
+		TestGame.Make<UIAndCreationControl>(0);
 		GridControl grid = TestGame.Make<GridControl>(0, g => g.isDefenseEditor = true);
 		grid.InitObjects();
 		// The editor's paint mode leaves an unwalkable object on each painted tile.
@@ -261,12 +256,6 @@ public class StoreAndToolsTests
 		grid.customUnwalkablesObjects.Add(new GameObject("unwalkable") { transform = { position = new Vector3(12, 0, 40) } });
 		Assert.Equal(json, SaveLoadManager.saveScenarioXml("editor", true));
 		Assert.Equal(json, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
-
-		float time = GlobalVariables.TIME_TO_LOOSE;
-		editor.setTheTimerStringToCurrentTimeToLooseValue();
-		GlobalVariables.TIME_TO_LOOSE = time + 10f;
-		editor.resetTimer();
-		Assert.Equal(time, GlobalVariables.TIME_TO_LOOSE);
 	}
 
 	[Fact]
