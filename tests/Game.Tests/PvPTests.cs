@@ -78,7 +78,9 @@ public class PvPTests : IDisposable
 		defense.startTs = Utils.GetTimestamp();
 		colony.ScoutPressed();
 		Assert.True(PopupManager.Instance.popupAlert.gameObject.activeSelf);
-		TestGame.Run(() => true);
+		// The queue sends in order: once a later command is in, a second scout would be in too.
+		CommandManager.Instance.AddCommand(new CheckPointCommand(99));
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "funnel_checkpoint" && (int)c["id"] == 99));
 		Assert.Single(TestGame.ServerPlayer.Commands, c => (string)c["cmd"] == "pvp_scout");
 	}
 
