@@ -142,22 +142,6 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheDefenseEditorLaysOutTheDefaultMapAndSavesItToTheServer()
-	{
-		TestGame.BootPastTutorial();
-		DefenseEditorManager editor = DefenseEditor();
-		Assert.Single(ObjectCreationManager.instance.slotsObjects);
-
-		bool saved = false;
-		editor.SaveScenario(() => saved = true);
-
-		TestGame.Run(() => saved);
-		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
-		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
-		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
-	}
-
-	[Fact]
 	public void ThePvPContextTutorialRunsItsStepToTheEndAndSendsTutorialEnd()
 	{
 		TestGame.BootPastTutorial();
@@ -314,37 +298,30 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheDefenseEditorPlacesATurretAndATitanOnTheSlotAndTheSavedMapHoldsThem()
+	public void TheDefenseEditorLaysOutTheMapAPlacedTitanDefendsAndTheSavedMapHoldsItAndATurret()
 	{
 		TestGame.BootPastTutorial();
 		DefenseEditorManager editor = DefenseEditor();
+		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
 		PickTitanToDeploy();
 		TapGround(15, 103);
+		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "titans_defending" && c["titans"].AsArray().Single().GetValue<int>() == 1));
+		Assert.Equal("1", (string)TestGame.ServerPlayer.CopyState()["locked"]["titans_defense"][0]);
 		DefensesBottomPanel.instance.iconsControls[0].OnClick();
 		TapGround(10, 101);
 		bool saved = false;
 		editor.SaveScenario(() => saved = true);
 
 		TestGame.Run(() => saved);
-		SimpleJSON.JSONArray grid = SimpleJSON.JSON.Parse(BattleRoutes.Maps[TestGame.ServerPlayer.Id])["grid"].AsArray;
+		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
+		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
+		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
+		SimpleJSON.JSONArray grid = SimpleJSON.JSON.Parse(map)["grid"].AsArray;
 		Assert.Contains(grid, e => e["x"].AsInt == 10 && e["z"].AsInt == 101 && e["id"].AsInt == DefenseEditorManager.getDefenseIDBasedOnName("canon"));
 		Assert.Contains(grid, e => e["x"].AsInt == 15 && e["z"].AsInt == 103 && e["id"].AsInt == Tools.TITAN_5_ID && e["ai"].AsInt == 10001);
 		Assert.Equal(0, DefensesBottomPanel.instance.iconsControls[0].number);
-	}
-
-	[Fact]
-	public void ATitanPlacedInTheDefenseEditorDefendsAndTitansDefendingSendsItToTheServer()
-	{
-		TestGame.BootPastTutorial();
-		DefenseEditor();
-
-		PickTitanToDeploy();
-		TapGround(15, 103);
-
-		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
-		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "titans_defending" && c["titans"].AsArray().Single().GetValue<int>() == 1));
-		Assert.Equal("1", (string)TestGame.ServerPlayer.CopyState()["locked"]["titans_defense"][0]);
 	}
 
 	private static GameObject _prefabs;
