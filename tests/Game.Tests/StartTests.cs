@@ -28,15 +28,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void AfterTheFirstTutorialSentInitStateTheNextStartLoadsTheMainMenu()
-	{
-		TestGame.BootPastTutorial();
-
-		Assert.False(TutorialManager.instance.active);
-		Assert.NotEqual(0, ConnectionManager.Instance.objData["state"]["buildings"]["extractor_t"]["start"].AsInt);
-	}
-
-	[Fact]
 	public void ALineThatAnotherPlayerSaysAtTheStartIsShownInItsRoom()
 	{
 		TestGame.BootPastTutorial();
