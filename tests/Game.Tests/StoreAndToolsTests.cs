@@ -232,6 +232,8 @@ public class StoreAndToolsTests
 	public void TheLoaderKeeperInstantiatesItsObjectsPastMissingArtAndItsEndDestroysThem()
 	{
 		TestGame.BootPastTutorial();
+		// An earlier test's scene, built without its keeper, may have left the loader with prefabs that its end destroyed.
+		GenericSingleton<CachingLoader>.CleanupInstance();
 		LoaderKeeper keeper = TestGame.Make<LoaderKeeper>(0, k => k.objectsToLoad = new[] { new GameObjectHolder { uri = "Prefabs/Hangar" }, new GameObjectHolder { uri = "turrets/models/canon" } });
 		GameObject canon = GameObject.Find("canon(Clone)");
 		Assert.True(canon != null);
