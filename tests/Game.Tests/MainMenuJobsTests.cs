@@ -250,6 +250,8 @@ public class MainMenuJobsTests
 	// The player model as Player.SaveData writes it.
 	private static JSONClass Saved()
 	{
+		// The start's chat logs first: a room's refresh takes MegaManager's one delayed call, which a pending save waits in.
+		TestGame.Run(() => ChatManager.Instance.messages.ContainsKey("global") && ChatManager.Instance.messages.ContainsKey("alliance"));
 		PlayerPrefs.DeleteKey("userData");
 		PlayerManager.Instance.player.SaveData();
 		TestGame.Run(() => PlayerPrefs.HasKey("userData"));
