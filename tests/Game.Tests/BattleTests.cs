@@ -157,28 +157,6 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheDefenseEditorLaysOutTheDefaultMapAndSavesItToTheServer()
-	{
-		string data = TestGame.BootPastTutorial();
-		DefenseEditorManager editor = DefenseEditor();
-		Assert.Single(ObjectCreationManager.instance.slotsObjects);
-
-		bool saved = false;
-		editor.SaveScenario(() => saved = true);
-
-		TestGame.Run(() => saved);
-		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
-		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
-		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
-		// The next start: the player's settings name the saved map by its hash, as the alliance's members list does.
-		TestGame.Boot(data);
-		AllianceMainController alliance = AllianceTests.AllianceScene().controller;
-		FieldInfo me = typeof(AllianceMainController).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance);
-		TestGame.Run(() => me.GetValue(alliance) != null);
-		Assert.Equal(ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)), ((AlliancePlayer)me.GetValue(alliance)).mapHash);
-	}
-
-	[Fact]
 	public void ThePvPContextTutorialRunsItsStepToTheEndAndSendsTutorialEnd()
 	{
 		TestGame.BootPastTutorial();
@@ -391,37 +369,36 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheDefenseEditorPlacesATurretAndATitanOnTheSlotAndTheSavedMapHoldsThem()
+	public void TheDefenseEditorLaysOutTheMapAPlacedTitanDefendsAndTheSavedMapHoldsItAndATurret()
 	{
-		TestGame.BootPastTutorial();
+		string data = TestGame.BootPastTutorial();
 		DefenseEditorManager editor = DefenseEditor();
+		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
 		PickTitanToDeploy();
 		TapGround(15, 103);
+		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "titans_defending" && c["titans"].AsArray().Single().GetValue<int>() == 1));
+		Assert.Equal("1", (string)TestGame.ServerPlayer.CopyState()["locked"]["titans_defense"][0]);
 		DefensesBottomPanel.instance.iconsControls[0].OnClick();
 		TapGround(10, 101);
 		bool saved = false;
 		editor.SaveScenario(() => saved = true);
 
 		TestGame.Run(() => saved);
-		SimpleJSON.JSONArray grid = SimpleJSON.JSON.Parse(BattleRoutes.Maps[TestGame.ServerPlayer.Id])["grid"].AsArray;
+		string map = BattleRoutes.Maps[TestGame.ServerPlayer.Id];
+		Assert.Equal(100, SimpleJSON.JSON.Parse(map)["slots"][0]["z"].AsInt);
+		Assert.Equal(map, PlayerPrefs.GetString(SaveLoadManager.DEFENCE_EDITOR_SAVE_NAME));
+		SimpleJSON.JSONArray grid = SimpleJSON.JSON.Parse(map)["grid"].AsArray;
 		Assert.Contains(grid, e => e["x"].AsInt == 10 && e["z"].AsInt == 101 && e["id"].AsInt == DefenseEditorManager.getDefenseIDBasedOnName("canon"));
 		Assert.Contains(grid, e => e["x"].AsInt == 15 && e["z"].AsInt == 103 && e["id"].AsInt == Tools.TITAN_5_ID && e["ai"].AsInt == 10001);
 		Assert.Equal(0, DefensesBottomPanel.instance.iconsControls[0].number);
-	}
-
-	[Fact]
-	public void ATitanPlacedInTheDefenseEditorDefendsAndTitansDefendingSendsItToTheServer()
-	{
-		TestGame.BootPastTutorial();
-		DefenseEditor();
-
-		PickTitanToDeploy();
-		TapGround(15, 103);
-
-		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
-		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "titans_defending" && c["titans"].AsArray().Single().GetValue<int>() == 1));
-		Assert.Equal("1", (string)TestGame.ServerPlayer.CopyState()["locked"]["titans_defense"][0]);
+		// The next start: the player's settings name the saved map by its hash, as the alliance's members list does.
+		TestGame.Boot(data);
+		AllianceMainController alliance = AllianceTests.AllianceScene().controller;
+		FieldInfo me = typeof(AllianceMainController).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance);
+		TestGame.Run(() => me.GetValue(alliance) != null);
+		Assert.Equal(ServerState.Hash(System.Text.Encoding.UTF8.GetBytes(map)), ((AlliancePlayer)me.GetValue(alliance)).mapHash);
 	}
 
 	private static GameObject _prefabs;
@@ -591,9 +568,6 @@ public class BattleTests
 			Child(panel, door).gameObject.AddComponent<RectTransform>();
 		loading.AddComponent<UILoadingPanelControl>();
 		loading.SetActive(true);
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 	}
 
 	// BattleScene with the managers, panels and buttons that a battle in play mode reads.
@@ -650,9 +624,6 @@ public class BattleTests
 	{
 		_prefabs = new GameObject("prefabs");
 		_prefabs.SetActive(false);
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 		GameObject scene = new GameObject("Battle");
 		Sound(scene);
 		scene.AddComponent<CameraControl>();

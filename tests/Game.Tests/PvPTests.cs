@@ -78,7 +78,9 @@ public class PvPTests : IDisposable
 		defense.startTs = Utils.GetTimestamp();
 		colony.ScoutPressed();
 		Assert.True(PopupManager.Instance.popupAlert.gameObject.activeSelf);
-		TestGame.Run(() => true);
+		// The queue sends in order: once a later command is in, a second scout would be in too.
+		CommandManager.Instance.AddCommand(new CheckPointCommand(99));
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "funnel_checkpoint" && (int)c["id"] == 99));
 		Assert.Single(TestGame.ServerPlayer.Commands, c => (string)c["cmd"] == "pvp_scout");
 	}
 
@@ -207,9 +209,6 @@ public class PvPTests : IDisposable
 		foreach (string door in new[] { "DoorRight", "DoorLeft" })
 			new GameObject(door).AddComponent<RectTransform>().transform.SetParent(panel.transform);
 		loading.AddComponent<UILoadingPanelControl>();
-		ChatManager.Instance.chatPanel = new GameObject("chatPanel");
-		ChatManager.Instance.allPanel = new GameObject("allPanel");
-		ChatManager.Instance.messagesController = new GameObject("messages").AddComponent<MessagesController>();
 		loading.SetActive(true);
 	}
 
