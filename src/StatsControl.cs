@@ -321,6 +321,10 @@ public class StatsControl : MonoBehaviour
 			EndSequenceManager.instance.StartEndSequence(true);
 			return;
 		}
+		// The battle's count of destroyed turrets by type, which the end hands to the goals.
+		ObmelorDictionary<string, int> destroyed = GlobalVariables.Statistics.DESTROYED_TURRETS_BY_TYPE;
+		string type = DefenseEditorManager.getDefenseNameBasedOnID(id.myID);
+		destroyed[type] = (destroyed.ContainsKey(type) ? destroyed[type] : 0) + 1;
 		// Doors kept immune (boss levels, destroy-all mode) open once no turret stands.
 		GameObject doors = GridControl.instance.doorObject;
 		if (doors != null && doors.GetComponent<StatsControl>().currentImmunity && GridControl.instance.AllTurretsAreGone())

@@ -226,15 +226,14 @@ public class BattleTests
 		MapRewards reward = GameDataManager.Instance.mapRewardsData[MapRewardsType.ANY_OTHER][1], medal = GameDataManager.Instance.mapRewardsData[MapRewardsType.FOR_100_PERCENT][1];
 		Assert.Equal(500 - ruin.cost_titanium + reward.t + medal.t, player.GetTitanium());
 		Assert.Equal(reward.player_xp + medal.player_xp, player.xp);
+		Assert.Equal(1, player.goals.goalsData.GetNumDestroyedTurrets("mortar"));
 		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
-		// The next start: the win's rewards, xp and progress.
-		int pilotXp = titan.pilot.xp;
-		Assert.True(pilotXp > 0);
+		// The next start: the win's rewards, xp and progress; pve_end names no medal, so not the full clear's.
 		TestGame.Boot(data);
 		Player next = PlayerManager.Instance.player;
-		Assert.Equal(player.GetTitanium(), next.GetTitanium());
+		Assert.Equal(500 - ruin.cost_titanium + reward.t, next.GetTitanium());
 		Assert.Equal(reward.player_xp, next.xp);
-		Assert.Equal(pilotXp, next.completedTitans["1"].pilot.xp);
+		Assert.Equal(reward.xp, next.completedTitans["1"].pilot.xp);
 		Assert.Equal(0, next.availablePveMaps[PVEMode.NORMAL][1]);
 	}
 

@@ -194,10 +194,9 @@ public class MainMenuJobsTests
 		});
 		TestGame.Boot(data);
 		Scene();
-		PopupBuildingUpgrade upgrade = Make<PopupBuildingUpgrade>(p =>
+		PopupBuildingUpgrade upgrade = TestGame.Make<PopupBuildingUpgrade>(2, p =>
 		{
-			p.gameObject.AddComponent<RectTransform>();
-			p.requirements = new[] { Make<BuildingRequirement>() };
+			p.requirements = new[] { TestGame.Make<BuildingRequirement>(2) };
 			p.btn.gameObject.AddComponent<Button>();
 			p.deactiveOnProgress = new GameObject[0];
 			for (int i = 0; i < 30; i++)
@@ -287,7 +286,7 @@ public class MainMenuJobsTests
 			card.transform.SetParent(slot.transform);
 			GameObject buildingSlot = new GameObject("BuildingSlot");
 			buildingSlot.transform.SetParent(p.content);
-			p.building = Make<FullBuildingCard>(c => c.infoFrameObj.AddComponent<RectTransform>()).gameObject;
+			p.building = TestGame.Make<FullBuildingCard>(2, c => c.infoFrameObj.AddComponent<RectTransform>()).gameObject;
 			p.building.name = "FullBuildingCard";
 			p.building.transform.SetParent(buildingSlot.transform);
 		}, false);
