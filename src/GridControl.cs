@@ -95,6 +95,11 @@ public class GridControl : MonoBehaviour
 			DOORS_POSITION = new int[] { 16, 399 };
 			WORLD_HEIGHT = 400;
 		}
+		else
+		{
+			DOORS_POSITION = new int[] { 16, 119 };
+			WORLD_HEIGHT = 120;
+		}
 	}
 
 	public bool AllTurretsAreGone()

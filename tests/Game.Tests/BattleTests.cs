@@ -193,6 +193,9 @@ public class BattleTests
 	[Fact]
 	public void APvEAttackFromTheRadarMapTakesTheRuinsCostSendsPveStartAndTheBattleRunsToTheDoorsFallAndSendsPveEnd()
 	{
+		// An alliance war's battle earlier in the session left its taller grid and far door (GridControl.Awake).
+		GridControl.WORLD_HEIGHT = 400;
+		GridControl.DOORS_POSITION = new int[] { 16, 399 };
 		string data = TestGame.BootPastTutorial();
 		Player player = PlayerManager.Instance.player;
 		Titan titan = player.completedTitans["1"];
