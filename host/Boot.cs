@@ -39,7 +39,16 @@ namespace Host
 			TutorialManager tutorial = managers.AddComponent<TutorialManager>();
 			tutorial.blocker = Panel("TutBlocker", managers);
 			tutorial.finger = Panel("Finger", managers);
-			Panel("Button", tutorial.blocker).AddComponent<RectTransform>().gameObject.AddComponent<Button>();
+			Panel("Button", tutorial.blocker).AddComponent<RectTransform>().gameObject.AddComponent<Button>().gameObject.AddComponent<ButtonThroughControl>();
+			tutorial.arrowControl = Panel("Arrow", managers).AddComponent<ArrowControl>();
+			tutorial.pilotPopupControl = Panel("PilotPopup", managers).AddComponent<PilotPopupControl>();
+			tutorial.pilotPopupLowControl = Panel("PilotPopupLow", managers).AddComponent<PilotPopupControl>();
+			PilotPopupNewsControl news = tutorial.pilotPopupNewsControl = Panel("PilotPopupNews", managers).AddComponent<PilotPopupNewsControl>();
+			news.pilotFace = Panel("PilotFace", news.gameObject).AddComponent<Image>();
+			news.title = Panel("Title", news.gameObject).AddComponent<Text>();
+			news.description = Panel("Description", news.gameObject).AddComponent<Text>();
+			foreach (Component popup in new Component[] { tutorial.arrowControl, tutorial.pilotPopupControl, tutorial.pilotPopupLowControl, news })
+				popup.gameObject.SetActive(false);
 
 			GameObject canvas = new GameObject("LoadingCanvas");
 			canvas.SetActive(false);

@@ -15,7 +15,7 @@ public class BattleTests
 	{
 		TestGame.Boot(TestGame.NewDataFolder());
 		Assert.Equal("BattleEditor", TestGame.Scene);
-		TutorialManager tutorial = TutorialPopups();
+		TutorialManager tutorial = TutorialManager.instance;
 		Assert.True(tutorial.active);
 		tutorial.panscan = new GameObject("panscan");
 		GameObject scene = new GameObject("BattleEditor");
@@ -46,7 +46,7 @@ public class BattleTests
 	public void TheMiniTutorialOfANewlyWonLevelRunsInTheMainMenuToItsEnd()
 	{
 		TestGame.BootPastTutorial();
-		TutorialManager tutorial = TutorialPopups();
+		TutorialManager tutorial = TutorialManager.instance;
 		Assert.Equal(1, tutorial.TestIfRunMinitutorial(1, true));
 
 		new GameObject("home").AddComponent<BaseOrMapEndScreenButton>().OnClick();
@@ -157,29 +157,30 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ThePvPContextTutorialRunsItsStepToTheEndAndSendsTutorialEnd()
+	public void ANewPlayersDefenseTutorialRunsToItsEndWhichSendsTutorialEndAndTheNextStartKeepsItSeen()
 	{
-		TestGame.BootPastTutorial();
-		TestGame.ServerPlayer.UpdateState(s => s["funnels"]["tutorials"].AsArray().Remove(s["funnels"]["tutorials"].AsArray().First(t => (string)t == "pvp")));
-		PlayerManager.Instance.player.contextTutorials.Remove("pvp");
-		TutorialManager tutorial = TutorialPopups();
-		GameObject button = tutorial.blocker.transform.Find("Button").gameObject;
-
-		tutorial.StartPvpTut();
+		// A new player has a defense building and has seen no context tutorial, so the main menu's start starts the defense one.
+		string data = TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		Assert.True(player.GetBuildingByBuildingType(BuildingType.DEFENSE).currentLevel > 0);
+		Assert.DoesNotContain("defense", player.contextTutorials);
+		TutorialManager tutorial = TutorialManager.instance;
+		tutorial.StartDefenseTut();
 		Assert.True(tutorial.pilotPopupNewsControl.gameObject.activeSelf);
-		button.GetComponent<Button>().onClick.Invoke();
+		tutorial.blocker.transform.Find("Button").GetComponent<Button>().onClick.Invoke();
 
 		Assert.Equal(ContextTutorials.COUNT, tutorial.activeContextTutorial);
-		Assert.Contains("pvp", PlayerManager.Instance.player.contextTutorials);
-		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "tutorial_end" && (string)c["tutorial"] == "pvp"));
-		Assert.Contains("pvp", TestGame.ServerPlayer.CopyState()["funnels"]["tutorials"].AsArray().Select(t => (string)t));
+		Assert.False(tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "tutorial_end" && (string)c["tutorial"] == "defense"));
+		TestGame.Boot(data);
+		Assert.Contains("defense", PlayerManager.Instance.player.contextTutorials);
 	}
 
 	[Fact]
 	public void TheStepOfABattleTutorialThatIsACheckpointRecordsItWithFunnelCheckpoint()
 	{
 		TestGame.BootPastTutorial();
-		TutorialManager tutorial = TutorialPopups();
+		TutorialManager tutorial = TutorialManager.instance;
 		tutorial.canvas = new GameObject("TutorialCanvas");
 		tutorial.canvas.AddComponent<Canvas>();
 
@@ -664,22 +665,6 @@ public class BattleTests
 	}
 
 	// The tutorial's arrow, pilot popups and see-through button, as the scene holds them: closed, kept with the tutorial between scenes.
-	private static TutorialManager TutorialPopups()
-	{
-		TutorialManager tutorial = TutorialManager.instance;
-		tutorial.blocker.transform.Find("Button").gameObject.AddComponent<ButtonThroughControl>();
-		tutorial.arrowControl = TestGame.Make<ArrowControl>(0);
-		tutorial.pilotPopupControl = TestGame.Make<PilotPopupControl>(0);
-		tutorial.pilotPopupLowControl = TestGame.Make<PilotPopupControl>(0);
-		tutorial.pilotPopupNewsControl = TestGame.Make<PilotPopupNewsControl>(0);
-		foreach (Component popup in new Component[] { tutorial.arrowControl, tutorial.pilotPopupControl, tutorial.pilotPopupLowControl, tutorial.pilotPopupNewsControl })
-		{
-			popup.transform.SetParent(tutorial.transform);
-			popup.gameObject.SetActive(false);
-		}
-		return tutorial;
-	}
-
 	// A popup the scene holds closed.
 	private static T Closed<T>() where T : Component
 	{
