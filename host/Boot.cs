@@ -11,6 +11,7 @@ namespace Host
 		// as a loaded scene's serialized fields are set before Awake, then activated.
 		public static ConnectionManager FirstScene()
 		{
+			GameObject prefabs = Prefabs();
 			GameObject managers = new GameObject("Managers");
 			managers.SetActive(false);
 			managers.AddComponent<ApplicationPauseManager>();
@@ -23,7 +24,7 @@ namespace Host
 			chatRoot.SetActive(false);
 			ChatController chat = Panel("ChatController", chatRoot).AddComponent<ChatController>();
 			chat.chatWindow = Panel("ChatWindow", chat.gameObject);
-			GameObject chatLine = ChatLine();
+			GameObject chatLine = ChatLine(prefabs);
 			chat.globalRoom = Room("GlobalRoom", chat.chatWindow, chatLine);
 			chat.allianceRoom = Room("AllianceRoom", chat.chatWindow, chatLine);
 			chat.allianceToggle = Panel("AllianceToggle", chat.chatWindow).AddComponent<Toggle>();
@@ -39,6 +40,7 @@ namespace Host
 			TutorialManager tutorial = managers.AddComponent<TutorialManager>();
 			tutorial.blocker = Panel("TutBlocker", managers);
 			tutorial.finger = Panel("Finger", managers);
+			tutorial.arrowGridPrefab = Panel("ArrowGrid", prefabs);
 			Panel("Button", tutorial.blocker).AddComponent<RectTransform>().gameObject.AddComponent<Button>().gameObject.AddComponent<ButtonThroughControl>();
 			tutorial.arrowControl = Panel("Arrow", managers).AddComponent<ArrowControl>();
 			tutorial.pilotPopupControl = Panel("PilotPopup", managers).AddComponent<PilotPopupControl>();
@@ -79,13 +81,19 @@ namespace Host
 			return room;
 		}
 
-		// The chat line prefab, missing art: a blank placeholder with the parts that ChatLine and its icon set,
+		// The prefabs that the scene's fields hold (missing art, blank placeholders: the tutorial's grid arrow, the chat line),
 		// under an inactive holder kept across scenes, out of the scene as a prefab asset is.
-		private static GameObject ChatLine()
+		private static GameObject Prefabs()
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
 			Object.DontDestroyOnLoad(prefabs);
+			return prefabs;
+		}
+
+		// The chat line prefab: a blank placeholder with the parts that ChatLine and its icon set.
+		private static GameObject ChatLine(GameObject prefabs)
+		{
 			ChatLine line = Panel("ChatLine", prefabs).AddComponent<ChatLine>();
 			line.lblName = Panel("Name", line.gameObject).AddComponent<Text>();
 			line.lblMessage = Panel("Message", line.gameObject).AddComponent<Text>();

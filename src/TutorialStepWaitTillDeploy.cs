@@ -1,7 +1,8 @@
 using SimpleJSON;
 using UnityEngine;
 
-// "wait_for_deploy": the player deploys a titan on the tile (param tile [x, z]); TitanSelectButtonsManager goes on.
+// "wait_for_deploy": the player deploys a titan on the tile (param tile [x, z]); done once a titan stands on it
+// (in the first tutorial TitanSelectButtonsManager goes on first).
 public class TutorialStepWaitTillDeploy : TutorialStep
 {
 	public TutorialStepWaitTillDeploy(int id, string name, JSONClass values, int commandStep) : base(id, name, values, commandStep)
@@ -16,5 +17,6 @@ public class TutorialStepWaitTillDeploy : TutorialStep
 		TitanSelectButtonsManager.instance.dontBlockThisPosition = position;
 		MoveTargetControl.instance.dontBlockThisPosition = position;
 		TutorialManager.instance.block3dActions = false;
+		NextWhen(() => ObjectCreationManager.ALL_TITANS_ON_GRID.Exists(t => t.obj != null && Mathf.RoundToInt(t.transform.position.x) == tile[0] && Mathf.RoundToInt(t.transform.position.z) == tile[1]));
 	}
 }

@@ -242,6 +242,54 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ANewPlayersFirstClearOfLevel1FromTheMapRunsBattleTutorial01FromTheDropToTheDoorsFallAndTheNextStartHasTheLevelWonWithNoTutorialOnAReplay()
+	{
+		string data = TestGame.BootPastTutorial();
+		Player player = PlayerManager.Instance.player;
+		Assert.False(player.availablePveMaps[PVEMode.NORMAL].ContainsKey(1));
+		SingleMapController map = RadarMap();
+		RuinInfo ruin = Level1Ruin();
+		map.ButtonPressed(ruin);
+		map.BattlePressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		PlayScene();
+
+		// The intro's end starts battle tutorial 01: its dialog goes on by itself, then the drop on its tile, then a tap on the door's tile.
+		TutorialManager tutorial = TutorialManager.instance;
+		TestGame.Run(() => tutorial.activeBattleTutorial == 1 && tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		TestGame.Run(() => tutorial.stepId == 2 && !tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		Deploy(16, 113);
+		TestGame.Run(() => tutorial.stepId == 3);
+		MoveTargetControl.instance.updateTap(16, 119);
+		TestGame.Run(() => tutorial.stepId == 4);
+
+		// The titan walks to the door and breaks it; the battle's end ends the tutorial.
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pve_end"));
+		Assert.True((bool)TestGame.ServerPlayer.Commands.Last(c => (string)c["cmd"] == "pve_end")["win"]);
+		Assert.Equal(0, tutorial.activeBattleTutorial);
+		for (int tap = 0; tap < 2; tap++)
+		{
+			TestGame.Run(() => EndSequenceManager.instance.collectButton.activeSelf);
+			TapEndScreen();
+		}
+		MapRewards reward = GameDataManager.Instance.mapRewardsData[MapRewardsType.FIRST_TIME][1];
+		Assert.Equal(500 - ruin.cost_titanium + reward.t, player.GetTitanium());
+		TestGame.Run(() => TestGame.Scene == "MainMenuScene");
+
+		// The next start has the level won and the first clear's rewards; a replay starts no tutorial.
+		TestGame.Boot(data);
+		Assert.True(PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL].ContainsKey(1));
+		Assert.Equal(500 - ruin.cost_titanium + reward.t, PlayerManager.Instance.player.GetTitanium());
+		map = RadarMap();
+		map.ButtonPressed(Level1Ruin());
+		map.BattlePressed();
+		TestGame.Run(() => TestGame.Scene == "BattleEditor");
+		PlayScene();
+		TestGame.Run(() => TitanSelectButtonsManager.instance.deployingTitan);
+		Assert.Equal(0, TutorialManager.instance.activeBattleTutorial);
+	}
+
+	[Fact]
 	public void TwoTitansPickedInTheSelectTeamPopupThatTheMapOpensGoIntoTheBattleAsTwoModelsOfTheirOwnAndBothEndInPveEnd()
 	{
 		// A second tank and a second pilot in it, in the player's state.
@@ -593,6 +641,8 @@ public class BattleTests
 		EffectsManager.instance.slotFlash = UIAndCreationControl.instance.slotPrefab;
 		TestGame.Make<UIManager>(0, m =>
 		{
+			Child(m.canvas.transform, "TutBlocker");
+			m.attackMeeleArrow = TestGame.Make<UIAttackMeeleArrowControl>(0, a => { Child(a.transform, "arrowRoot").gameObject.AddComponent<RectTransform>(); a.transform.SetParent(_prefabs.transform); }).gameObject;
 			m.skillsPanelTitans = TestGame.Make<SkillsPanelOverTitansControl>(0).gameObject;
 			m.floatingDamageNumber = TestGame.Make<UIFloatingDamageNumberControl>(0, c => c.gameObject.AddComponent<Text>()).gameObject;
 			m.floatingDamageNumber.transform.SetParent(_prefabs.transform);
