@@ -6,7 +6,7 @@ public enum ECachingLoaderOptions
 	Instantiate = 1,
 	ManualDestroy = 2 | Instantiate,
 	AllowLoadFromCache = 4,
-	IsCustom = 8,
+	IsCustom = 8 | ComplexKey,
 	PrefabsPreCache = 16,
 	AccessLog = 32,
 	CollectLogs = AccessLog,

@@ -50,6 +50,9 @@ public class HangarJobsTests
 		fuser.RefreshArtifacts();
 		fuser.rankAnimation.glows = Glows(1);
 		fuser.rankAnimation.paths = new[] { new GameObject() };
+		fuser.statsTable.gameObject.AddComponent<CanvasGroup>().gameObject.AddComponent<CanvasGroupFader>();
+		// the titan that the fuser's Init shows
+		fuser.InstantiateTitan();
 
 		fuser.RankUp();
 
@@ -58,6 +61,9 @@ public class HangarJobsTests
 		Assert.Equal(300, player.GetTitanium());
 		Assert.Equal(1, player.artifacts["poor"]);
 		TestGame.Run(() => Sent("fuser_rankup"));
+		// The animation's end refreshes the titan in place of the old one.
+		TestGame.Run(() => !fuser.rankAnimation.animating);
+		Assert.Single(fuser.rootTitan.GetComponentsInChildren<Mech>());
 	}
 
 	[Fact]
