@@ -244,6 +244,20 @@ public class StoreAndToolsTests
 	}
 
 	[Fact]
+	public void ATitanTheLoaderKeeperPrecachesAsynchronouslyIsInstantiatedFromItsPrefab()
+	{
+		TestGame.BootPastTutorial();
+		GenericSingleton<CachingLoader>.CleanupInstance();
+		TitanCollectionData titan = PlayerManager.Instance.player.titans["1"].titanData;
+		TestGame.Make<LoaderKeeper>(0, k => { k.precachePrefabsAsynch = true; k.prefabsToPreload = new[] { new GameObjectHolder { uri = Utils.GetTitanUri(titan, true) } }; });
+		// The request is done by the next frame.
+		StandIn.EngineLoop.RunFrame();
+
+		Utils.InstantiateTitan(null, titan, out GameObject model, out string uri);
+		Assert.NotNull(model.GetComponent<Mech>());
+	}
+
+	[Fact]
 	public void TheMapToolsConvertAnXmlScenarioListTheShippedOnesAndSaveTheEditorsOne()
 	{
 		TestGame.BootPastTutorial();

@@ -63,7 +63,8 @@ namespace UnityEngine
 				.Select(f => System.IO.Path.ChangeExtension(System.IO.Path.GetRelativePath(root, f), null).Replace('\\', '/'))
 				.Select(p => (typeof(T) == typeof(GameObject) ? Load<GameObject>(p) : Load(p)) as T).Where(a => a != null).ToArray();
 		}
-		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
+		// A placeholder prefab (its description begins {"name": ...}) loads as Load<GameObject> loads it, anything else as Load does.
+		public static ResourceRequest LoadAsync(string path) { Object asset = Load(path); return new ResourceRequest { asset = asset is TextAsset t && System.Text.RegularExpressions.Regex.IsMatch(t.text, "^\\s*\\{\\s*\"name\"") ? Load<GameObject>(path) : asset }; }
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op._isDone = true; return op; }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return StandIn.Lifecycle.FindAllIncludingInactive(type); }
