@@ -18,6 +18,7 @@ public class DefenseEditorManager : MonoBehaviour
 	public Button btnDeployTitan;
 	public NewOptionsDefensePopup newDefensesPopupControl;
 	public DefenseEvolutionController defensesEvoPopup;
+	public SelectTeamPopupControl_NEW selectTitanPopup;
 	public bool deployingDefense;
 	public KeyValuePair<string, Titan> deplyingTitan;
 	public List<Titan> defendingTitans = new List<Titan>();
@@ -37,6 +38,24 @@ public class DefenseEditorManager : MonoBehaviour
 	{
 		if (instance == this)
 			instance = null;
+	}
+
+	// The titan button (btnDeployTitan), as the alliance editor's: the selected icon cancelled, then the select-team popup opened.
+	public void TestTitanPressed()
+	{
+		if (DefenseIconControl.CURRENT_DEFENSE_ICON != null)
+		{
+			if (DefenseIconControl.CURRENT_DEFENSE_ICON == DefensesBottomPanel.instance.titanButtonControl)
+			{
+				DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
+				DefenseIconControl.CURRENT_DEFENSE_ICON = null;
+				return;
+			}
+			DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
+			DefenseIconControl.CURRENT_DEFENSE_ICON = null;
+		}
+		selectTitanPopup.gameObject.SetActive(!selectTitanPopup.gameObject.activeSelf);
+		selectTitanPopup.Init(null, null, false, -1, null);
 	}
 
 	public static string getDefenseNameBasedOnID(int id)

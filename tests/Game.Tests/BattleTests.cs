@@ -378,6 +378,8 @@ public class BattleTests
 		DefenseEditorManager editor = DefenseEditor();
 		Assert.Single(ObjectCreationManager.instance.slotsObjects);
 
+		// A turret's icon left selected when the titan button is pressed.
+		DefensesBottomPanel.instance.iconsControls[0].OnClick();
 		PickTitanToDeploy();
 		TapGround(15, 103);
 		Assert.Equal(new[] { "1" }, PlayerManager.Instance.player.titansDefenders);
@@ -430,6 +432,10 @@ public class BattleTests
 		objects.doors = Enumerable.Repeat(objects.objects[ObjectCreationManager.DOOR_ID], 4).ToArray();
 		DefenseEditorManager editor = scene.AddComponent<DefenseEditorManager>();
 		editor.btnDeployTitan = new GameObject("btnDeployTitan").AddComponent<Button>();
+		editor.btnDeployTitan.onClick.AddListener(editor.TestTitanPressed);
+		editor.selectTitanPopup = SelectTeam();
+		editor.selectTitanPopup.deployTitan = true;
+		editor.selectTitanPopup.gameObject.SetActive(false);
 		editor.newDefensesPopupControl = Closed<NewOptionsDefensePopup>();
 		editor.defensesEvoPopup = Closed<DefenseEvolutionController>();
 		editor.turretsPerSlotPrefab = TestGame.Make<UISlotTurretsControl>(0).gameObject;
@@ -451,12 +457,12 @@ public class BattleTests
 		typeof(DefenseEditorManager).GetMethod("Place", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DefenseEditorManager.instance, new object[] { x, z });
 	}
 
-	// The editor's select-team popup (deployTitan): the player's titan picked, then its deploy button.
+	// The titan button opens the editor's select-team popup (deployTitan): the player's titan picked, then its deploy button.
 	private static void PickTitanToDeploy()
 	{
-		SelectTeamPopupControl_NEW popup = SelectTeam();
-		popup.deployTitan = true;
-		popup.Init(null, new GameObject[0]);
+		DefenseEditorManager.instance.btnDeployTitan.onClick.Invoke();
+		SelectTeamPopupControl_NEW popup = DefenseEditorManager.instance.selectTitanPopup;
+		Assert.True(popup.gameObject.activeSelf);
 		popup.gridTitansFromHangar.GetComponentInChildren<TitanSelectTeamPopupControl_NEW>().TitanPressed();
 		popup.DeployPressed();
 	}
