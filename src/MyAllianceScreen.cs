@@ -319,6 +319,7 @@ public class MyAllianceScreen : MonoBehaviour {
 		allianceInfo = MegaManagerAlliance.Instance.controller.allianceInfoShared;
 		PlayerManager.Instance.player.allianceName = allianceInfo["alliance"].AsObject["name"].Value;
 		PlayerManager.Instance.player.allianceFlag = new FlagAlliance(allianceInfo["alliance"].AsObject["flag"].Value);
+		PlayerManager.Instance.player.allianceId = allianceInfo["alliance"].AsObject["alliance"].AsInt;
 		PlayerManager.Instance.player.allianceInfo = allianceInfo;
 		UpdateScreen();
 	}

@@ -44,6 +44,7 @@ public class AllianceTests : IDisposable
 		Assert.Equal("Hold the line", (string)alliance["motto"]);
 		Assert.Equal(record.Id.ToString(), (string)alliance["rank_1"][0]);
 		Assert.Equal(name, scene.controller.myAlliancePanel.panelMy.lblAllianceName.text);
+		Assert.Equal((int)alliance["alliance"], PlayerManager.Instance.player.allianceId);
 	}
 
 	[Fact]
