@@ -38,6 +38,12 @@ public class AllianceDefenseEditorManager : MonoBehaviour
 
 	public void TestTitanPressed()
 	{
+		TestTitanPressed(this.selectTitanPopup);
+	}
+
+	// The titan button of both editors: the selected icon cancelled, then the select-team popup opened or closed.
+	public static void TestTitanPressed(SelectTeamPopupControl_NEW selectTitanPopup)
+	{
 		if (DefenseIconControl.CURRENT_DEFENSE_ICON != null)
 		{
 			if (DefenseIconControl.CURRENT_DEFENSE_ICON == DefensesBottomPanel.instance.titanButtonControl)
@@ -49,8 +55,8 @@ public class AllianceDefenseEditorManager : MonoBehaviour
 			DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
 			DefenseIconControl.CURRENT_DEFENSE_ICON = null;
 		}
-		this.selectTitanPopup.gameObject.SetActive(!this.selectTitanPopup.gameObject.activeSelf);
-		this.selectTitanPopup.Init(null, null, false, -1,null);
+		selectTitanPopup.gameObject.SetActive(!selectTitanPopup.gameObject.activeSelf);
+		selectTitanPopup.Init(null, null, false, -1,null);
 	}
 
 	private void onCompletedLoadingScreen()

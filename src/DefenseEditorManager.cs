@@ -40,22 +40,10 @@ public class DefenseEditorManager : MonoBehaviour
 			instance = null;
 	}
 
-	// The titan button (btnDeployTitan), as the alliance editor's: the selected icon cancelled, then the select-team popup opened.
+	// The titan button (btnDeployTitan), as the alliance editor's.
 	public void TestTitanPressed()
 	{
-		if (DefenseIconControl.CURRENT_DEFENSE_ICON != null)
-		{
-			if (DefenseIconControl.CURRENT_DEFENSE_ICON == DefensesBottomPanel.instance.titanButtonControl)
-			{
-				DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
-				DefenseIconControl.CURRENT_DEFENSE_ICON = null;
-				return;
-			}
-			DefenseIconControl.CURRENT_DEFENSE_ICON.CancelAction();
-			DefenseIconControl.CURRENT_DEFENSE_ICON = null;
-		}
-		selectTitanPopup.gameObject.SetActive(!selectTitanPopup.gameObject.activeSelf);
-		selectTitanPopup.Init(null, null, false, -1, null);
+		AllianceDefenseEditorManager.TestTitanPressed(selectTitanPopup);
 	}
 
 	public static string getDefenseNameBasedOnID(int id)
