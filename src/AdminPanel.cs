@@ -410,7 +410,7 @@ public class AdminPanel : MonoBehaviour {
 		PlayerManager.Instance.player.SetResources(
 			PlayerManager.Instance.player.GetTitanium()
 			,PlayerManager.Instance.player.GetUranium()
-			,PlayerManager.Instance.player.GetCredits(), true);
+			,0, true);
 		PlayerManager.Instance.player.SaveData();
 		MegaManager.Instance.UpdateTopBar();
 	}
