@@ -32,6 +32,7 @@ public class AlliancePiecesSlot : MonoBehaviour
 		{
 			btn.interactable = false;
 			card.gameObject.SetActive(false);
+			lblCannotSend.gameObject.SetActive(false);
 		}
 		else
 		{
