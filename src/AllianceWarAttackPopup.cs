@@ -89,6 +89,7 @@ public class AllianceWarAttackPopup : MonoBehaviour
 		{
 			GameObject.Destroy(slot.gameObject);
 		}
+		slots.Clear();
 	}
 	
 	/*Ordena los players segun su rango*/
