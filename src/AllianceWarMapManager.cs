@@ -193,6 +193,8 @@ public class AllianceWarMapManager : MonoBehaviour
 	private void GotLockUpdate(JSONClass json)
 	{
 		Debug.Log("GET LOCK: " + json);
+		allianceWithActionOnWonder = json["data"].AsObject["alliance"].AsInt;
+		wonderActionTS = json["data"].AsObject["ts"].AsInt + GameDataManager.Instance.allianceData.attackingTime + GameDataManager.Instance.allianceData.warsMarginTime;
 		UpdateCountries();
 	}
 
