@@ -149,7 +149,8 @@ public class AllianceWarsPanel : MonoBehaviour {
 			www = new WWW(url);
 			yield return www;
 			
-			JSONClass objResponse = JSON.Parse(www.text).AsObject;
+			JSONNode parsedResponse = JSON.Parse(www.text);
+			JSONClass objResponse = parsedResponse != null ? parsedResponse.AsObject : null;
 			
 			if (objResponse != null)
 			{
