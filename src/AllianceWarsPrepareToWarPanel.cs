@@ -281,8 +281,11 @@ public class AllianceWarsPrepareToWarPanel : MonoBehaviour {
 		lblPlayerOwningDefenseMap.gameObject.SetActive(true);
 
 		// Parses the message to get the data.ts of the player holding the lock.
-		JSONClass json = JSON.Parse(msg).AsObject;
-		StartOcupiedMap(json);
+		JSONNode node = JSON.Parse(msg);
+		JSONClass json = node != null ? node.AsObject : null;
+		if(json != null){
+			StartOcupiedMap(json);
+		}
 	}
 
 	/// <summary>
@@ -353,6 +356,7 @@ public class AllianceWarsPrepareToWarPanel : MonoBehaviour {
 	{
 		Debug.Log(json);
 		controller.blocker.ShowMsg(json.ToString(), 0);
+		MegaManagerAlliance.Instance.controller.allianceInfoShared["joined_war"].AsBool = true;
 		lblJoinedObj.SetActive(true);
 		btnJoin.gameObject.SetActive(false);
 	}

@@ -9,7 +9,7 @@ namespace SimpleJSON
 		internal enum Kind { String, Number, Bool, Null }
 		private string _data;
 		private Kind _kind;
-		public override string Value { get { return _data; } }
+		public override string Value { get { return _data; } set { _data = value; } }
 		public JSONData(string aData) { _data = aData; }
 		// quoted: true writes the text as a JSON string, false writes it as it stands
 		public JSONData(string aData, bool quoted) { _data = aData; _kind = quoted ? Kind.String : Kind.Number; }

@@ -33,6 +33,7 @@ namespace SimpleJSON
 		}
 		public override void Add(JSONNode aItem) { Make(new JSONArray()).Add(aItem); }
 		public override void Add(string aKey, JSONNode aItem) { Make(new JSONClass()).Add(aKey, aItem); }
+		public override string Value { get { return ""; } set { Make(new JSONData(value)); } }
 		public override JSONArray AsArray { get { return Make(new JSONArray()); } }
 		public override JSONClass AsObject { get { return Make(new JSONClass()); } }
 		internal override void Write(StringBuilder sb) { sb.Append("null"); }

@@ -9,7 +9,7 @@ namespace SimpleJSON
 	{
 		public virtual JSONNode this[int aIndex] { get { return null; } set { } }
 		public virtual JSONNode this[string aKey] { get { return null; } set { } }
-		public virtual string Value { get { return ""; } }
+		public virtual string Value { get { return ""; } set { } }
 		public virtual int Count { get { return 0; } }
 		public virtual void Add(string aKey, JSONNode aItem) { }
 		public virtual void Add(JSONNode aItem) { Add("", aItem); }
@@ -17,7 +17,7 @@ namespace SimpleJSON
 		public short AsShort { get { short v; short.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v); return v; } }
 		public uint asUInt { get { uint v; uint.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v); return v; } }
 		public float AsFloat { get { float v; float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v); return v; } }
-		public bool AsBool { get { bool v; return bool.TryParse(Value, out v) ? v : AsInt != 0; } }
+		public bool AsBool { get { bool v; return bool.TryParse(Value, out v) ? v : AsInt != 0; } set { Value = value ? "true" : "false"; } }
 		public virtual JSONArray AsArray { get { return this as JSONArray; } }
 		public virtual JSONClass AsObject { get { return this as JSONClass; } }
 		internal virtual void Write(StringBuilder sb) { WriteString(sb, Value); }
