@@ -339,7 +339,7 @@ public class AnalyticsManager
         evento = new Dictionary<string, object>
         {
             {"key", t.titanData.id},
-            {"level", t.level}
+            {"level", level}
         };
         UnityEngine.Analytics.Analytics.CustomEvent("titan_rankup", evento);
         CalvenoAnalytics.Instance.SendEvent("titan_rankup", evento, false);
@@ -906,7 +906,7 @@ public class AnalyticsManager
         {
             { "tutorial_type", "intro_tutorial" },
             { "step_number", step },
-            { "is_final", false }
+            { "is_final", finished }
         };
         KongregateAPI.GetAPI().Analytics.AddEvent("tutorial_step_ends", analytics);
     }
