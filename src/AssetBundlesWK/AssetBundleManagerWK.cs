@@ -71,7 +71,8 @@ namespace AssetBundlesWK
             {
                 var abInfo = _loadedAssetBundles[i];
                 abInfo.referencesCount = 0;
-                abInfo.assetBundle.Unload(true);
+                if (abInfo.assetBundle != null)
+                    abInfo.assetBundle.Unload(true);
                 abInfo.assetBundle = null;
                 _loadedAssetBundles[i] = null;
 
@@ -80,6 +81,14 @@ namespace AssetBundlesWK
 
             _loadedAssetBundles.Clear();
             _loadedAssetBundles = null;
+
+            if (_inPorgressAssetBundles != null)
+            {
+                foreach (var operation in _inPorgressAssetBundles)
+                    operation.CleanUp();
+                _inPorgressAssetBundles.Clear();
+                _inPorgressAssetBundles = null;
+            }
             _defaultAssetBundleId = -1;
         }
         
