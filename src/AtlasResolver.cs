@@ -111,7 +111,7 @@ public static class AtlasResolver {
 
     public static bool TryGetAtlasAndTextureByURI(string uri, out string atlasName, out string atlasTextureName, out int atlasLodIndex) {
         TextureIndex gt;
-        if (_uriGuidTranslation.TryGetValue(uri, out gt)) {
+        if (_uriGuidTranslation != null && _uriGuidTranslation.TryGetValue(uri, out gt)) {
             return TryGetAtlasAndTextureByGUID(gt.guid, gt.name, out atlasName, out atlasTextureName, out atlasLodIndex);
         }
 
