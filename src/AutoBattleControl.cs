@@ -119,6 +119,7 @@ public class AutoBattleControl : MonoBehaviour
             }
             else
             {
+                _time.gameObject.SetActive(true);
                 int target = ts + (points + 1) * autoBattleData.timeToNextPoint;
                 _time.text = Utils.SecondsToDHMS(target - now);
 
