@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using SimpleJSON;
 
@@ -31,7 +32,7 @@ public class AutoBattleRollData
 
 	public AutoBattleRollData (KeyValuePair <string, JSONNode> kp)
 	{
-		diff = float.Parse (kp.Key);
+		diff = float.Parse (kp.Key, CultureInfo.InvariantCulture);
 		win = kp.Value.AsObject ["win"].AsFloat;
 		completed = kp.Value.AsObject ["completed"].AsFloat;
 		armorMin = kp.Value.AsObject ["armor_min"].AsFloat;
