@@ -1235,7 +1235,9 @@ public class BattleComponent : MonoBehaviour {
 				}
 			}
 		}
-		targets.Add(theTarget);
+		if(theTarget != null){
+			targets.Add(theTarget);
+		}
 		if(targets.Count > 0){
 			UIManager.instance.CreateAttackArrowsForListOfObjects(targets);
 		}else{
