@@ -84,8 +84,8 @@ public class BattleLogSlot : MonoBehaviour {
 		
 		btnRevenge.gameObject.SetActive(!attacker);
 		
-		playerId = obj["attacker"].AsObject["id"].AsInt;
-		iconId = obj["attacker"].AsObject["icon"].AsInt;
+		playerId = attacker ? obj["defender"].AsObject["id"].AsInt : obj["attacker"].AsObject["id"].AsInt;
+		iconId = attacker ? obj["defender"].AsObject["icon"].AsInt : obj["attacker"].AsObject["icon"].AsInt;
 		
 		if(obj["result"].Value == "win")
 		{
@@ -100,7 +100,7 @@ public class BattleLogSlot : MonoBehaviour {
 
 		lblResultTrophies.text = obj.ContainsKey("trophies") && obj["trophies"].AsObject != null ? obj["trophies"].AsObject["global"].AsInt.ToString() : "0";
 		
-		int enemy = obj["trophies"].AsInt;
+		int enemy = _trofiez;
 		
 		_trofiez_bet = GameDataManager.Instance.GetTrophies(_myTrofiez, enemy);
 
