@@ -28,7 +28,7 @@ public class BestHTTPLogic <T> : BaseHTTPLogic <T> where T : struct
 		DebugUtils.Log ("text =" + (resp == null ? string.Empty : resp.DataAsText), Color.magenta);
 		var error = string.Empty;
 		var text = string.Empty;
-		if (req.State == HTTPRequestStates.Error || resp != null && resp.StatusCode >= ErrorFromStatusCode) {
+		if (req.State == HTTPRequestStates.Error || resp == null || resp.StatusCode >= ErrorFromStatusCode) {
 			error = "Request Finished with Error! " +
 			(req.Exception != null
 			? req.Exception.Message + "\n" + req.Exception.StackTrace
