@@ -250,7 +250,7 @@ public class CachingLoader : GenericSingleton<CachingLoader>, ICleanupable, IIni
                         obj = Resources.Load<T>(uri) as Object;
                         if (prefabsPreCache)
                         {
-                            _cachedPrefabs[internalKey] = obj;
+                            _cachedPrefabs[uri] = obj;
                         }
                     }
 
