@@ -29,6 +29,9 @@ public class CalvenoAnalytics : MonoBehaviour, IForegroundController
 	//No need to send more than one event at a time.
 	private bool _sending;
 
+	//The event in flight was written to the file before its response arrived.
+	private bool _skipStoredHead;
+
 	private int _endSessionTs;
 
 	private float _lastDispatchTime;
@@ -108,7 +111,10 @@ public class CalvenoAnalytics : MonoBehaviour, IForegroundController
 		try
 		{
 			//Remove the last event sent
-			_packets.Dequeue();
+			if(_packets.Count == 0)
+				_skipStoredHead = true;
+			else
+				_packets.Dequeue();
 		}
 		catch(System.Exception)
 		{
@@ -152,15 +158,22 @@ public class CalvenoAnalytics : MonoBehaviour, IForegroundController
 			while(sr.Peek() >= 0)
 			{
 				string line = sr.ReadLine();
-				string[] splitted = line.Split('|');
+				if(_skipStoredHead)
+				{
+					_skipStoredHead = false;
+					continue;
+				}
+				string[] splitted = line.Split(new char[] { '|' }, 3);
 				KeyValuePair<string, CalvenoAnalyticsPacket> evt;
-				if(splitted.Length == 3){
+				bool funnel;
+				if(splitted.Length == 3 && bool.TryParse(splitted[0], out funnel)){
 					CalvenoAnalyticsPacket calvenoPacket;
-					calvenoPacket.isFunnel = bool.Parse(splitted[0]);
+					calvenoPacket.isFunnel = funnel;
 					calvenoPacket.packet = splitted[2];
 					evt = new KeyValuePair<string, CalvenoAnalyticsPacket>(splitted[1], calvenoPacket);
 				}
 				else{
+					splitted = line.Split(new char[] { '|' }, 2);
 					CalvenoAnalyticsPacket calvenoPacket;
 					calvenoPacket.isFunnel = false;
 					calvenoPacket.packet = splitted[1];
