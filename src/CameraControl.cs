@@ -153,7 +153,7 @@ public class CameraControl : MonoBehaviour
 	public void MoveToTarget(float z,System.Action callbackWhenFinished=null){
 		target=_manuallTarget.transform;
 		_manuallTarget.transform.position=new Vector3 (_manuallTarget.transform.position.x, 0, z);
-		_callBackWhenFinishedMoveToTarget=callbackWhenFinished;
+		_callBackWhenFinishedMoveToTarget=callbackWhenFinished ?? delegate{};
 		_targetZ=z;
 		_tutMove=true;
 	}
@@ -582,7 +582,7 @@ public class CameraControl : MonoBehaviour
 			if(_shaking)
 				return;
 			_shaking=true;
-			_useShakePosition=false;
+			_useShakePosition=withPosition;
 		    originPosition = transform.position;
 		    originRotation = transform.rotation;
 		    shake_intensity = intensity;
