@@ -152,7 +152,7 @@ public class CardPiece : MonoBehaviour
             Destroy(_rarityFx);
         }
 
-        if (_starsFx != null)
+        if (_starsFx != null && ptp == null)
         {
             Destroy(_starsFx);
         }
