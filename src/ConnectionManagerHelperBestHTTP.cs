@@ -26,7 +26,7 @@ public class ConnectionManagerHelperBestHTTP : ConnectionManagerHelperBase, ICon
 		string statusString = "")
 	{
 		return (HTTPRequest req, HTTPResponse resp) => {
-			if (req.State == HTTPRequestStates.Error || resp != null && resp.StatusCode >= ErrorFromStatusCode) {
+			if (req.State == HTTPRequestStates.Error || resp == null || resp.StatusCode >= ErrorFromStatusCode) {
 				var error = "Request Finished with Error! " +
 				(req.Exception != null
 					? req.Exception.Message + "\n" + req.Exception.StackTrace
@@ -44,7 +44,12 @@ public class ConnectionManagerHelperBestHTTP : ConnectionManagerHelperBase, ICon
 						: resp.DataAsText);
 				} else {
 					if (useAnotherCallback) {
-						var json = resp == null ? null :JSON.Parse (resp.DataAsText).AsObject;
+						JSONClass json = null;
+						try {
+							json = resp == null ? null :JSON.Parse (resp.DataAsText).AsObject;
+						} catch (Exception) {
+							json = null;
+						}
 						if (json != null && json ["status"].Value == "success") {
 							if (anotherSuccessCallback != null) {
 								anotherSuccessCallback (json);
@@ -102,7 +107,7 @@ public class ConnectionManagerHelperBestHTTP : ConnectionManagerHelperBase, ICon
 			if (method == "GET") {
 				var getString = string.Empty;
 				foreach (var kp in param) {
-					getString += kp.Key + "=" + kp.Value + "&";
+					getString += kp.Key + "=" + Uri.EscapeDataString (WWW.UnEscapeURL (kp.Value ?? string.Empty)) + "&";
 				}
 	
 				if (param.Count > 0) {
@@ -166,7 +171,7 @@ public class ConnectionManagerHelperBestHTTP : ConnectionManagerHelperBase, ICon
 	{
 		var url = GetPvPReusltsUrl();
 		var request = new HTTPRequest (new Uri (url), HTTPMethods.Post, (req, resp) => {
-			var error = req.State == HTTPRequestStates.Error
+			var error = req.State == HTTPRequestStates.Error || resp == null || resp.StatusCode >= ErrorFromStatusCode
 			? "Request Finished with Error! " +
 			(req.Exception != null
 				? req.Exception.Message + "\n" + req.Exception.StackTrace
