@@ -91,7 +91,7 @@ public class ConnectionManagerHelperWWW : ConnectionManagerHelperBase, IConnecti
 			if (method == "GET") {
 				var getString = string.Empty;
 				foreach (var kp in param) {
-					getString += kp.Key + "=" + kp.Value + "&";
+					getString += kp.Key + "=" + Uri.EscapeDataString (WWW.UnEscapeURL (kp.Value ?? string.Empty)) + "&";
 				}
 	
 				if (param.Count > 0) {
@@ -121,7 +121,15 @@ public class ConnectionManagerHelperWWW : ConnectionManagerHelperBase, IConnecti
 				errorCallback (w.error);
 			}
 		} else {
-			var objResponse = JSON.Parse (w.text).AsObject;
+			JSONClass objResponse = null;
+			try {
+				var node = JSON.Parse (w.text);
+				if (node != null) {
+					objResponse = node.AsObject;
+				}
+			} catch (Exception e) {
+				Debug.Log (e.Message);
+			}
 		
 			if (objResponse != null && objResponse ["status"].Value == "success") {
 				if (callback != null) {
