@@ -169,7 +169,7 @@ public class DebugStopwatch
 
         {
 
-            return _id;
+            return (int)_diff;
 
         }
 
@@ -227,7 +227,7 @@ public class DebugStopwatch
         int parentId = queueCount <= 0 ? DefaultParentId : _queue[queueCount - 1].GetId();
 
         // Depth equals the number of open timers, so a Start inside one open section gets one tab.
-        InnerTimer timer = new InnerTimer(name, framesCount - 1, queueCount, _timers.Count - 1, parentId);
+        InnerTimer timer = new InnerTimer(name, framesCount - 1, queueCount, _timers.Count, parentId);
 
         _timers.Add(timer);
 
