@@ -314,7 +314,7 @@ public static class DebugUtils
             // per-name counts.
             fullString = string.Format(DebugUtils.DumpGOsTotalFormat, objects.Length);
 
-            fullString += gameObjects.Select(pair => pair.Key + GoNumberSeparator + pair.Value).Aggregate((full, next) => full + GoLinesSeparator + next);
+            fullString += string.Join(GoLinesSeparator, gameObjects.Select(pair => pair.Key + GoNumberSeparator + pair.Value).ToArray());
 
             DumpToFile(baseFileName, fullString, true);
 
