@@ -50,6 +50,7 @@ public class DefenseIconControl : MonoBehaviour
     /// upgrade-required text shows it.
     /// </summary>
     private int _unlockedAtLevel;
+    private Coroutine _upgradeInfoRoutine;
 
     private void OnDestroy()
     {
@@ -213,6 +214,7 @@ public class DefenseIconControl : MonoBehaviour
             else
             {
                 CURRENT_DEFENSE_ICON.CancelAction();
+                CURRENT_DEFENSE_ICON = null;
             }
         }
 
@@ -220,9 +222,10 @@ public class DefenseIconControl : MonoBehaviour
         // previous selection has already been cancelled by this point.
         if(!titanIconButton && upgradeRequired.activeSelf)
         {
-            StopCoroutine(TurnOfitPlease());
+            if (_upgradeInfoRoutine != null)
+                StopCoroutine(_upgradeInfoRoutine);
             upgradeRequiredInfo.SetActive(true);
-            StartCoroutine(TurnOfitPlease());
+            _upgradeInfoRoutine = StartCoroutine(TurnOfitPlease());
             return;
         }
 
