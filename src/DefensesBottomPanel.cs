@@ -125,7 +125,7 @@ public class DefensesBottomPanel : MonoBehaviour
         // count.
         titanButtonControl.Init("null", 0);
 
-        for (; i < iconsControls.Length - 1; i++)
+        for (; i < iconsControls.Length; i++)
         {
             // Null entries are array slots beyond the number of grid children.
             if (iconsControls[i] == null)
@@ -197,7 +197,7 @@ public class DefensesBottomPanel : MonoBehaviour
         {
             foreach (DefenseIconControl icon in iconsControls)
             {
-                if (icon.defenseName == afterInitDefense.Key)
+                if (icon != null && icon.defenseName == afterInitDefense.Key)
                 {
                     icon.number -= afterInitDefense.Value;
                     break;
@@ -249,7 +249,7 @@ public class DefensesBottomPanel : MonoBehaviour
 
         foreach (DefenseIconControl control in iconsControls)
         {
-            if (control.defenseName == defenseName)
+            if (control != null && control.defenseName == defenseName)
             {
                 control.number++;
                 _availableDefensesTotal--;
