@@ -49,12 +49,15 @@ public class DestroyAfterSeconds : MonoBehaviour {
 			if (!_timeInited) {
 				_startTime = currentTime;
 				_duration = _clip.length;
+				_timeInited = true;
 			}
 			if (currentTime - _startTime >= _duration) {
 				SoundManager.instance.PlayMusic(_source, musicAfter, loop);
 				if (!loop) {
 					_clip = _source.clip;
 					_timeInited = false;
+				} else {
+					_clip = null;
 				}
 			}
 		}
