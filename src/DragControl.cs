@@ -411,6 +411,7 @@ public class DragControl : MonoBehaviour {
 						normalize2.Normalize();
 						x3 = normalize2.x * _radius;
 						z3 = normalize2.y * _radius;
+						_myLineInWorld.SetVertexCount(2);
 						_myLineInWorld.SetPosition(0, new Vector3(transform.parent.position.x + x3, 0, transform.parent.position.z + z3));
 						_myLineInWorld.SetPosition(1, new Vector3(x - x3 / 1.6f, 0, z - z3 / 1.6f));
 
