@@ -717,25 +717,25 @@ public class EndSequenceManager : MonoBehaviour
 
 		if (dmgAfter - dmgBefore > 0)
 		{
-			tpes.lblDamagePlus.text = "+" + dmgAfter;
+			tpes.lblDamagePlus.text = "+" + (dmgAfter - dmgBefore);
 			tpes.lblDamagePlus.gameObject.SetActive(true);
 		}
 
 		if (speedAfter - speedBefore > 0)
 		{
-			tpes.lblSpeedPlus.text = "+" + speedAfter;
+			tpes.lblSpeedPlus.text = "+" + (speedAfter - speedBefore);
 			tpes.lblSpeedPlus.gameObject.SetActive(true);
 		}
 
 		if (armorAfter - armorBefore > 0)
 		{
-			tpes.lblArmorPlus.text = "+" + armorAfter;
+			tpes.lblArmorPlus.text = "+" + (armorAfter - armorBefore);
 			tpes.lblArmorPlus.gameObject.SetActive(true);
 		}
 
 		if (resAfter - resBefore > 0)
 		{
-			tpes.lblResPlus.text = "+" + resAfter;
+			tpes.lblResPlus.text = "+" + (resAfter - resBefore);
 			tpes.lblResPlus.gameObject.SetActive(true);
 		}
 	}
@@ -1060,7 +1060,7 @@ public class EndSequenceManager : MonoBehaviour
 				Debug.Log("Send PVP End command...");
 				// Groups the stolen artifacts for the end command. For each artifact, it counts
 				// how many stolen artifacts share its rarity and stores that count under the
-				// artifact key the first time the key appears. Each entry is then added to the
+				// artifact key the first time its rarity appears. Each entry is then added to the
 				// player with its count.
 				ObmelorDictionary<Artifact, int> dropsCollected = new ObmelorDictionary<Artifact, int>();
 				foreach (var drop in stolenArtifacts)
@@ -1073,7 +1073,7 @@ public class EndSequenceManager : MonoBehaviour
 							quantity++;
 						}
 					}
-					if (!dropsCollected.ContainsKey(drop))
+					if (!dropsCollected.Keys.Any(a => a.rarity == drop.rarity))
 					{
 						dropsCollected.Add(drop, quantity);
 					}
@@ -1729,7 +1729,7 @@ public class EndSequenceManager : MonoBehaviour
 							{
 								checkMaxArmor = true;
 								tpc.GetComponent<StatsControl>().SetMaxArmor();
-								tpc.myTitanButton.myTitanStatsControl.armor = bO.GetComponent<TitansPilotComponent>().myTitanButton.GetComponent<StatsControl>().getCurrentArmor();
+								tpc.myTitanButton.myTitanStatsControl.armor = tpc.GetComponent<StatsControl>().getCurrentArmor();
 								tpc.myTitanButton.myTitanStatsControl.armorSlider.normalizedValue = 1;
 							}
 						}
