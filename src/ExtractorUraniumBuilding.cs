@@ -68,7 +68,7 @@ public class ExtractorUraniumBuilding : PlayerBuilding, IExtractorBuilding {
         {
             return 0;
         }
-        return Mathf.RoundToInt((_max - gathered()) / ((float)_prod / 3600)*(1.0f + GlobalVariables.SPEED_UP_EXTRACTORS));
+        return Mathf.RoundToInt((_max - gathered()) / (((float)_prod / 3600)*(1.0f + GlobalVariables.SPEED_UP_EXTRACTORS)));
     }
 
 
