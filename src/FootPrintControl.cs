@@ -12,6 +12,11 @@ public class FootPrintControl : MonoBehaviour {
 	
 	}
 	
+	void OnDestroy () {
+		if(_myMaterial != null)
+			Destroy(_myMaterial);
+	}
+
 	// Update is called once per frame
 	void Update () {
 
