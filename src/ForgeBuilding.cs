@@ -122,10 +122,13 @@ public class ForgeBuilding
         JSONClass jsonType = new JSONClass();
         jsonType["start"] = new JSONData(this.startTs);
         jsonType["rolls"] = new JSONData(this.numRolls);
+        jsonType["free"] = new JSONData(this.free.ContainsKey(1) ? this.free[1] : 0);
         jsonTypes["1"] = jsonType;
 
         jsonTypes["2"] = new JSONClass();
+        jsonTypes["2"]["free"] = new JSONData(this.free.ContainsKey(2) ? this.free[2] : 0);
         jsonTypes["3"] = new JSONClass();
+        jsonTypes["3"]["free"] = new JSONData(this.free.ContainsKey(3) ? this.free[3] : 0);
 
 		jsonPlayer["types"] = jsonTypes;
         return jsonPlayer;
