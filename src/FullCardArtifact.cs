@@ -57,7 +57,7 @@ public class FullCardArtifact : IFullCard
 	public override void Animate()
 	{
 		float from = maxLayoutSizeCollapsed;
-		float to = 1171f;
+		float to = maxLayoutSizeExtended;
 		if (this.extended)
 		{
 			return;
