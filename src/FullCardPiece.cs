@@ -34,7 +34,7 @@ public class FullCardPiece : IFullCard
     public void Init(PlayerTitanPart ptp, NewForgeController aController = null, bool animation = false, bool hidden = false, float aAnimSpeed = 0.3f, float aDelay = 0f)
     {
         extended = false;
-        card.Init(ptp, aController, hidden, animSpeed, delay);
+        card.Init(ptp, aController, hidden, aAnimSpeed, aDelay);
         controller = aController;
         animSpeed = aAnimSpeed;
         delay = aDelay;
