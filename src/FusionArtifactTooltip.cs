@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class FusionArtifactTooltip : MonoBehaviour
 {
     private Artifact _a;
-    private bool _firstTouch;
+    private bool _firstTouch = true;
 
     private void Start()
     {
