@@ -164,8 +164,9 @@ public class GridControl : MonoBehaviour
 				return uniqueIdsList[i] + 1;
 			}
 		}
-		uniqueIdsList.Add(uniqueIdsList[uniqueIdsList.Count - 1] + 1);
-		return uniqueIdsList[uniqueIdsList.Count - 1] + 1;
+		int nextUniqueId = uniqueIdsList[uniqueIdsList.Count - 1] + 1;
+		uniqueIdsList.Add(nextUniqueId);
+		return nextUniqueId;
 
 
 
@@ -946,7 +947,7 @@ public class GridControl : MonoBehaviour
 			bool tank, ranged, support, healer;
 			tank = ranged = support = healer = false;
 
-			foreach (TitanClass titanClasse in GameDataManager.Instance.levelGeneratorData[PVEMode.NORMAL][MegaManagerBattle.LEVEL_TYPE].allowedClasses)
+			foreach (TitanClass titanClasse in GameDataManager.Instance.levelGeneratorData[MegaManagerBattle.instance.isPvP ? PVEMode.NORMAL : GlobalVariables.Map.PVE_MODE][MegaManagerBattle.LEVEL_TYPE].allowedClasses)
 			{
 				switch (titanClasse)
 				{
@@ -1128,6 +1129,11 @@ public class GridControl : MonoBehaviour
 							break;
 					}
 					
+					if (o == null)
+					{
+						continue;
+					}
+
 					o.GetComponent<ObjectID>().titanClass = t;
 					Mech mech = o.GetComponent<Mech>();
 					mech.Generate_Mech_Structure(t.titanClass);
@@ -1607,8 +1613,16 @@ public class GridControl : MonoBehaviour
 								{
 									return false;
 								}
+							}
+						}
+					}
 
-
+					for (int xx = -1; xx <= 1; xx++)
+					{
+						for (int zz = -1; zz <= 1; zz++)
+						{
+							if (Tools.CheckIfTileInRange(x + xx, z + zz))
+							{
 								if (!justCheck)
 								{
 									this.gridIDs[0, x + xx, z + zz] = ID;
