@@ -55,7 +55,7 @@ public class HangarPieceButton : MonoBehaviour
 		{
 			pieceInfo.SetActive(true);
 			// Damage and armor widgets show only for nonzero values. The attack type then adjusts
-			// the icons: NONE hides the damage icon, MELEE turns the armor icon on and sets the
+			// the icons: NONE hides the damage icon, MELEE turns the damage icon on and sets the
 			// melee sprite, and RANGED shows the ranged damage icon.
 			icoDamage.gameObject.SetActive(ptp.damage != 0);
 			icoArmor.gameObject.SetActive(ptp.armor != 0);
@@ -71,7 +71,7 @@ public class HangarPieceButton : MonoBehaviour
             }
            	else if (ptp.titanPart.attackType == AttackType.MELEE)
             {
-            	icoArmor.gameObject.SetActive(true);
+            	icoDamage.gameObject.SetActive(true);
             	icoDamage.sprite = SharedImagesManagerEx.Instance.GetStatIcon(TitanStatsType.MELEE_DAMAGE);
             }
             else if (ptp.titanPart.attackType == AttackType.RANGED)
