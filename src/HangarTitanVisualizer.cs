@@ -717,7 +717,7 @@ public class HangarTitanVisualizer : MonoBehaviour, ITitanVisualizable
     {
         if (!PlayerManager.Instance.player.allowedClasses.Contains(titan.titanClass))
         {
-            PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_titan_class_not_allowed"), LocalizationManager.Instance.GetText("tid_assembler_not_allowed_" + titanClass.ToString().ToLower()));
+            PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_titan_class_not_allowed"), LocalizationManager.Instance.GetText("tid_assembler_not_allowed_" + titan.titanClass.ToString().ToLower()));
             return;
         }
 
