@@ -23,5 +23,9 @@ public class HardCurrencyElement : MonoBehaviour
 	    
 		  lbl.color = playerCredits < credits ? Color.red : Color.green;
 		}
+		else
+		{
+		  lbl.color = initialColor;
+		}
     }
 }
