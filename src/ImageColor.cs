@@ -5,7 +5,7 @@ using System.Collections;
 public class ImageColor : MonoBehaviour
 {
     public bool fading = false;
-    static float speed = 1f;
+    float speed = 1f;
     Color targetColor;
     System.Action callback;
     Image img;
