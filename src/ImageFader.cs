@@ -5,7 +5,7 @@ using System.Collections;
 public class ImageFader : MonoBehaviour
 {
     public bool fading = false;
-    static float speed = 1f;
+    float speed = 1f;
     float targetAlpha;
     System.Action callback;
     Image img;
