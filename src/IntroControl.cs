@@ -233,16 +233,19 @@ public class IntroControl : MonoBehaviour
 
             if (bObj.objectId.myID == 5)
             {
+                bObj.obj.GetComponent<BattleComponent>().setTheTitanShader();
                 continue;
             }
 
             if (bObj.objectId.myID == 11)
             {
+                bObj.obj.GetComponent<BattleComponent>().setTheTitanShader();
                 continue;
             }
 
             if (bObj.objectId.myID == 12)
             {
+                bObj.obj.GetComponent<BattleComponent>().setTheTitanShader();
                 continue;
             }
 
