@@ -5,7 +5,7 @@ using System.Collections;
 public class LayoutElementResize : MonoBehaviour
 {
     public bool resizing = false;
-    static float speed = 1f;
+    float speed = 1f;
     float targetSize;
     System.Action callback;
     LayoutElement le;
