@@ -58,7 +58,7 @@ public class LinearMovementComponent
 		
 		actor.localPosition = _nextPosition;
 
-        _counter.Update(Time.deltaTime);
+        _counter.Update(deltaTime);
         if (_counter.IsFinished())
         {
             _useMovement = false;
