@@ -145,7 +145,7 @@ public partial class MegaManagerAlliance : MonoBehaviour
             {
                 if (errorCallback != null)
                 {
-                    errorCallback(error);
+                    errorCallback(string.IsNullOrEmpty(text) ? "Empty player info response" : "Invalid player info response: " + text);
                 }
             }
             else
