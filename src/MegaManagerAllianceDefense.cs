@@ -122,11 +122,11 @@ public class MegaManagerAllianceDefense : MonoBehaviour {
 
     public void Decision(bool yes)
     {
-        // Yes re-arms the deadline with the same formula. No shows the loading panel, which then
-        // calls ContinueQuit with no wait.
+        // Yes moves the deadline to the end of the lock's margin time, when the server frees the
+        // lock. No shows the loading panel, which then calls ContinueQuit with no wait.
         if (yes)
         {
-            tsEditing = GlobalVariables.PvP.TS_START_LOCK + GameDataManager.Instance.allianceData.editingTime;
+            tsEditing = GlobalVariables.PvP.TS_START_LOCK + GameDataManager.Instance.allianceData.editingTime + GameDataManager.Instance.allianceData.warsMarginTime;
         }
         else
         {
