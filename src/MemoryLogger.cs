@@ -107,7 +107,7 @@ public class MemoryLogger : MonoBehaviour
 
 		_traceData[RuntimeMemoryKey] = WKCrashRepoterMethods.iOSApplicationRuntimeMemory().ToString();
 
-		_paramsData[TraceKey] = _traceData.Value;
+		_paramsData[TraceKey] = _traceData.ToString();
 		
 		// Without a ConnectionManager instance the figures are still built but not sent anywhere.
 		if(ConnectionManager.Instance != null)
