@@ -65,7 +65,7 @@ public class MessagesPrivatePanel : MonoBehaviour
 
     public void SuccessGettingMsg(SimpleJSON.JSONClass json)
     {
-        getingMessgaes = false;
+        getingMessgaes = controller.GetMyAlliance() > 0;
         Debug.Log(json.ToString());
         controller.blocker.ShowMsg(json.ToString(), 0f);
         messagesJSON = json;
@@ -180,6 +180,7 @@ public class MessagesPrivatePanel : MonoBehaviour
 
     public void SuccessGettingMsgAlliance(SimpleJSON.JSONClass json)
     {
+        getingMessgaes = false;
         Debug.Log(json.ToString());
         controller.blocker.ShowMsg(json.ToString(), 0f);
 
@@ -215,6 +216,7 @@ public class MessagesPrivatePanel : MonoBehaviour
 
     public void CouldntGetMsgAlliance(string msg)
     {
+        getingMessgaes = false;
         Debug.Log(msg);
         controller.blocker.ShowMsg(msg, 0f);
         PopulatMessages(messagesJSON);
