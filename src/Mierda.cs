@@ -78,10 +78,12 @@ public class Mierda : MonoBehaviour
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			Debug.Log(www.error);
+			www.Dispose();
 			yield break;
 		}
 		Debug.Log("Downloaded collection " + name);
 		PerseCollectionAssetBundle(www.assetBundle, name);
+		www.assetBundle.Unload(false);
 		www.Dispose();
 	}
 	
