@@ -11,6 +11,11 @@ public class MissleRainPlaneControl : MonoBehaviour {
 		_alpha = _myMaterial.color.a;
 	}
 	
+	void OnDestroy () {
+		if(_myMaterial != null)
+			Destroy(_myMaterial);
+	}
+	
 	// Update is called once per frame
 	void Update () {
 		
