@@ -189,6 +189,7 @@ public class MyAllianceRankingScreen : MonoBehaviour {
         }
 
         PopulateMembers();
+        UpdatePower();
     }
 
     public void UpdateScreen()
@@ -362,6 +363,10 @@ public class MyAllianceRankingScreen : MonoBehaviour {
             // The same delay-0 call as in GotAlliance: the blocker is hidden and the message is
             // not displayed.
             controller.controller.blocker.ShowMsg(msg);
+        }
+        if(rankingPanel != null)
+        {
+            rankingPanel.blocker.gameObject.SetActive(false);
         }
 	}
 
