@@ -150,6 +150,7 @@ public class MyAllianceScreen : MonoBehaviour {
 		}		
 	
 		playersRanks.Sort(CompareRanks);
+		RebuildRankArrays();
 
 		foreach(AllianceMemberSlot s in slots)
 		{
@@ -161,6 +162,25 @@ public class MyAllianceScreen : MonoBehaviour {
 		else
 			EndEditMode();
 		UpdatePermissions();
+		UpdatePower();
+	}
+
+	private void RebuildRankArrays()
+	{
+		arr1 = new JSONArray();
+		arr2 = new JSONArray();
+		arr3 = new JSONArray();
+		arr4 = new JSONArray();
+		foreach(KeyValuePair<string, int> pair in playersRanks)
+		{
+			switch(pair.Value)
+			{
+				case 1: arr1.Add(pair.Key); break;
+				case 2: arr2.Add(pair.Key); break;
+				case 3: arr3.Add(pair.Key); break;
+				case 4: arr4.Add(pair.Key); break;
+			}
+		}
 	}
 
 	private void UpdatePermissions()
