@@ -386,6 +386,11 @@ public class NewAssemblerController : MonoBehaviour, IPilotsPanelReceiver
 				skCount++;
 			}
 
+			for (int i = skCount; i < skills.Length; i++)
+			{
+				skills[i].gameObject.SetActive(false);
+			}
+
 			btnChangePilot.gameObject.SetActive(realTitan != null && realTitan.collected);
 			btnAssign.gameObject.SetActive(b);
 		}
@@ -447,7 +452,7 @@ public class NewAssemblerController : MonoBehaviour, IPilotsPanelReceiver
 		if (PlayerManager.Instance.player.pilots[currentPilot].titan != null && PlayerManager.Instance.player.pilots[currentPilot].titan != realTitan)
 		{
 
-			if (PlayerManager.Instance.player.pilots[currentPilot].titan.defender == true && titan.pilot == null)
+			if (PlayerManager.Instance.player.pilots[currentPilot].titan.defender == true && realTitan.pilot == null)
 			{
 				PopupManager.Instance.ShowYesNoPopup(LocalizationManager.Instance.GetText("tid_defender_clicked_change_pilot_title"),
 				LocalizationManager.Instance.GetText("tid_defender_clicked_for_change_pilot_description"),
