@@ -128,7 +128,7 @@ public class NewExtractorTitaniumController : MenuPanelController {
             collectButton.interactable = true;
         }
         else {
-            collectButton.interactable = true;
+            collectButton.interactable = false;
         }
     }
 
@@ -208,7 +208,7 @@ public class NewExtractorTitaniumController : MenuPanelController {
         if (_pb.gathered() == _pb.max()) {
             ColorBlock colorBlock = new ColorBlock();
             colorBlock.normalColor = new Color(204, 100, 0, 255) / 255;
-            colorBlock.pressedColor = new Color(135, 42, 1, 255) / 2005;
+            colorBlock.pressedColor = new Color(135, 42, 1, 255) / 255;
             colorBlock.highlightedColor = new Color(204, 100, 0, 255) / 255;
             colorBlock.disabledColor = Color.grey;
             colorBlock.colorMultiplier = 1;
