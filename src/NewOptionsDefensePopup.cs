@@ -22,6 +22,7 @@ public class NewOptionsDefensePopup : MonoBehaviour {
     /// </summary>
     private RectTransform _myRectT;
     private Vector2 _initPos;
+    private Sprite _createdSprite;
 
     private void OnDestroy()
     {
@@ -61,6 +62,9 @@ public class NewOptionsDefensePopup : MonoBehaviour {
                 Sprite newSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 Image image = unlocked.transform.Find("PanelDefensesStats").transform.Find("Icon").GetComponent<Image>();
                 image.sprite = newSprite;
+                if (_createdSprite != null)
+                    Destroy(_createdSprite);
+                _createdSprite = newSprite;
                 image.SetNativeSize();
             }
 
