@@ -205,8 +205,11 @@ public abstract class NotificationManager : MonoBehaviour, IForegroundController
 			Debug.Log("Send Token: " + www.text);
 		}
 
+        bool succeeded = String.IsNullOrEmpty(www.error);
+        www.Dispose();
+
         if (callback != null)
-            callback(String.IsNullOrEmpty(www.error));
+            callback(succeeded);
     }
 	
 	private void CreateLocalNotifications()
