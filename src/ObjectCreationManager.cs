@@ -158,7 +158,7 @@ public class ObjectCreationManager : MonoBehaviour {
         for(int i = 0, count = ObjectCreationManager.ALL_DEFENSES.Count; i < count; i++) {
             BattleObject player = ObjectCreationManager.ALL_DEFENSES[i];
             if(player != null && player.obj != null && player.objectId.myID != DOOR_ID && player.objectId.myID != INVISIBLE_TOWER_ID && player.objectId.myID != WALL_ID 
-                && player.objectId.myID != LASER_WALL_ID) {
+                && player.objectId.myID != LASER_WALL_ID && player.objectId.myID != INVISIBLE_TOWER_BIG_ID) {
                 result++;
             }
         }
@@ -172,7 +172,7 @@ public class ObjectCreationManager : MonoBehaviour {
         for(int i = 0, count = ObjectCreationManager.ALL_DEFENSES.Count; i < count; i++) {
             BattleObject player = ObjectCreationManager.ALL_DEFENSES[i];
             if(player != null && player.obj != null && player.objectId.myID != DOOR_ID && player.objectId.myID != INVISIBLE_TOWER_ID && player.objectId.myID != WALL_ID
-                && player.objectId.myID != LASER_WALL_ID) {
+                && player.objectId.myID != LASER_WALL_ID && player.objectId.myID != INVISIBLE_TOWER_BIG_ID) {
                 cont++;
             }
         }
