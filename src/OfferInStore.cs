@@ -123,10 +123,10 @@ public class OfferInStore : MonoBehaviour, IOfferUI {
 		string str_tmod = string.Empty;
 		string str_trarity = string.Empty;
 		if (info.Length == 2) {
-			type = data["pieces"].AsArray[0].AsObject["part"].Value.Split('_')[0];
+			type = info[0];
 			str_tcat = data["pieces"].AsArray[0].AsObject["cat"].Value;
 			str_tmod = data["pieces"].AsArray[0].AsObject["mod"].Value;
-			str_trarity = data["pieces"].AsArray[0].AsObject["part"].Value.Split('_')[1];
+			str_trarity = info[1];
 		}
 		else {
 			type = data["pieces"].AsArray[0].AsObject["part"].Value;
@@ -235,7 +235,7 @@ public class OfferInStore : MonoBehaviour, IOfferUI {
 					string id = TitanPart.DataToId(attackType, category, titanPartType, titanDataStored.modification, titanClass);
 					TitanPart titanPart = GameDataManager.Instance.partInfo[id];
 
-					PlayerTitanPart playerTitanPart = new PlayerTitanPart(titanPart, TitanSubCategory.COMMON, string.Empty, true, false, false);
+					PlayerTitanPart playerTitanPart = new PlayerTitanPart(titanPart, subCategory, string.Empty, true, false, false);
 					bool starter = false;
 					PlayerManager.Instance.player.AddTitanPart(playerTitanPart, ref starter);
 					piecesIds.Add(int.Parse(playerTitanPart.uid));
@@ -307,7 +307,7 @@ public class OfferInStore : MonoBehaviour, IOfferUI {
 					string id = TitanPart.DataToId(attackType, category, titanPartType, titanDataStored.modification, titanClass);
 					TitanPart titanPart = GameDataManager.Instance.partInfo[id];
 					
-					PlayerTitanPart playerTitanPart = new PlayerTitanPart(titanPart, TitanSubCategory.COMMON, string.Empty, true, false, false);
+					PlayerTitanPart playerTitanPart = new PlayerTitanPart(titanPart, subCategory, string.Empty, true, false, false);
 					bool starter = false;
 					PlayerManager.Instance.player.AddTitanPart(playerTitanPart, ref starter);
 					piecesIds2.Add(int.Parse(playerTitanPart.uid));
