@@ -169,6 +169,9 @@ public class OptimizationManager: MonoBehaviour{
 		if(!_initiated){
 			return;
 		}
+		if(Time.deltaTime <= 0f){
+			return;
+		}
 		// Update delta-time
 		timeleft -= Time.deltaTime;
 
