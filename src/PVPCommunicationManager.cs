@@ -98,7 +98,7 @@ public class PVPCommunicationManager : MonoBehaviour
             if(playerInfoResult == null)
             {
                 if(errorCallback != null)
-                    errorCallback(error);
+                    errorCallback("Invalid player info reply: " + text);
             }
             else
             {
