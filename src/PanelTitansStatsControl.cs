@@ -98,7 +98,9 @@ public class PanelTitansStatsControl : MonoBehaviour {
 			return;
 		}
 
-		updatePosition();
+		if (_currentTitan) {
+			updatePosition();
+		}
 
 		if (!_blockNextClick && Input.touchCount == 1) {
 			Touch theTouch = Input.GetTouch(0);
