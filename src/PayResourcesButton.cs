@@ -73,7 +73,9 @@ public class PayResourcesButton : MonoBehaviour
 				return;
 			}
 		}
-		if(button == null || !button.interactable)
+		if(button == null)
+			return;
+		if(!button.interactable)
 		{
 			lblTitanium.color = button.colors.disabledColor;
 			lblUranium.color = button.colors.disabledColor;
