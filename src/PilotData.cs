@@ -178,7 +178,7 @@ public class PilotData
 		int result;
 		try
 		{
-			result = Mathf.RoundToInt((float)(xpMin + (xpMax - xpMin) / (levelMax - 1) * (level - 1)) + (float)(xpLast - xpMax) / Mathf.Pow(levelMax - 1, 2f) * Mathf.Pow(level - 1, 2f));
+			result = Mathf.RoundToInt((float)xpMin + (float)(xpMax - xpMin) / (float)(levelMax - 1) * (float)(level - 1) + (float)(xpLast - xpMax) / Mathf.Pow(levelMax - 1, 2f) * Mathf.Pow(level - 1, 2f));
 		}
 		catch (DivideByZeroException ex)
 		{
@@ -237,7 +237,7 @@ public class PilotData
 			return 1;
 		}
 		float num6 = (float)(num4 - num3) / Mathf.Pow(num - 1, 2f);
-		float num7 = (float)(num3 - num2) / num5;
+		float num7 = (float)(num3 - num2) / (num5 - 1f);
 		float num8 = (float)num2 - (float)xp;
 		float num9 = (0f - num7 + Mathf.Sqrt(num7 * num7 - 4f * num6 * num8)) / (2f * num6);
 		int num10 = Mathf.RoundToInt(num9 + 1f);
