@@ -1921,10 +1921,10 @@ public class Player
             if(artifacts.ContainsKey(rarity))
             {
                 artifacts[rarity] = artifacts[rarity] - 1;
+                prd.artifacts.Add(new Artifact(a.rarity));
                 if(artifacts[rarity] <= 0)
                 {
                     artifacts.Remove(rarity);
-                    prd.artifacts.Add(new Artifact(a.rarity));
                 }
             }
         }
