@@ -316,6 +316,10 @@ public class PlayerPilot
 
 	public void SetLevelByXP()
 	{
+		if (this.pilotData == null)
+		{
+			return;
+		}
 		this.level = this.pilotData.GetLevelByXP(this.xp);
 	}
 
