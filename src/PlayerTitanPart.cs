@@ -48,6 +48,10 @@ public class PlayerTitanPart
         {
             uid = PlayerManager.Instance.player.GetNextPieceID();
         }
+        else
+        {
+            uid = aUID;
+        }
 
         if (!fromFuse)
         {
@@ -185,8 +189,8 @@ public class PlayerTitanPart
     {
         string Type = titanPart.partType != TitanPartType.ARM ? titanPart.partType.ToString().ToLower() : string.Format("arm_{0}", titanPart.attackType.ToString().ToLower());
         string Cat = titanPart.titanCategory.ToString().ToLower();
-        string key = string.Format("{0}_{1}_{2}", Type, Cat, rarity.ToString().ToLower());
         rarity = TitanSubCategory.LEGENDARY;
+        string key = string.Format("{0}_{1}_{2}", Type, Cat, rarity.ToString().ToLower());
 
         Tools.GetMaxArmor(this, false);
         ObmelorDictionary<TitanPartModification, uint> titanPartStats = GameDataManager.Instance.pieceStats[titanPart.titanClass][key];
