@@ -254,6 +254,7 @@ public class PopupItemsShow : MonoBehaviour
 
 	public void CollectPressed()
 	{
+        piecesIds = new List<string>();
         
 
         foreach (PlayerTitanPart ptp in partsClaimed)
@@ -262,6 +263,7 @@ public class PopupItemsShow : MonoBehaviour
             {
                 ptp.uid = PlayerManager.Instance.player.GetNextPieceID();
             }
+            piecesIds.Add(ptp.uid);
             bool addResult = false;
             PlayerManager.Instance.player.AddTitanPart(ptp, ref addResult);
         }
