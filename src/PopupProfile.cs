@@ -61,6 +61,8 @@ public class PopupProfile : MonoBehaviour
     public void AllianceDataFailed(string response)
     {
         Debug.Log(response);
+        loading.gameObject.SetActive(false);
+        noAlliancePanel.gameObject.SetActive(true);
     }
 
     public void EditPressed()
