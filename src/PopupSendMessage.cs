@@ -180,6 +180,7 @@ public class PopupSendMessage : MonoBehaviour, IResourcesModuleHooked
 		{
 			if(PlayerManager.Instance.player.GetBuildingLevelByBuildingType(BuildingType.ALLIANCE) > 0)
 			{
+				this.myAllianceBuildingLevel = PlayerManager.Instance.player.GetBuildingLevelByBuildingType(BuildingType.ALLIANCE);
 				this.btnAddItems.gameObject.SetActive(true);
 
 				if((PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE) as AlliancesBuilding).itemMessageTS == 0)
