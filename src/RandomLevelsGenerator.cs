@@ -34,6 +34,8 @@ public class RandomLevelsGenerator : MonoBehaviour {
 
 	private List<string> ids;
 
+	private int remainingLaserWalls;
+
 	/// <summary>
 	/// Ignores both strings and compares two random integers from 0 to 10, so Sort produces a
 	/// random order. Equal draws count as equal.
@@ -62,7 +64,12 @@ public class RandomLevelsGenerator : MonoBehaviour {
 					}
 				}
 
-				ids.Sort(CompareRandomStrings);
+				for(int s=ids.Count-1; s>0; s--){
+					int r = UnityEngine.Random.Range(0, s+1);
+					string tmp = ids[s];
+					ids[s] = ids[r];
+					ids[r] = tmp;
+				}
 				// currentId is shared across all slots of this level, so later slots get turrets
 				// only while unused ids remain.
 				currentId = 0;
@@ -107,6 +114,8 @@ public class RandomLevelsGenerator : MonoBehaviour {
 			return;
 		}
 
+		remainingLaserWalls = laserWalls;
+
 		List<GameObject> listOfSlots = new List<GameObject>();
 		foreach(GameObject slot in ObjectCreationManager.instance.slotsObjects){
 			listOfSlots.Add (slot);
@@ -126,9 +135,8 @@ public class RandomLevelsGenerator : MonoBehaviour {
 				}
 			}
 
-			// laserWalls is passed by value, so every slot starts from the full count rather than
-			// what is left after earlier slots.
-			putLaserWallsInThisSpace(listOfTiles, slot, laserWalls);
+			// Each slot starts from what is left after earlier slots.
+			putLaserWallsInThisSpace(listOfTiles, slot, remainingLaserWalls);
 			listOfSlots.Remove(slot);
 		}
 
@@ -176,6 +184,7 @@ public class RandomLevelsGenerator : MonoBehaviour {
 								
 
 								laserWalls-=2;
+								remainingLaserWalls-=2;
 							}
 						}
 
