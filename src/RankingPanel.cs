@@ -250,13 +250,18 @@ public class RankingPanel : MonoBehaviour
 
 	private void OnHTTPResult(string error, string text, OnPvPRankingData data)
 	{
+		if (data.ranking != currentRanking)
+		{
+			return;
+		}
 		if (!string.IsNullOrEmpty(error))
 		{
 			HandleError("ranking_error_connecting");
 		}
 		else
 		{
-			JSONClass asObject = JSON.Parse(text).AsObject;
+			JSONNode parsed = JSON.Parse(text);
+			JSONClass asObject = (parsed != null) ? parsed.AsObject : null;
 			if (asObject != null && asObject["status"].Value == "success")
 			{
 				FillData(asObject);
@@ -276,6 +281,7 @@ public class RankingPanel : MonoBehaviour
 	public IEnumerator GetRanking(string ranking)
 	{
 		loading = true;
+		currentRanking = ranking;
 		objWaiting.gameObject.SetActive(true);
 		loaded.gameObject.SetActive(false);
 		bool activateRank = PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.DEFENSE).currentLevel > 0;
