@@ -300,6 +300,7 @@ public class ScrollRectSnap : BaseRectSnap
     protected override void OnEndDragInternal()
     {
         moving = false;
+        LerpH = true;
     }
     
     protected override void OnBeginDragInternal()
