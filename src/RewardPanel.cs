@@ -57,6 +57,10 @@ public class RewardPanel : MonoBehaviour
     public void Init(string ranking, int position)
     {
         JSONClass reward = GetReward(ranking, position);
+        if (reward == null)
+        {
+            reward = new JSONClass();
+        }
         bool flag2 = false;
         lblPosition.text = LocalizationManager.Instance.GetText("tid_ranking_reward_position", position);
         creditsRoot.gameObject.SetActive(reward["c"].AsInt != 0);
