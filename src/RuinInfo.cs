@@ -203,6 +203,7 @@ public class RuinInfo : MonoBehaviour
             Vector2 pos = Tools.GetScreenPositionFromWorldPosition(gameObject.transform.position);
             pilotTooltip.GetComponent<RectTransform>().anchoredPosition = pos + Vector2.up * 100;
             pilotTooltip.transform.SetAsLastSibling();
+            break;
         }
     }
 
@@ -526,20 +527,20 @@ public class RuinInfo : MonoBehaviour
         if (pieceTooltip != null)
         {
             pieceTooltip.GetComponent<PieceTooltip>().updatePosition();
-            visible = pieceTooltip.activeSelf;
+            visible = visible || pieceTooltip.activeSelf;
         }
 
         if (pilotTooltip != null)
         {
             Vector2 pos = Tools.GetScreenPositionFromWorldPosition(transform.position);
             pilotTooltip.GetComponent<RectTransform>().anchoredPosition = pos + Vector2.up * 100;
-            visible = pilotTooltip.activeSelf;
+            visible = visible || pilotTooltip.activeSelf;
         }
 
         if (artifactTooltip != null)
         {
             artifactTooltip.GetComponent<ArtifactTooltip>().updatePosition();
-            visible = artifactTooltip.activeSelf;
+            visible = visible || artifactTooltip.activeSelf;
         }
 
         if (medal != null)
