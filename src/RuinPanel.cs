@@ -23,6 +23,7 @@ public class RuinPanel: MonoBehaviour
     public Image gameModeIcon;
     bool completed;
     ObmelorDictionary<string, Sprite> iconsTurrets;
+    List<Sprite> createdSprites = new List<Sprite>();
 
     private void OnDestroy()
     {
@@ -39,6 +40,8 @@ public class RuinPanel: MonoBehaviour
         rootTurrets = null;
         pilotRoot = null;
         pilotImg = null;
+
+        DestroyCreatedSprites();
 
         CleanUpUtils.CleanUp(ref artifacts);
 		CleanUpUtils.CleanUp(ref pieces);
@@ -176,6 +179,7 @@ public class RuinPanel: MonoBehaviour
 
     void SetTurrets()
     {
+        DestroyCreatedSprites();
         iconsTurrets = new ObmelorDictionary<string, Sprite>();
 
         foreach (Transform item in rootTurrets)
@@ -204,6 +208,7 @@ public class RuinPanel: MonoBehaviour
                 if (texture != null)
                 {
                     Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
+                    createdSprites.Add(sprite);
                     image.sprite = sprite;
                     image.SetNativeSize();
                 }
@@ -216,6 +221,18 @@ public class RuinPanel: MonoBehaviour
                 image.transform.localScale = Vector3.one * 0.4f;
             }
         }
+    }
+
+    private void DestroyCreatedSprites()
+    {
+        for (int i = 0; i < createdSprites.Count; i++)
+        {
+            if (createdSprites[i] != null)
+            {
+                GameObject.Destroy(createdSprites[i]);
+            }
+        }
+        createdSprites.Clear();
     }
 
     public void AttackPressed()
