@@ -352,7 +352,7 @@ public class SaveLoadManager
 				    jsonMapOrDef ["id"] = new SimpleJSON.JSONData (gid == 778 ? 0 : gid);
 
 				    GameObject obj = GridControl.instance.gridGameObjects [0, x, z];
-				    ObjectID objID = obj.GetComponent<ObjectID> ();
+				    ObjectID objID = obj != null ? obj.GetComponent<ObjectID> () : null;
 				    if (obj != null && objID != null && gid < 1000000) {
 					    int uId = objID.myID;
 					    switch (uId) {//if is titan type
