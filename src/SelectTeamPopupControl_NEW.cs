@@ -216,7 +216,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
                     titanIconScript.textDestroyedObj.SetActive(true);
                     titanIconScript.SetEnabledOrDisabled(false);
                 }
-                else if (_sellectedRuinInfo != null && !_sellectedRuinInfo.levelData.allowedClasses.Contains(titanIconScript.MyTitan.titanClass))
+                else if (_sellectedRuinInfo != null && _sellectedRuinInfo.levelData.allowedClasses != null && !_sellectedRuinInfo.levelData.allowedClasses.Contains(titanIconScript.MyTitan.titanClass))
                 {
                     titanIconScript.SetEnabledOrDisabled(false);
                     titanIconScript.button.interactable = false;
@@ -504,7 +504,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
                     titanIconScript.SetEnabledOrDisabled(false);
                     titanIconScript.powerText.gameObject.SetActive(false);
                 }
-                else if (sellectedRuinInfo != null && !sellectedRuinInfo.levelData.allowedClasses.Contains(titan.titanClass))
+                else if (sellectedRuinInfo != null && sellectedRuinInfo.levelData.allowedClasses != null && !sellectedRuinInfo.levelData.allowedClasses.Contains(titan.titanClass))
                 {
                     titanIconScript.SetEnabledOrDisabled(false);
                     titanIconScript.button.interactable = false;
@@ -669,7 +669,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
                 return;
             }
         }
-        else if (_sellectedRuinInfo != null && _selectedTitans.Count >= _sellectedRuinInfo.maxTitans)
+        else if (_sellectedRuinInfo != null && _selectedTitans.Count >= _maxTitans)
         {
             return;
         }
@@ -1013,7 +1013,7 @@ public class SelectTeamPopupControl_NEW : MonoBehaviour
                 g.SetActive(true);
         }
 
-        _cam.orthographic = false;
+        _cam.orthographic = _ortho;
         _cam.orthographicSize = _orthoSize;
         if (_toCallOnClose != null)
         {
