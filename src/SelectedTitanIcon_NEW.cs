@@ -48,6 +48,7 @@ public class SelectedTitanIcon_NEW : MonoBehaviour
         this.titanPlace = null;
         this.armorProgressBar = null;
         this.closeBtn = null;
+        this.CleanupTitan();
         this.titanObj = null;
         this._myTitan = null;
         this._myCorrespondingTitanSelectIcon = null;
