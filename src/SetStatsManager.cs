@@ -325,7 +325,7 @@ public class SetStatsManager : MonoBehaviour {
                 {
                     unlockLevelA = pair.Key;
                 }
-                else if (skill == b.Key)
+                if (skill == b.Key)
                 {
                     unlockLevelB = pair.Key;
                 }
