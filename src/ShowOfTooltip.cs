@@ -164,7 +164,7 @@ public class ShowOfTooltip : MonoBehaviour
 	
 	public void InvitePressed ()
 	{
-		PopupManager.Instance.ShowPopupInvitePlayer (WWW.UnEscapeURL(playerName));
+		PopupManager.Instance.ShowPopupInvitePlayer (playerName);
 	}
 	
 	public void TodoPressed ()
