@@ -128,6 +128,7 @@ public class SimpleMemoryProfiler
             // number of textures found now.
             texturesNames = new string[texturesLength];
             texturesMemory = new long[texturesLength];
+            totalTexturesMemory = 0;
 
             //при сравнении списков, сортируем шеред.
             Array.Sort(textures, (Object x, Object y) => x.name.CompareTo(y.name));
@@ -153,6 +154,7 @@ public class SimpleMemoryProfiler
 
         private StringBuilder IncrementalProfilingInformation(SectionMemoryStats toCompare)
         {
+            _stringsBuilder.Length = 0;
             _stringsBuilder.Append(SectionName00);
 
             //накладываем переменные
@@ -177,6 +179,7 @@ public class SimpleMemoryProfiler
 
         private StringBuilder SimpleProfilingInformation()
         {
+            _stringsBuilder.Length = 0;
             _stringsBuilder.Append(SectionName00);
 
             //обычные статистики
