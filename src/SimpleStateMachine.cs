@@ -46,7 +46,11 @@ public class SimpleStateMachine
 	public void Update( float dt )
 	{
 		if (_initalStateOnInit != null)
-			_initalStateOnInit();
+		{
+			Action onInit = _initalStateOnInit;
+			_initalStateOnInit = null;
+			onInit();
+		}
 
 		if ( _currentState != null )
 		{
