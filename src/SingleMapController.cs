@@ -1064,7 +1064,10 @@ public class SingleMapController : MenuPanelController
         else
         {
             StartSelectTeamPopup(_selectedRuin);
-            ButtonPressed(_currentRuin);
+            if (_currentRuin != null)
+            {
+                ButtonPressed(_currentRuin);
+            }
         }
     }
 
