@@ -85,9 +85,14 @@ public class SingleMapCreator : MonoBehaviour {
 				if (showDebug) {
 					Debug.LogError ("No se ha encontrado");
 				} else {
-					int temp = list [i];
-					list [i] = list [i - 1];
-					list [i - 1] = temp;
+					for (int j = i + 2; j < list.Count; j++) {
+						if (list [j] != list [i]) {
+							int temp = list [i + 1];
+							list [i + 1] = list [j];
+							list [j] = temp;
+							break;
+						}
+					}
 				}
 			}
 		}
@@ -110,7 +115,7 @@ public class SingleMapCreator : MonoBehaviour {
 		List<int> lRare = new List<int> ();
 		List<int> lUni = new List<int> ();
 
-		for(int i=0;i<Mathf.CeilToInt (common/ vars.artifacts_common)+1;i++){
+		for(int i=0;i<Mathf.CeilToInt (common/ Mathf.Max (1, vars.artifacts_common))+1;i++){
 			var l = new List<int>();
 			for (int n = 0; n < vars.artifacts_common; n++) {
 				l.Add (n);
@@ -120,7 +125,7 @@ public class SingleMapCreator : MonoBehaviour {
 		RemoveTogether (ref lCommon,false);
 		RemoveTogether (ref lCommon,true);
 
-		for(int i=0;i<Mathf.CeilToInt (rare/ vars.artifacts_rare)+1;i++){
+		for(int i=0;i<Mathf.CeilToInt (rare/ Mathf.Max (1, vars.artifacts_rare))+1;i++){
 			var l = new List<int>();
 			for (int n = 0; n < vars.artifacts_rare; n++) {
 				l.Add (n);
@@ -130,7 +135,7 @@ public class SingleMapCreator : MonoBehaviour {
 		RemoveTogether (ref lRare, false);
 		RemoveTogether (ref lRare, true);
 
-		for(int i=0;i<Mathf.CeilToInt (uni/ vars.artifacts_unique)+1;i++){
+		for(int i=0;i<Mathf.CeilToInt (uni/ Mathf.Max (1, vars.artifacts_unique))+1;i++){
 			var l = new List<int>();
 			for (int n = 0; n < vars.artifacts_unique; n++) {
 				l.Add (n);
@@ -156,7 +161,7 @@ public class SingleMapCreator : MonoBehaviour {
 		ruin.transform.localScale = Vector3.one;
 		ruin.transform.localRotation = Quaternion.identity;
 		var posX = Mathf.Lerp (-width / 2, width / 2, (float)(numRuins % vars.num_tiles_width) /(float) vars.num_tiles_width);
-		var posY = Mathf.Lerp (-height / 2, height / 2, Mathf.FloorToInt((float)numRuins / (float)vars.num_tiles_width) / 10f);
+		var posY = Mathf.Lerp (-height / 2, height / 2, Mathf.FloorToInt((float)numRuins / (float)vars.num_tiles_width) / (float)Mathf.CeilToInt ((float)vars.num_ruins / (float)vars.num_tiles_width));
 		var rnd = Random.insideUnitCircle;
 		var rndCircle =  new Vector3 (rnd.x, rnd.y, 0);
 
@@ -190,7 +195,7 @@ public class SingleMapCreator : MonoBehaviour {
 		ruin.transform.localScale = Vector3.one;
 		ruin.transform.localRotation = Quaternion.identity;
 		var posX = Mathf.Lerp (-width / 2, width / 2, (float)(numRuins % vars.num_tiles_width) /(float) vars.num_tiles_width);
-		var posY = Mathf.Lerp (-height / 2, height / 2, Mathf.FloorToInt((float)numRuins / (float)vars.num_tiles_width) / 10f);
+		var posY = Mathf.Lerp (-height / 2, height / 2, Mathf.FloorToInt((float)numRuins / (float)vars.num_tiles_width) / (float)Mathf.CeilToInt ((float)vars.num_ruins / (float)vars.num_tiles_width));
 		var rnd = Random.insideUnitCircle;
 		var rndCircle =  new Vector3 (rnd.x, rnd.y, 0);
 
@@ -233,9 +238,18 @@ public class SingleMapCreator : MonoBehaviour {
 	private IEnumerator Download(){
 		var www = new WWW ("http://toolbox.example/files-manager/tw/source/single_map");
 		yield return www;
+		if (www.error != null) {
+			Debug.LogError (www.error);
+			yield break;
+		}
 		var res = www.text;
 
-		var obj = JSON.Parse(res).AsObject;
+		var node = JSON.Parse(res);
+		if (node == null || node.AsObject == null) {
+			Debug.LogError ("Invalid data: " + res);
+			yield break;
+		}
+		var obj = node.AsObject;
 		objData = JSON.Parse (obj ["data"] ["content"].Value).AsObject;
 		LoadScene ();
 	}
