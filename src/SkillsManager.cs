@@ -267,7 +267,8 @@ public class SkillsManager : MonoBehaviour {
                     UIBattlePauseButtonControl.instance.startStopPause(false);
 
                 CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkill.waitingForTarget = false;
-                CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkill.myButtonControl.mySellectTargetTextObject.SetActive(false);
+                if (CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkill.myButtonControl != null)
+                    CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkill.myButtonControl.mySellectTargetTextObject.SetActive(false);
                 CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkill.active = false;
                 CURRNET_BATTLE_COMPONENT_FOR_SKILL.teleportHere(x, z);
 
