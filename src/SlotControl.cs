@@ -108,7 +108,9 @@ public class SlotControl : MonoBehaviour {
 			{
 				foreach(BattleObject bo in ObjectCreationManager.ALL_DEFENSES) 
 				{
-					if(bo != null && bo.obj != null && myZ+h == z)
+					if(bo != null && bo.obj != null && myZ+h == z &&
+					   Mathf.RoundToInt(bo.transform.position.x) == x+w &&
+					   Mathf.RoundToInt(bo.transform.position.z) == myZ+h)
 					{
 						return true;
 					}
