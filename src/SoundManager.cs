@@ -161,7 +161,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     void Update() {
-		_countTimeTonextClick -= Time.deltaTime;
+		_countTimeTonextClick -= Time.unscaledDeltaTime;
 	}
 
     public void PlayClick(ButtonClicks bc = ButtonClicks.NORMAL)
@@ -291,6 +291,10 @@ public class SoundManager : MonoBehaviour {
         if(_currentMusicObject != null)
         {
             _currentMusicObject.GetComponent<AudioSource>().volume = initialMusicVolume * _musicMultiplier;
+        }
+        if(_audioSource != null && _audioSource.isPlaying)
+        {
+            _audioSource.volume = initialMusicVolume * _musicMultiplier;
         }
     }
 

@@ -10,6 +10,7 @@ namespace UnityEngine
 		static float _levelLoadTime;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - _levelLoadTime; } }
 		public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
 		public static float timeScale { get; set; } = 1f;
@@ -20,6 +21,7 @@ namespace UnityEngine
 			double now = _clock.Elapsed.TotalSeconds;
 			float real = frameCount == 0 ? 0f : (float)(now - _lastFrame);
 			_lastFrame = now;
+			unscaledDeltaTime = real;
 			deltaTime = System.Math.Min(real, MaximumDeltaTime) * timeScale;
 			time += deltaTime;
 			frameCount++;
