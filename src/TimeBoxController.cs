@@ -30,6 +30,10 @@ public class TimeBoxController : MonoBehaviour {
 
     private string iKey = "timebox";
 
+    private void OnDestroy() {
+        Destroy();
+    }
+
     private void Destroy() {
         lblTimer = null;
 
