@@ -168,6 +168,9 @@ public class Titan
             legs = allPartsInCloudPlayerInventory[partUID];
         }
 
+        xp = objTitan["xp"].asUInt;
+        SetLevelForXP();
+
         baseStatsByClass = GameDataManager.Instance.statsByClass[titanClass];
 
         CheckBonuses();
@@ -874,7 +877,7 @@ public class Titan
         baseEnergyResistance += legs == null ? 0 : legs.rese;
         foreach (TitanBonus bonus in bonuses)
         {
-            baseEnergyResistance = Mathf.RoundToInt(baseEnergyResistance + bonus.stats.energyResistance);
+            baseEnergyResistance += bonus.stats.energyResistance;
         }
 
         stats.energyResistance = baseEnergyResistance;
@@ -1350,7 +1353,8 @@ public class Titan
 
             foreach (var material in materials)
             {
-                PlayerManager.Instance.player.RemoveTitanPart(material.uid);
+                if (material != null)
+                    PlayerManager.Instance.player.RemoveTitanPart(material.uid);
             }
 
             return titan;
