@@ -311,7 +311,7 @@ public abstract class TitanAIBase : MonoBehaviour
         {
             if ((battleObject == null ? false : battleObject.obj != null))
             {
-                if (battleObject.objectId.titanClass != null)
+                if ((battleObject.obj == base.gameObject ? false : battleObject.objectId.titanClass != null))
                 {
                     float tileBasedDistance = Tools.GetTileBasedDistance(battleObject.transform.position, base.transform.position);
                     if ((tileBasedDistance > this._myBattleComponent.getCurrentEnergyRange() || tileBasedDistance >= closestDistance ? false : true))
@@ -424,7 +424,7 @@ public abstract class TitanAIBase : MonoBehaviour
                     if (tileBasedDistance <= this._myBattleComponent.getCurrentEnergyRange())
                     {
                         float currentArmor = battleObject.statsControl.getCurrentArmor();
-                        if ((currentArmor >= lowestArmor ? false : !Tools.FindIfObstaclesBeetweenObjects(base.transform.position, battleObject.transform, 0.2f)))
+                        if ((currentArmor >= lowestArmor ? false : (this._myStatsControl.canAttackThroughObstacles ? true : !Tools.FindIfObstaclesBeetweenObjects(base.transform.position, battleObject.transform, 0.2f))))
                         {
                             lowestArmor = currentArmor;
                             target = battleObject.obj;
