@@ -24,8 +24,13 @@ public class TitanCameraRT : MonoBehaviour {
 		screenShot.ReadPixels(new Rect(0, 0, resWidth, resWidth), 0, 0);
 		RenderTexture.active = null; // added to avoid errors 
 		GetComponent<Camera>().targetTexture = null; // added to avoid errors 
+		if (tempRT != null) {
+			Destroy(tempRT);
+			tempRT = null;
+		}
 
 		byte[] bytes = screenShot.EncodeToPNG ();
+		Destroy(screenShot);
 		Debug.Log(Application.persistentDataPath);
 		System.IO.File.WriteAllBytes(Application.persistentDataPath + "/t" + titan.uid + ".png", bytes);
 		// Disabling the camera stops its per-frame renders from rewriting the file.
