@@ -98,7 +98,7 @@ public class TitanPart {
   public string parteInfoName {
     get {
       string strArmType = (partType == TitanPartType.ARM) ? string.Format("{0}_{1}", attackType.ToString(), partType.ToString()) : partType.ToString();
-      string token = string.Format("{0}_{1}_{2}_{3}", titanClass.ToString(), titanCategory.ToString(), partModification.ToString(), partType).ToLower();
+      string token = string.Format("{0}_{1}_{2}_{3}", titanClass.ToString(), titanCategory.ToString(), partModification.ToString(), strArmType).ToLower();
       return token;
     }
   }
