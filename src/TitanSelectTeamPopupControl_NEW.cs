@@ -61,6 +61,7 @@ public class TitanSelectTeamPopupControl_NEW : MonoBehaviour
 
     void OnDestroy()
     {
+        CleanTitan();
         speedupButton = null;
         resourcesButton = null;
         titanPlace = null;
