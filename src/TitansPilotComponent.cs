@@ -400,7 +400,7 @@ public class TitansPilotComponent : MonoBehaviour
 				_CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.removeThisSkill();
 			}
 
-			if(_CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 10 || _CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 15)
+			if((_CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 10 || _CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 15) && MoveAndSelectComponent.SELECTED_OBJECT != null)
 			{
 				MoveAndSelectComponent.SELECTED_OBJECT.moveAndSelectComponent.myCollider.enabled = false;
 			}
@@ -631,11 +631,11 @@ public class TitansPilotComponent : MonoBehaviour
 				
 
 			//removing skills that are not active
-			for (int i=0; i<myBattleComponent.currentSkills.Count; i++)
+			for (int i=myBattleComponent.currentSkills.Count-1; i>=0; i--)
 			{
-				if (!myBattleComponent.currentSkills[i].active)
+				if (myBattleComponent.currentSkills[i] != null && !myBattleComponent.currentSkills[i].active)
 				{
-					myBattleComponent.currentSkills.Remove(myBattleComponent.currentSkills[i]);
+					myBattleComponent.currentSkills.RemoveAt(i);
 				}
 			}
 		
@@ -646,12 +646,12 @@ public class TitansPilotComponent : MonoBehaviour
 
 			if (_coolingDownSkills.Count > 0) 
 			{		// reduce cooldown time
-				for(int i = 0; i < _coolingDownSkills.Count; i++)
+				for(int i = _coolingDownSkills.Count - 1; i >= 0; i--)
 				{
 					_coolingDownSkills[i].countCooldown -= Time.deltaTime;
 					if(_coolingDownSkills[i].countCooldown<=0f)
 					{
-				                _coolingDownSkills.Remove(_coolingDownSkills[i]);
+				                _coolingDownSkills.RemoveAt(i);
 					}
 				}
 			}
