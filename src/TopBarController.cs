@@ -381,9 +381,9 @@ public class TopBarController : MonoBehaviour
 	
 		if (currentBuilding != null)
 		{
-			// Rebuilds from the stored player building's own data, so it reflects any change to
-			// that building since it was selected.
-			SetBuildingInfo(currenetPlayerBuilding.buildingData, currenetPlayerBuilding);
+			// Rebuilds from the stored player building's own data when there is one, so it reflects
+			// any change to that building since it was selected.
+			SetBuildingInfo(currenetPlayerBuilding != null ? currenetPlayerBuilding.buildingData : currentBuilding, currenetPlayerBuilding);
 		}
 
 		SetPlayerResources();
