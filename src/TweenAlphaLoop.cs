@@ -30,7 +30,7 @@ public class TweenAlphaLoop : MonoBehaviour
 			Color col = img.color;
 
 			float	pingPong	=	Mathf.PingPong(Time.time + delay, duration);
-			col.a	= Mathf.Lerp(initial, end, pingPong);
+			col.a	= Mathf.Lerp(initial, end, pingPong / duration);
 
 			img.color = col;
 		}
