@@ -143,6 +143,7 @@ public class UIAndCreationControl : MonoBehaviour {
 		WWW www = new WWW(url, form);
 		yield return www;   
 		Debug.Log(www.text);
+		www.Dispose();
 	}
 	
 	/// <summary>
@@ -172,7 +173,8 @@ public class UIAndCreationControl : MonoBehaviour {
 					return;
 				}
 				if ( fileName.Contains("boss")) {
-					int num = int.Parse(fileName.Replace("boss", string.Empty).Replace(".json", string.Empty));
+					int num;
+					int.TryParse(fileName.Replace("boss", string.Empty).Replace(".json", string.Empty), out num);
 					switch(num) {
 					case 1:
 						fileName = "4";
@@ -347,7 +349,9 @@ public class UIAndCreationControl : MonoBehaviour {
 			_showWindowTime = false;
 		}
 		if (GUI.Button(new Rect(10, 35, 150,35), "Set timer")) {
-			GlobalVariables.TIME_TO_LOOSE = float.Parse(_timerSetingString);
+			float parsedTimer;
+			if (float.TryParse(_timerSetingString, out parsedTimer))
+				GlobalVariables.TIME_TO_LOOSE = parsedTimer;
 		}
 		_timerSetingString = GUI.TextField(new Rect(10, 70, 150, 35), _timerSetingString);
 		
@@ -355,7 +359,9 @@ public class UIAndCreationControl : MonoBehaviour {
 	}
 	
 	public void resetTimer() {
-		GlobalVariables.TIME_TO_LOOSE = float.Parse(_timerSetingString);
+		float parsedTimer;
+		if (float.TryParse(_timerSetingString, out parsedTimer))
+			GlobalVariables.TIME_TO_LOOSE = parsedTimer;
 	}
 	
 	public void setTheTimerStringToCurrentTimeToLooseValue() {
