@@ -52,6 +52,7 @@ public class UIFloatingDamageNumberControl : TimeScaleIndependentComponent {
 		_addY = 0;
 		_myText.color = _initialColor;
 		_alpha = 1f;
+		_countTimeToStartFadeOut = .6f;
 	}
 
 	public void UpdatePosition() {
