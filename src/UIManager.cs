@@ -131,8 +131,8 @@ public class UIManager : MonoBehaviour
         obj.GetComponent<RectTransform>().transform.localRotation = Quaternion.Euler(Vector3.zero);
         UISkillDurationControl durationlControl = obj.GetComponent<UISkillDurationControl>();
         durationlControl.target = target;
-        durationlControl.updatePosition();
         durationlControl.addYFactor = addYFactor;
+        durationlControl.updatePosition();
         durationlControl.skill = skill;
     }
 
@@ -311,6 +311,10 @@ public class UIManager : MonoBehaviour
     {
         foreach (var item in _attackArrowsForChargeSkill)
         {
+            if (item == null || item.GetComponent<UIAttackArrowControl>().target == null)
+            {
+                continue;
+            }
             Bounds bounds = item.GetComponent<UIAttackArrowControl>().target.bounds;
             Vector3 originColiderCenter = bounds.center;
             if (Mathf.RoundToInt(originColiderCenter.x) == x)
