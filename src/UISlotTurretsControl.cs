@@ -60,7 +60,10 @@ public class UISlotTurretsControl : MonoBehaviour {
 		
 		_maxTurrets = (v == 0 ? -1 : v);
 
-		currentTurrets += difference;
+		if(_maxTurrets < 0)
+			currentTurrets = -1;
+		else
+			currentTurrets += difference;
 
 		return difference;
 	}
