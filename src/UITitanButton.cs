@@ -50,6 +50,9 @@ public class UITitanButton : MonoBehaviour
     }
 
     void OnDestroy(){
+        if (ALL_TITAN_BUTTONS != null){
+            ALL_TITAN_BUTTONS.Remove(this);
+        }
         if (titanObj != null){
             if (GenericSingleton<CachingLoader>.Instance != null){
                 GenericSingleton<CachingLoader>.Instance.Destroy(instantiadedUri, iKey, null, false, false, !string.IsNullOrEmpty(iKey));
