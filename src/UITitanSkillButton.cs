@@ -69,8 +69,8 @@ public class UITitanSkillButton : MonoBehaviour
         if (locked.activeSelf)
         {
             lockedInfo.SetActive(true);
-            StopCoroutine(TurnOffLocked());
-            StartCoroutine(TurnOffLocked());
+            StopCoroutine("TurnOffLocked");
+            StartCoroutine("TurnOffLocked");
 
             SoundManager.instance.PlayClick(ButtonClicks.ERROR);
 
