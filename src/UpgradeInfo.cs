@@ -34,7 +34,7 @@ public class UpgradeInfo {
 		}
 		building = null;
 		PlayerManager.Instance.player.SaveData();
-		MegaManager.Instance.UpdateTopBar();
+		if (MegaManager.Instance != null) MegaManager.Instance.UpdateTopBar();
 		building = null;
 	}
 	public void UpgradeFinished () {
