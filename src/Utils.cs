@@ -1071,7 +1071,7 @@ public static class Utils
         JSONClass finalClass = new JSONClass();
         finalClass["pieces"] = pieces;
         finalClass["titans"] = titans;
-        Debug.Log(pieces);
+        Debug.Log(finalClass);
     }
 
     /// <summary>
@@ -1155,7 +1155,7 @@ public static class Utils
         if (parent != null)
         {
             instantiated.transform.SetParent(parent.transform);
-            instantiated.transform.localPosition = Vector3.one;
+            instantiated.transform.localPosition = Vector3.zero;
             instantiated.transform.localRotation = Quaternion.identity;
             instantiated.transform.localScale = Vector3.one;
         }
