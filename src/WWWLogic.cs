@@ -35,7 +35,10 @@ public class WWWLogic <T> : BaseHTTPLogic <T> where T : struct
 			: new WWW(_url);
 		yield return preArgs;
 
-		OnResult (preArgs.error, preArgs.text, data);
+		var error = preArgs.error;
+		var text = preArgs.text;
+		preArgs.Dispose ();
+		OnResult (error, text, data);
 		yield return null;
 	    }
 	}
