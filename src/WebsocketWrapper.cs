@@ -116,6 +116,7 @@ public class WebsocketWrapper
 
     public void Open()
     {
+        _isClosed = false;
         OpenNewWebSocket();
     }
 
@@ -251,7 +252,7 @@ public class WebsocketWrapper
 
             _attempt = i;
 
-            OpenNewWebSocket(false);
+            OpenNewWebSocket(i > 0);
 
             yield return new WaitForSeconds(_reconnectData.GetTimeout());
         }
