@@ -7,6 +7,7 @@
  * converters in that order yields the XML converter's shape. All three store grid id 778 as 0 and
  * keep ai only for ids 11, 12 and 5.
  */
+using System.Globalization;
 using System.Xml;
 using SimpleJSON;
 using UnityEngine;
@@ -84,16 +85,16 @@ public static class XML_ToJSONTools
                 // Position, rotation and scale are all rounded with Mathf.Round, which sends
                 // halves to the even neighbour: 2.5 becomes 2 and 3.5 becomes 4, and a scale of
                 // 0.4 becomes 0.
-                float x = Mathf.Round(float.Parse(childrenNode.Attributes[1].InnerText));
-                float z = Mathf.Round(float.Parse(childrenNode.Attributes[2].InnerText));
+                float x = Mathf.Round(float.Parse(childrenNode.Attributes[1].InnerText, CultureInfo.InvariantCulture));
+                float z = Mathf.Round(float.Parse(childrenNode.Attributes[2].InnerText, CultureInfo.InvariantCulture));
 
-                float rot_x = Mathf.Round(float.Parse(childrenNode.Attributes[3].InnerText));
-                float rot_y = Mathf.Round(float.Parse(childrenNode.Attributes[4].InnerText));
-                float rot_z = Mathf.Round(float.Parse(childrenNode.Attributes[5].InnerText));
+                float rot_x = Mathf.Round(float.Parse(childrenNode.Attributes[3].InnerText, CultureInfo.InvariantCulture));
+                float rot_y = Mathf.Round(float.Parse(childrenNode.Attributes[4].InnerText, CultureInfo.InvariantCulture));
+                float rot_z = Mathf.Round(float.Parse(childrenNode.Attributes[5].InnerText, CultureInfo.InvariantCulture));
 
-                float scale_x = Mathf.Round(float.Parse(childrenNode.Attributes[6].InnerText));
-                float scale_y = Mathf.Round(float.Parse(childrenNode.Attributes[7].InnerText));
-                float scale_z = Mathf.Round(float.Parse(childrenNode.Attributes[8].InnerText));
+                float scale_x = Mathf.Round(float.Parse(childrenNode.Attributes[6].InnerText, CultureInfo.InvariantCulture));
+                float scale_y = Mathf.Round(float.Parse(childrenNode.Attributes[7].InnerText, CultureInfo.InvariantCulture));
+                float scale_z = Mathf.Round(float.Parse(childrenNode.Attributes[8].InnerText, CultureInfo.InvariantCulture));
 
                 _obstaclesChild["id"] = new JSONData(id);
                 _obstaclesChild["x"] = new JSONData(x);
