@@ -61,7 +61,7 @@ public class FullPilotCard : IFullCard
         }
         extended = true;
         float a = maxLayoutSizeCollapsed;
-        float b = 1171f;
+        float b = maxLayoutSizeExtended;
         LayoutElementResize component = GetComponent<LayoutElementResize>();
         StartCoroutine(component.StartResize(b, a, (b - a) / animSpeed, animDelay + animSpeed, null));
         card.Pressed();
