@@ -102,7 +102,7 @@ public class FullCardPiece : IFullCard
         }
         extended = true;
         float a = maxLayoutSizeCollapsed;
-        float b = 1171f;
+        float b = maxLayoutSizeExtended;
         card.Pressed();
         infoFrameObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(-1071f, 0f);
         float extraDelay = (!card.hasEffect) ? 0f : 1.33f;
