@@ -345,7 +345,7 @@ public class TitanSelectTeamPopupControl_NEW : MonoBehaviour
     {
         if (!PlayerManager.Instance.player.allowedClasses.Contains(_myTitan.titanClass))
         {
-            PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_titan_class_not_allowed"), LocalizationManager.Instance.GetText("tid_assembler_not_allowed_" + _myTitan.ToString().ToLower()));
+            PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_titan_class_not_allowed"), LocalizationManager.Instance.GetText("tid_assembler_not_allowed_" + _myTitan.titanClass.ToString().ToLower()));
             return;
         }
         _myTitan.CalculateCost();
