@@ -150,6 +150,22 @@ public class PvPTests : IDisposable
 	}
 
 	[Fact]
+	public void AnArtifactThatALostDefenseTakesFromSeveralOfItsRarityLeavesTheServerToo()
+	{
+		string attacker = Opponent();
+		TestGame.ServerPlayer.UpdateState(s => s["artifacts"]["poor"] = 2);
+		TestGame.Boot(_data);
+		TopBar();
+		MakeSoundAndPopups();
+		LoadingPanel();
+
+		Attack(attacker, ConnectionManager.userID);
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_end_defender"));
+		Assert.Equal(1, PlayerManager.Instance.player.artifacts["poor"]);
+		Assert.Equal(1, (int)TestGame.ServerPlayer.CopyState()["artifacts"]["poor"]);
+	}
+
+	[Fact]
 	public void AnAttackLeftUnfinishedIsSettledOnTheNextStartAsALossWithPvpEndAttackerAndTheResult()
 	{
 		string defender = Opponent();
