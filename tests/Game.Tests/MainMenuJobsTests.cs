@@ -71,6 +71,29 @@ public class MainMenuJobsTests
 	}
 
 	[Fact]
+	public void TheTitaniumExtractorsCollectButtonIsOffUntilItHoldsItsMinimum()
+	{
+		string data = TestGame.BootPastTutorial();
+		TestGame.ServerPlayer.UpdateState(s => s["buildings"]["extractor_t"]["start"] = GameServer.ServerState.Now());
+		TestGame.Boot(data);
+		Scene();
+		NewExtractorTitaniumController screen = TestGame.Make<NewExtractorTitaniumController>(2, c =>
+		{
+			c.extractorType = ExtractorType.TITANIUM;
+			c.statsTexts = Enumerable.Range(0, 9).Select(i => StatsRow()).ToArray();
+			c.sockets = Enumerable.Range(0, 9).Select(i => new GameObject()).ToArray();
+			c.glows = new GameObject[0];
+		});
+		StandIn.EngineLoop.RunFrame();
+
+		// extractors.json: level 1 fills 100 an hour and collects from 10
+		Assert.False(screen.collectButton.interactable);
+		CustomTime.serverTime = GameServer.ServerState.Now() + 360;
+		StandIn.EngineLoop.RunFrame();
+		Assert.True(screen.collectButton.interactable);
+	}
+
+	[Fact]
 	public void ARunningUpgradeEndsByItsTimerOrBySpeedUpAndRaisesTheBuildingGoal()
 	{
 		string data = TestGame.BootPastTutorial();
