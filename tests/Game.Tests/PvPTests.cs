@@ -58,6 +58,19 @@ public class PvPTests : IDisposable
 	}
 
 	[Fact]
+	public void AFinishedTournamentsClaimFromAPlaceWithoutAPrizeGivesNothingAndIsStillSent()
+	{
+		TestGame.BootPastTutorial();
+		TopBar();
+		int credits = PlayerManager.Instance.player.GetCredits();
+		string finished = (int.Parse(PVPCommunicationManager.currentRanking) - 1).ToString();
+		// pvp.json's prizes reach place 10.
+		TestGame.Make<RewardPanel>().Init(finished, 11);
+		Assert.Equal(credits, PlayerManager.Instance.player.GetCredits());
+		TestGame.Run(() => TestGame.ServerPlayer.Commands.Any(c => (string)c["cmd"] == "pvp_claim" && (string)c["ranking"] == finished));
+	}
+
+	[Fact]
 	public void ScoutingAFoundOpponentSpendsAScoutPointAndSendsPvpScoutAndWithNoPointLeftTheCodeRefuses()
 	{
 		string opponent = Opponent();
