@@ -200,6 +200,17 @@ public class PvPTests : IDisposable
 		Assert.Equal(10, (int)TestGame.Server.Find(defender).CopyState()["player"]["trophies"]);
 	}
 
+	[Fact]
+	public void AnOpponentsTitanHasTheLevelOfItsXp()
+	{
+		string opponent = Opponent();
+		TestGame.Server.Find(opponent).UpdateState(s => s["titans"]["1"]["xp"] = 500);
+		LoadingPanel();
+		Find(opponent).AttackPressed();
+		Assert.Equal(500u, GlobalVariables.PvP.ENEMY_PLAYER.titans["1"].xp);
+		Assert.Equal(3u, GlobalVariables.PvP.ENEMY_PLAYER.titans["1"].level);
+	}
+
 	private static PVPOponentColony Find(string opponent)
 	{
 		PVPManager pvp = TestGame.Make<PVPManager>(1, m => m.oponentColonies = new[] { TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>(), TestGame.Make<PVPOponentColony>() });
