@@ -319,7 +319,8 @@ public class AllianceFundsPanel : MonoBehaviour {
 
             yield return www;
 
-            JSONClass objResponse = JSON.Parse(www.text).AsObject;
+            JSONNode parsedResponse = JSON.Parse(www.text);
+            JSONClass objResponse = parsedResponse != null ? parsedResponse.AsObject : null;
             // A reply without status success leaves the totals unchanged, so the loop sends
             // another request.
             if (objResponse != null)
