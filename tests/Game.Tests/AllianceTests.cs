@@ -400,6 +400,26 @@ public class AllianceTests : IDisposable
 	}
 
 	[Fact]
+	public void AnAllianceThatJoinsTheWarOnTheWaitingScreenStartsMatchmakingWhenTheCountdownEnds()
+	{
+		TestGame.BootPastTutorial();
+		NewAlliance(TestGame.ServerPlayer, "Match");
+		GameServer.AllianceRoutes.FundSend(TestGame.Server, TestGame.ServerPlayer, new JsonObject { ["cmd"] = "fund_send", ["t"] = 150 });
+		MyAlliancePanel alliance = AllianceScene().controller.myAlliancePanel;
+		TestGame.Run(() => alliance.panelMy.lblAllianceName.text.StartsWith("Match"));
+		alliance.WarPressed();
+		AllianceWarsPrepareToWarPanel prepare = alliance.panelWars.preparePanel;
+		TestGame.Run(() => prepare.gameObject.activeInHierarchy && !alliance.blocker.gameObject.activeSelf);
+		prepare.JoinPressed();
+		TestGame.Run(() => prepare.lblJoinedObj.activeSelf);
+
+		typeof(AllianceWarsPrepareToWarPanel).GetField("ts", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prepare, Utils.GetTimestamp());
+		EngineLoop.RunFrame();
+		Assert.True(prepare.gameObject.activeInHierarchy);
+		Assert.Equal("0 of 6", prepare.lblTime.text);
+	}
+
+	[Fact]
 	public void OnceTheWarBeginsAMemberAttacksAnEnemyMemberOnHisMapAndTheLostBattleSendsApvpStartAndApvpEnd()
 	{
 		TestGame.BootPastTutorial();
