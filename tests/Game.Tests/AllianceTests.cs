@@ -183,6 +183,22 @@ public class AllianceTests : IDisposable
 	}
 
 	[Fact]
+	public void TheCaptainInvitesAPlayerWhoseNameHasAnAmpersand()
+	{
+		TestGame.BootPastTutorial();
+		NewAlliance(TestGame.ServerPlayer, "Guests");
+		GameServer.PlayerRecord guest = Named("Rock & Roll");
+		MyAllianceScreen my = AllianceScene().controller.myAlliancePanel.panelMy;
+		TestGame.Run(() => my.lblAllianceName.text.StartsWith("Guests"));
+
+		my.memberSlot.transform.parent.GetComponentsInChildren<AllianceMemberSlot>().Single(s => !s.all.activeSelf).InvitePressed();
+		PopupInvitePlayer invite = PopupManager.Instance.popupInvitePlayer.GetComponent<PopupInvitePlayer>();
+		invite.nameField.text = (string)guest.CopyState()["player"]["name"];
+		invite.SendPressed();
+		TestGame.Run(() => GameServer.AllianceRoutes.Messages(TestGame.Server, guest, new Fields())["data"].AsArray().Any());
+	}
+
+	[Fact]
 	public void MembersDonateToTheFundsUntilTheCaptainCanLevelTheAllianceUp()
 	{
 		TestGame.BootPastTutorial();
