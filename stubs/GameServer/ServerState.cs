@@ -156,9 +156,9 @@ namespace GameServer
 				foreach (KeyValuePair<string, JsonNode> cmd in cmds.OrderBy(c => int.Parse(c.Key)))
 				{
 					JsonObject command = (JsonObject)cmd.Value.DeepClone();
-					player.AddCommand(command);
 					Apply(player, command);
 					Routes.Apply(this, player, command);
+					player.AddCommand(command);
 				}
 				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = message["pack"].DeepClone() } };
 			}
