@@ -887,6 +887,7 @@ public class TutorialManager : MonoBehaviour
 
         if (!_contextSteps[activeContextTutorial].ContainsKey(_stepId)) {
             EndTutorialContext();
+            return;
         }
 
         if (!_contextSteps[activeContextTutorial][_stepId].activatedManually
@@ -938,6 +939,7 @@ public class TutorialManager : MonoBehaviour
 
         if (!_battleSteps[activeBattleTutorial].ContainsKey(_stepId)) {
             EndTutorialBattle();
+            return;
         }
 
         if (!_battleSteps[activeBattleTutorial][_stepId].activatedManually
@@ -984,6 +986,7 @@ public class TutorialManager : MonoBehaviour
 
         if (!_minitutSteps[activeMiniTutorial].ContainsKey(_stepId)) {
             EndTutorialMini();
+            return;
         }
 
         if (ommitNextButtonThrough)
@@ -1450,15 +1453,18 @@ public class TutorialManager : MonoBehaviour
         PlayerManager.Instance.player.SaveData();
     }
 
+    private Coroutine _delayedCall;
+
     public void DelayedCall(Action callBack, float delay)
     {
-        StopCoroutine("DelayedCallCourutine");
-        StartCoroutine(DelayedCallCourutine(callBack, delay));
+        CancelDelayedCall();
+        _delayedCall = StartCoroutine(DelayedCallCourutine(callBack, delay));
     }
 
     public void CancelDelayedCall()
     {
-        StopCoroutine("DelayedCallCourutine");
+        if (_delayedCall != null)
+            StopCoroutine(_delayedCall);
     }
 
     System.Collections.IEnumerator DelayedCallCourutine(Action callBack, float delay)
