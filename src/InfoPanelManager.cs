@@ -89,6 +89,8 @@ public class InfoPanelManager : MonoBehaviour
 	public void ShowMenu(InfoPanelType type)
 	{
 		all.gameObject.SetActive(true);
+		if (current != null)
+			current.SetActive(false);
 		switch(type)
 		{
 		case InfoPanelType.MAIN_MENU:
