@@ -37,11 +37,11 @@ public class UnwalkableControl : MonoBehaviour {
 		{
 			if(x != _lastTile[0] || z != _lastTile[1])
 			{
-				GridControl.instance.gridIDs[0,_lastTile[0], _lastTile[1]] = 0;
-				GridControl.instance.gridGameObjects[0,_lastTile[0], _lastTile[1]] = null;
-
 				if(GridControl.instance.gridIDs[0,x,z] == 0 || GridControl.instance.gridIDs[0,x,z] == 777)
 				{
+					GridControl.instance.gridIDs[0,_lastTile[0], _lastTile[1]] = 0;
+					GridControl.instance.gridGameObjects[0,_lastTile[0], _lastTile[1]] = null;
+
 					GridControl.instance.gridIDs[0,x,z] = ID;
 					GridControl.instance.gridGameObjects[0,x,z] = GridControl.instance.gameObject;
 					
