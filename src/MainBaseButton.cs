@@ -40,6 +40,7 @@ public class MainBaseButton : BuildingButton
 			
 			if (timeMus > 0)
 			{
+				timer.gameObject.SetActive(true);
 				progressBar.gameObject.SetActive(true);
 				
 				progressBar.value = Utils.GetProgressBarValue(upgradeStart, pb.buildingData.GetUpgradeTime(pb.currentLevel+1));
