@@ -122,7 +122,8 @@ public class WebsocketWrapper
 
     public void Send(string message)
     {
-        _ws.Send(message);
+        if (_ws != null)
+            _ws.Send(message);
     }
 
     void OnOpen(WebSocket ws)
