@@ -357,10 +357,10 @@ public class InfoBattlePanelManager : MonoBehaviour {
             defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Name").GetComponent<Text>().text = LocalizationManager.Instance.GetText(defDescClass.name);
             defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("TypeEdit").GetComponent<Text>().text = LocalizationManager.Instance.GetText(defDescClass.type);
             defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Desc").GetComponent<Text>().text = LocalizationManager.Instance.GetText("tid_description_" + defDescClass.technicalName);
-            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Damage").Find("Grid"), LocalizationManager.Instance.GetText(defDescClass.damage));
-            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Range").Find("Grid"), LocalizationManager.Instance.GetText(defDescClass.range));
-            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Cadency").Find("Grid"), LocalizationManager.Instance.GetText(defDescClass.cadency));
-            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Armor").Find("Grid"), LocalizationManager.Instance.GetText(defDescClass.armor));
+            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Damage").Find("Grid"), defDescClass.damage);
+            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Range").Find("Grid"), defDescClass.range);
+            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Cadency").Find("Grid"), defDescClass.cadency);
+            SetThePower(defensesPanels[counter].transform.Find("PanelDefensesStats").transform.Find("Armor").Find("Grid"), defDescClass.armor);
 
             counter++;
         }

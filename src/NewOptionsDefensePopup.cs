@@ -79,11 +79,11 @@ public class NewOptionsDefensePopup : MonoBehaviour {
             unlocked.transform.Find("PanelDefensesStats").transform.Find("TypeEdit").GetComponent<Text>().text = LocalizationManager.Instance.GetText(defense.type);
             unlocked.transform.Find("PanelDefensesStats").transform.Find("Desc").GetComponent<Text>().text = LocalizationManager.Instance.GetText("tid_description_" + defense.technicalName);
 
-            // Each stat's localized rating decides how many of its four bars are filled.
-            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Damage").Find("Grid"), LocalizationManager.Instance.GetText(defense.damage));
-            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Range").Find("Grid"), LocalizationManager.Instance.GetText(defense.range));
-            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Cadency").Find("Grid"), LocalizationManager.Instance.GetText(defense.cadency));
-            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Armor").Find("Grid"), LocalizationManager.Instance.GetText(defense.armor));
+            // Each stat's rating decides how many of its four bars are filled.
+            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Damage").Find("Grid"), defense.damage);
+            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Range").Find("Grid"), defense.range);
+            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Cadency").Find("Grid"), defense.cadency);
+            SetThePower(unlocked.transform.Find("PanelDefensesStats").transform.Find("Armor").Find("Grid"), defense.armor);
         }
         else
         {
@@ -114,8 +114,8 @@ public class NewOptionsDefensePopup : MonoBehaviour {
 
     /// <summary>
     /// Maps a rating word, ignoring case, to filled bars: VERY HIGH 4, HIGH 3, MEDIUM 2, LOW 1,
-    /// NONE 0. Any other text leaves the bars as they were. The match runs on the localized value,
-    /// so only these words select a case. grid needs at least four children, each with Back/Fill.
+    /// NONE 0. Any other text leaves the bars as they were. The match runs on the rating as the
+    /// data gives it, not on its localized text. grid needs at least four children, each with Back/Fill.
     /// </summary>
     void SetThePower(Transform grid, string power)
     {

@@ -57,10 +57,10 @@ public class PanelDefensesStatsControl : MonoBehaviour {
 		_statsPanel.transform.Find("TypeEdit").GetComponent<Text>().text = LocalizationManager.Instance.GetText(stats.type);
 		_statsPanel.transform.Find("Desc").GetComponent<Text>().text	  = LocalizationManager.Instance.GetText("tid_description_" + stats.technicalName);
 		
-		SetThePower(_statsPanel.transform.Find("Damage").Find("Grid"), LocalizationManager.Instance.GetText(stats.damage));
-		SetThePower(_statsPanel.transform.Find("Range").Find("Grid"), LocalizationManager.Instance.GetText(stats.range));
-		SetThePower(_statsPanel.transform.Find("Cadency").Find("Grid"), LocalizationManager.Instance.GetText(stats.cadency));
-		SetThePower(_statsPanel.transform.Find("Armor").Find("Grid"), LocalizationManager.Instance.GetText(stats.armor));
+		SetThePower(_statsPanel.transform.Find("Damage").Find("Grid"), stats.damage);
+		SetThePower(_statsPanel.transform.Find("Range").Find("Grid"), stats.range);
+		SetThePower(_statsPanel.transform.Find("Cadency").Find("Grid"), stats.cadency);
+		SetThePower(_statsPanel.transform.Find("Armor").Find("Grid"), stats.armor);
 
 		CameraControl.DELTA_MOVE = 0f;
 
