@@ -221,6 +221,7 @@ public class OfferInStore : MonoBehaviour, IOfferUI {
 
 					/////////////////// ATTACK TYPE ///////////////////
 					AttackType attackType = AttackType.NONE;
+					Utils.GetBodyPartByString(part.AsObject["part"].Value, out titanPartType, out attackType);
 
 					/////////////////// CATEGORY ///////////////////
 					TitanCategory category = titanDataStored.category;
@@ -293,6 +294,7 @@ public class OfferInStore : MonoBehaviour, IOfferUI {
 					
 					/////////////////// ATTACK TYPE ///////////////////
 					AttackType attackType = AttackType.NONE;
+					Utils.GetBodyPartByString(part.AsObject["part"].Value, out titanPartType, out attackType);
 					
 					/////////////////// CATEGORY ///////////////////
 					TitanCategory category = titanDataStored.category;
