@@ -58,6 +58,82 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AMiniBattleOrContextTutorialWhoseCurrentStepIsMissingEndsOnTheNextStep()
+	{
+		TestGame.BootPastTutorial();
+		TutorialManager tutorial = TutorialManager.instance;
+		tutorial.canvas = new GameObject("TutorialCanvas");
+		tutorial.canvas.AddComponent<Canvas>();
+		Assert.Equal(1, tutorial.TestIfRunMinitutorial(1, true));
+		new GameObject("home").AddComponent<BaseOrMapEndScreenButton>().OnClick();
+		TestGame.Run(() => tutorial.pilotPopupNewsControl.gameObject.activeSelf);
+		tutorial.stepId = 99;
+		tutorial.GoToNextStepMini();
+		Assert.Equal(0, tutorial.activeMiniTutorial);
+
+		MegaManager.Instance.topBar = TestGame.Make<TopBarController>(1, t => t.buildingInfo.gameObject.SetActive(false));
+		TestGame.Make<MainMenuController>(1, m => { m.enabled = false; m.buildingButtons = new BuildingButton[0]; });
+		tutorial.StartMainMenuBattleTutorial(4, 1);
+		tutorial.stepId = 99;
+		tutorial.GoToNextStepBattle();
+		Assert.Equal(0, tutorial.activeBattleTutorial);
+
+		tutorial.StartDefenseTut();
+		tutorial.stepId = 99;
+		tutorial.GoToNextStepContext();
+		Assert.Equal(ContextTutorials.COUNT, tutorial.activeContextTutorial);
+		Assert.Contains("defense", PlayerManager.Instance.player.contextTutorials);
+	}
+
+	[Fact]
+	public void ANewDelayedCallOfTheTutorialReplacesThePendingOneAndACancelledOneNeverRuns()
+	{
+		TestGame.BootPastTutorial();
+		TutorialManager tutorial = TutorialManager.instance;
+		List<string> ran = new List<string>();
+		tutorial.DelayedCall(() => ran.Add("first"), 0.2f);
+		tutorial.DelayedCall(() => ran.Add("second"), 0.2f);
+		TestGame.Run(() => ran.Count > 0);
+		tutorial.DelayedCall(() => ran.Add("third"), 0.2f);
+		tutorial.CancelDelayedCall();
+		float end = Time.time + 0.5f;
+		TestGame.Run(() => Time.time > end);
+		Assert.Equal(new[] { "second" }, ran);
+	}
+
+	[Fact]
+	public void AnUnwalkableMovedInTheEditorOntoAHeldTileKeepsItsOwnTileUntilItReachesAFreeOne()
+	{
+		TestGame.BootPastTutorial();
+		GridControl grid = new GameObject("grid").AddComponent<GridControl>();
+		grid.InitObjects();
+		GlobalVariables.IN_PLAY_MODE = false;
+		try
+		{
+			GameObject wall = new GameObject("wall");
+			wall.transform.position = new Vector3(3f, 0f, 3f);
+			UnwalkableControl unwalkable = wall.AddComponent<UnwalkableControl>();
+			StandIn.EngineLoop.RunFrame();
+			Assert.Equal(unwalkable.ID, grid.gridIDs[0, 3, 3]);
+			grid.gridIDs[0, 4, 4] = 5;
+
+			wall.transform.position = new Vector3(4f, 0f, 4f);
+			StandIn.EngineLoop.RunFrames(2);
+			Assert.Equal(unwalkable.ID, grid.gridIDs[0, 3, 3]);
+			Assert.Equal(5, grid.gridIDs[0, 4, 4]);
+
+			wall.transform.position = new Vector3(5f, 0f, 5f);
+			StandIn.EngineLoop.RunFrame();
+			Assert.Equal(0, grid.gridIDs[0, 3, 3]);
+			Assert.Equal(unwalkable.ID, grid.gridIDs[0, 5, 5]);
+		}
+		finally
+		{
+			GlobalVariables.IN_PLAY_MODE = true;
+		}
+	}
+
+	[Fact]
 	public void ATitanOfThePlayersModelHitsATurretOfTheLevelsGridForTheMeleeDamageOfItsStats()
 	{
 		TestGame.BootPastTutorial();

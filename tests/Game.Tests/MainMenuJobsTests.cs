@@ -374,4 +374,16 @@ public class MainMenuJobsTests
 		}
 		return row.transform;
 	}
+
+	[Fact]
+	public void TheInfoPanelShowsOnlyTheLastPanelAskedFor()
+	{
+		InfoPanelManager info = TestGame.Make<InfoPanelManager>(0);
+		info.forgeNomal.SetActive(false);
+		info.hangarNormal.SetActive(false);
+		info.ShowMenu(InfoPanelType.FORGE_NORMAL);
+		info.ShowMenu(InfoPanelType.HANGAR_NORMAL);
+		Assert.False(info.forgeNomal.activeSelf);
+		Assert.True(info.hangarNormal.activeSelf);
+	}
 }

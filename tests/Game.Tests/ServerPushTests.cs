@@ -29,4 +29,14 @@ public class ServerPushTests
 		GameServer.PlayerRecord record = TestGame.ServerPlayer;
 		TestGame.Run(() => record.Messages.Any(m => (string)m["type"] == "account" && (string)m["data"]["action"] == "set") && AccountsManager.Instance.userId == ConnectionManager.userID);
 	}
+
+	[Fact]
+	public void ALineSentOnASocketThatIsOnlySubscribedIsDroppedWithoutAFault()
+	{
+		TestGame.BootPastTutorial();
+		string uri = ConnectionManager.Instance.GetCommandsWebSocketUrl() + "_unopened";
+		WebsocketsManager.Subscribe(uri, CommandManager.Instance);
+		WebsocketsManager.Send(uri, "{}");
+		Assert.False(WebsocketsManager.IsOpen(uri));
+	}
 }
